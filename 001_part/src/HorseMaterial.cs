@@ -1,0 +1,17 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HorseMaterial : MonoBehaviour {
+    [System.NonSerialized]
+    public static int last = -1;
+    public Material[] mat;
+	public virtual void Awake () {
+        var r = Random.Range(0, mat.Length);
+        // One re-roll makes repeating the previous skin less likely but still possible.
+        if (r == last)
+            r = Random.Range(0, mat.Length);
+        last = r;
+        GetComponent<Renderer>().material = mat[last];
+	}
+
+}

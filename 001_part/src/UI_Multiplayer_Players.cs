@@ -1,0 +1,240 @@
+using System;
+using UnityEngine;
+using Boo.Lang.Runtime;
+using System.Collections.Generic;
+using UnityScript.Lang;
+
+[Serializable]
+public class UI_Multiplayer_Players : MonoBehaviour
+{
+	public TextMesh[] playersNames;
+	public TextMesh[] playersPingTexts;
+	public GameObject[] playersBanButtons;
+	public List<uint> playersUIDs;
+	public List<int> playersNetworkNums;
+	public GameObject buttonClose;
+	public GameObject buttonScrollPrev;
+	public GameObject buttonScrollNext;
+	public Color pingColorLow;
+	public Color pingColorMedium;
+	public Color pingColorHigh;
+	protected int firstVisibleIndex;
+	protected int allPlayersCnt;
+	protected int pingDisplayLow;
+	protected int pingDisplayMedium;
+	protected float lastUpdatePingTime;
+
+	public UI_Multiplayer_Players()
+	{
+		this.playersUIDs = new List<uint>();
+		this.playersNetworkNums = new List<int>();
+		this.pingColorLow = new Color(0f, 0.7f, 0f);
+		this.pingColorMedium = new Color(0.86f, 0.86f, 0f);
+		this.pingColorHigh = new Color(1f, 0f, 0f);
+	}
+
+	public void Awake()
+	{
+		// These are RTT thresholds in the units that GetPlayerRTT returns. Both bounds are
+		// inclusive in UpdatePlayerPing.
+		this.pingDisplayLow = GameConfig.GetConfigValueAsInt("MultiplayerPingDisplayLow");
+		this.pingDisplayMedium = GameConfig.GetConfigValueAsInt("MultiplayerPingDisplayMedium");
+	}
+
+	public void Start()
+	{
+		this.allPlayersCnt = 0;
+		// With no game or no player list, FillItems(0) still hides every row and both scroll
+		// buttons.
+		if (!this.Init())
+		{
+			this.FillItems(0);
+		}
+	}
+
+	public void OnEnable()
+	{
+		// Init only ever adds to the count, so it runs again only while no other player has been
+		// counted.
+		if (this.allPlayersCnt == 0)
+		{
+			this.Init();
+		}
+		if (MultiplayerGame.instance && MultiplayerGame.instance.IsLocalPlayerVictoryDefeatOrDraw())
+		{
+			this.buttonClose.SendMessage("SetObjectToShow", UI_Multiplayer.GetFinishWindow());
+		}
+		// Zero makes the next Update refresh the ping, once Time.time is past one second.
+		this.lastUpdatePingTime = 0f;
+	}
+
+	/// <summary>
+	/// Counts players other than the local one that have a non-zero account UID. Returns false only
+	/// when there is no game or no player list.
+	/// </summary>
+	public virtual bool Init()
+	{
+		if (MultiplayerGame.instance)
+		{
+			MultiplayerPlayer[] allPlayersOnStart = MultiplayerGame.instance.GetAllPlayersOnStart();
+			if (allPlayersOnStart != null)
+			{
+				for (int i = 0; i < allPlayersOnStart.Length; i++)
+				{
+					if (allPlayersOnStart[i].networkNum != MultiplayerGame.instance.LocalPlayerNum() && allPlayersOnStart[i].accountUID != 0)
+					{
+						this.allPlayersCnt++;
+					}
+				}
+				this.FillItems(0);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public virtual void Update()
+	{
+		if (this.allPlayersCnt == 0)
+		{
+			this.Init();
+		}
+		// The ping is refreshed at most about once a second.
+		if (!(Time.time - this.lastUpdatePingTime <= 1f))
+		{
+			this.lastUpdatePingTime = Time.time;
+			this.UpdatePlayersPing();
+		}
+	}
+
+	public virtual void UpdatePlayersPing()
+	{
+		if (!MultiplayerGame.instance)
+		{
+			return;
+		}
+		int num = 0;
+		for (int i = this.firstVisibleIndex; i < this.playersNetworkNums.Count; ++i)
+		{
+			this.UpdatePlayerPing(this.playersNetworkNums[i], num++);
+			if (num >= this.playersNames.Length)
+			{
+				break;
+			}
+		}
+	}
+
+	public virtual void FillItems(int firstVisible)
+	{
+		this.firstVisibleIndex = firstVisible;
+		int num = 0;
+		this.playersUIDs.Clear();
+		this.playersNetworkNums.Clear();
+		if (MultiplayerGame.instance)
+		{
+			MultiplayerPlayer[] allPlayersOnStart = MultiplayerGame.instance.GetAllPlayersOnStart();
+			if (allPlayersOnStart != null)
+			{
+				for (int i = this.firstVisibleIndex; i < allPlayersOnStart.Length; i++)
+				{
+					if (allPlayersOnStart[i].networkNum != MultiplayerGame.instance.LocalPlayerNum() && allPlayersOnStart[i].accountUID != 0)
+					{
+						this.playersNames[num].gameObject.SetActive(true);
+						this.playersNames[num].text = MultiplayerGame.GetNameWithClan(allPlayersOnStart[i]);
+						if (Player.IsNetBannedPlayerID(allPlayersOnStart[i].accountUID))
+						{
+							// A player who is already banned gets the label and no ban button.
+							this.playersNames[num].text = RuntimeServices.op_Addition(this.playersNames[num].text, RuntimeServices.op_Addition(" ", Trl.Get("tNetBannedPlayerLabel")));
+							this.playersBanButtons[num].SetActive(false);
+						}
+						else
+						{
+							this.playersBanButtons[num].SetActive(true);
+						}
+						this.playersNames[num].gameObject.SendMessage("TextChanged");
+						this.UpdatePlayerPing(allPlayersOnStart[i].networkNum, num);
+						this.playersUIDs.Add(allPlayersOnStart[i].accountUID);
+						this.playersNetworkNums.Add(allPlayersOnStart[i].networkNum);
+						num++;
+						if (num >= this.playersNames.Length)
+						{
+							break;
+						}
+					}
+				}
+			}
+		}
+		// Rows past the last filled one are hidden. The ping array may be null or shorter than the
+		// name array.
+		while (num < this.playersNames.Length)
+		{
+			this.playersNames[num].gameObject.SetActive(false);
+			if (this.playersPingTexts != null && num < this.playersPingTexts.Length)
+			{
+				this.playersPingTexts[num].gameObject.SetActive(false);
+			}
+			this.playersBanButtons[num].SetActive(false);
+			num++;
+		}
+		this.buttonScrollPrev.SetActive(this.firstVisibleIndex > 0);
+		this.buttonScrollNext.SetActive(this.firstVisibleIndex + this.playersNames.Length < this.allPlayersCnt);
+	}
+
+	public virtual void UpdatePlayerPing(int networkNum, int idxLine)
+	{
+		// Needs MultiplayerGame.instance to be set, which callers check first.
+		int num = MultiplayerGame.instance.GetPlayerRTT(networkNum);
+		if (this.playersPingTexts != null && idxLine < this.playersPingTexts.Length)
+		{
+			// An RTT of zero or less clears the text and leaves the colour as it was. With, say,
+			// low 80 and medium 150, an RTT of 80 is low, 150 is medium and 151 is high.
+			if (num > 0)
+			{
+				this.playersPingTexts[idxLine].text = Trl.GetFormat("tNetPingInfo", num.ToString());
+				if (num <= this.pingDisplayLow)
+				{
+					this.playersPingTexts[idxLine].color = this.pingColorLow;
+				}
+				else if (num <= this.pingDisplayMedium)
+				{
+					this.playersPingTexts[idxLine].color = this.pingColorMedium;
+				}
+				else
+				{
+					this.playersPingTexts[idxLine].color = this.pingColorHigh;
+				}
+			}
+			else
+			{
+				this.playersPingTexts[idxLine].text = string.Empty;
+			}
+		}
+	}
+
+	public virtual void OnBanPlayer(int idxName)
+	{
+		// The index is bounded by the filled rows, so clicks on hidden rows are ignored.
+		if (idxName >= 0 && idxName < this.playersUIDs.Count)
+		{
+			Player.AddNetBannedPlayerID(this.playersUIDs[idxName], this.playersNames[idxName].text);
+			this.playersNames[idxName].text = RuntimeServices.op_Addition(this.playersNames[idxName].text, RuntimeServices.op_Addition(" ", Trl.Get("tNetBannedPlayerLabel")));
+			this.playersBanButtons[idxName].SetActive(false);
+		}
+	}
+
+	public virtual void OnScrollPrev()
+	{
+		if (this.firstVisibleIndex > 0)
+		{
+			this.FillItems(this.firstVisibleIndex - 1);
+		}
+	}
+
+	public virtual void OnScrollNext()
+	{
+		if (this.firstVisibleIndex + this.playersNames.Length < this.allPlayersCnt)
+		{
+			this.FillItems(this.firstVisibleIndex + 1);
+		}
+	}
+}

@@ -1,0 +1,1128 @@
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Boo.Lang.Runtime;
+
+/// <summary>
+/// Static registry of every unit on the battlefield. Slots are reused, so the array can hold nulls
+/// and destroyed objects; every scan tests each entry first.
+/// </summary>
+[Serializable]
+public class UnitManager : MonoBehaviour
+{
+	/// <summary>
+	/// Shared by all instances and not serialized. Most methods scan it without a null check, so
+	/// they throw if called before the first Register.
+	/// </summary>
+	[NonSerialized]
+	public static Unit[] units;
+
+	private bool lastBodies = true;
+
+	public virtual void Awake()
+	{
+		// Clears the registry when this component wakes, so units from an earlier scene are not
+		// kept. Units must register after this runs.
+		units = null;
+	}
+
+	/// <summary>
+	/// Returns true only if at least one living unit of the group actually changed, so callers can
+	/// tell a no-op from a real change.
+	/// </summary>
+	public static bool SetImmuneToMagicOfGroupId(int missionId, bool immuneToMagic)
+	{
+		bool result = false;
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.immuneToMagic != immuneToMagic)
+			{
+				result = true;
+				unit.immuneToMagic = immuneToMagic;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Same contract as SetImmuneToMagicOfGroupId: true only when some living unit of the group had
+	/// a different AI type and was switched.
+	/// </summary>
+	public static bool SetAIsettingToGroupId(int missionId, eAIType type)
+	{
+		bool result = false;
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.AIsetting != type)
+			{
+				result = true;
+				unit.SetAIsetting(type);
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Puts the unit into the first empty slot. A slot counts as empty when it is null or its
+	/// object was destroyed, because the Unity equality operator treats destroyed objects as null.
+	/// </summary>
+	public static void Register(Unit u)
+	{
+		if (units == null)
+		{
+			// Starts with 8 slots and grows by 8 at a time, so growth is linear: 8, 16, 24 and so
+			// on.
+			units = new Unit[8];
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			// Registering the same unit twice gives it two slots, and it will be visited twice by
+			// every scan.
+			if ((UnityEngine.Object)array[num] == (UnityEngine.Object)null)
+			{
+				array[num] = u;
+				return;
+			}
+		}
+		Unit[] array2 = units;
+		// Every old slot was full, so index i ends at the old length, which is the first new slot.
+		// For example, with 8 full slots the unit goes to index 8 of a 16-slot array.
+		units = new Unit[((Array)array2).Length + 8];
+		int i;
+		for (i = 0; i < ((Array)array2).Length; i++)
+		{
+			units[i] = array2[i];
+		}
+		units[i] = u;
+	}
+
+	public static Unit[] GetAllUnits()
+	{
+		return units;
+	}
+
+	public static Unit GetUnitAt(Vector3 pos)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		// The z component is rebuilt as -x-y so the position has the same cube-coordinate form as
+		// unit.pos before the two are compared.
+		pos.z = -pos.x - pos.y;
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			// A squared distance below 1 counts as the same cell. Only units that block the cell
+			// are returned.
+			if (((UnityEngine.Object)unit) && !(Vector3.SqrMagnitude(unit.pos - pos) >= 1f) && unit.IsObstacle())
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static Unit GetUnitByMultiUID(int uid)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.GetMultiUID() == uid)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Player, friend and rage units are always shown. Enemies are hidden unless a living player or
+	/// friendly unit is within 7 cells (distance below 8). Other parties are left unchanged.
+	/// </summary>
+	public static void UpdateVisibility()
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			{
+				if (Party.IsPlayerParty(unit) || unit.party == eParty.friend || unit.party == eParty.rage)
+				{
+					unit.SetVisible(true);
+				}
+				if (unit.party == eParty.enemy)
+				{
+					unit.SetVisible(false);
+					int num2 = 0;
+					Unit[] array2 = units;
+					for (int length2 = ((Array)array2).Length; num2 < length2; num2++)
+					{
+						Unit unit2 = array2[num2];
+						if (((UnityEngine.Object)unit2) && unit2.IsAlive() && (Party.IsPlayerParty(unit2) || unit2.party == eParty.friend) && Map.Distance(unit.pos, unit2.pos) < 8)
+						{
+							unit.SetVisible(true);
+							// A single nearby observer is enough, so the inner scan stops at the
+							// first one.
+							break;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public static void AddScrollToGroupId(eScroll scrollId, int duration, int missionId)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			{
+				unit.AddScroll((int)scrollId, duration);
+			}
+		}
+	}
+
+	public static void AddScrollToParty(eScroll scrollId, int duration, eParty party, int param1)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.party == party)
+			{
+				unit.AddScroll((int)scrollId, duration, param1);
+			}
+		}
+	}
+
+	public static void GroupSetViewRange(int missionId, int viewRange)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			{
+				unit.SetViewRange(viewRange);
+			}
+		}
+	}
+
+	public static void GroupExtendViewRange(eParty p, int missionId)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p && unit.missionID == missionId)
+			{
+				// 99 serves as the extended view range and is far larger than the usual ranges.
+				// The value is the same in the other Extend methods.
+				unit.SetViewRange(99);
+			}
+		}
+	}
+
+	public static void ExtendViewRange(eParty p)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p)
+			{
+				unit.SetViewRange(99);
+			}
+		}
+	}
+
+	public static void ExtendViewRangeExceptID(eParty p, int ignoreID)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p && unit.missionID != ignoreID)
+			{
+				unit.SetViewRange(99);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Only enemy-party units count. A group whose members were turned friendly, or that does not
+	/// exist, reports as eliminated.
+	/// </summary>
+	public static bool IsGroupIdEliminated(int missionId)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.party == eParty.enemy)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Matches on missionID, so it returns the first living member of that group, not a unique
+	/// unit.
+	/// </summary>
+	public static Unit GetUnitByID(int id)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == id)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static Unit GetUnitByUpgrade(eUpgrade u)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.upgrade == u)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static void ProvokeCreatureGroup(int missionId)
+	{
+		// Only mission ids below -1 are treated as creature groups; -1 and above return at once
+		// and leave the camera bounds unchanged.
+		if (missionId >= -1)
+		{
+			return;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.party == eParty.creatureUnprovoked && unit.missionID == missionId)
+			{
+				unit.SetParty(eParty.creatureAggressive);
+			}
+		}
+		// Camera bounds are recalculated after a party change, as in the other party-changing
+		// methods.
+		CameraMove.UpdateBoundaries();
+	}
+
+	public static void HealParty(eParty party)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)party)
+			{
+				unit.Heal(unit.GetMaxHeal(), false);
+			}
+		}
+	}
+
+	public static void ChangePartyOfGroup(int missionId, eParty pTo)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			{
+				unit.SetParty(pTo);
+			}
+		}
+		CameraMove.UpdateBoundaries();
+	}
+
+	public static void ChangeParty(eParty pFrom, eParty pTo)
+	{
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			// Simple units keep their party here, unlike ChangePartyOfGroup, which changes every
+			// living member.
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && !unit.simple && (int)unit.party == (int)pFrom)
+			{
+				unit.SetParty(pTo);
+			}
+		}
+		CameraMove.UpdateBoundaries();
+	}
+
+	/// <summary>
+	/// Zone of control: true when an armed enemy is next to pos (distance below 2). The rule is off
+	/// when the setting is disabled, in any multiplayer game, and for the WyvernBoss.
+	/// </summary>
+	public static bool IsEnemyArmedUnitAround(Unit movingUnit, Vector3 pos, eParty party)
+	{
+		if (!MUI_data.Get(eCheck.zoneOfControl))
+		{
+			return false;
+		}
+		if ((bool)MultiplayerGame.instance)
+		{
+			return false;
+		}
+		if (movingUnit.uIdentifier == eUnitIdentifier.WyvernBoss)
+		{
+			return false;
+		}
+		pos.z = -pos.x - pos.y;
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			// Unprovoked creatures never exert zone of control, and units of the aggressive
+			// creature party ignore it.
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && unit.ControlFieldsAround() && Party.AreEnemies((int)party, (int)unit.party) && unit.party != eParty.creatureUnprovoked && party != eParty.creatureAggressive)
+			{
+				if (unit.party == eParty.delayed)
+				{
+					continue;
+				}
+				if (Map.Distance(pos, unit.pos) < 2)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Returns null rather than an empty array when nothing matches. The scratch buffer has the
+	/// registry's size, so it cannot overflow.
+	/// </summary>
+	public static Unit[] GetUnitsInRange(Vector3 pos, int rangeMin, int range, eParty party, bool visibleOnly, bool enemy, Unit attacker)
+	{
+		pos.z = -pos.x - pos.y;
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			{
+				int num3 = Map.Distance(pos, unit.pos);
+				if (num3 >= rangeMin && num3 <= range)
+				{
+					if (visibleOnly && !Map.IsVisible(pos, unit.pos, true))
+					{
+						continue;
+					}
+					if ((UnityEngine.Object)attacker != (UnityEngine.Object)null && !attacker.CanAttackTargetFilter(unit))
+					{
+						continue;
+					}
+					// Units standing on a force-field cell can never be targeted.
+					if (Map.Get(unit.pos) == eMapObject.forceField)
+					{
+						continue;
+					}
+					array[num] = unit;
+					num++;
+				}
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static bool IsAnyUnitInRange(Vector3 pos, int rangeMin, int range, eParty party, bool visibleOnly, bool enemy)
+	{
+		pos.z = -pos.x - pos.y;
+		foreach (Unit unit in units)
+		{
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			{
+				int num = Map.Distance(pos, unit.pos);
+				if (num >= rangeMin && num <= range && (!visibleOnly || Map.IsVisible(pos, unit.pos)))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public static bool IsAnyFriendlyUnitAtObjectRange(GameObject go, int range)
+	{
+		Vector3 position = go.transform.position;
+		foreach (Unit unit in units)
+		{
+			// Compares world-space distance, taking 5 units per cell. For example, range 2 means
+			// strictly less than 15 world units.
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && (Party.IsLocalPlayerParty(unit) || Party.IsFriendOfLocalPlayerParty(unit.party)) && !((((Component)unit).transform.position - position).magnitude >= 5 * (range + 1)))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public static bool IsAnyUnitAtObjectRange(GameObject go, int range, eParty party)
+	{
+		Vector3 position = go.transform.position;
+		foreach (Unit unit in units)
+		{
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && (int)unit.party == (int)party && !((((Component)unit).transform.position - position).magnitude >= 5 * (range + 1)))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public static Unit[] GetUnitsForHealing(Vector3 pos, int range, Unit healer)
+	{
+		pos.z = -pos.x - pos.y;
+		Unit[] array = new Unit[((Array)units).Length];
+		int num;
+		// A healer that has a stance can only target itself.
+		if (healer.HasStance())
+		{
+			array = new Unit[1];
+			array[0] = healer;
+			return array;
+		}
+		num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((int)healer.party == (int)unit.party || (MissionRules.CanHealAllies() && !Party.AreEnemies((int)healer.party, (int)unit.party) && !unit.preventHealingWhenNeutral)) && (unit.GetMaxHeal() > 0 || ((UnityEngine.Object)healer.GetAttackScrollParam() != (UnityEngine.Object)null && healer.GetAttackScrollParam().IsPositiveOrNeutral() || healer.attackScroll == eScroll.arandur_dispel)))
+			{
+				int num3 = Map.Distance(pos, unit.pos);
+				// spiritTeleport ignores range. The null test on healer comes too late to help,
+				// since healer is already used above.
+				if ((num3 <= range || healer.attackScroll == eScroll.spiritTeleport) && (!((UnityEngine.Object)healer != (UnityEngine.Object)null) || healer.CanAttackTargetFilter(unit)))
+				{
+					array[num] = unit;
+					num++;
+				}
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Vector3[] GetUnitsPos(eParty party, bool enemy, Vector3 pos, int range, bool hero, bool woundedOnly, bool armed, eScroll scrollID)
+	{
+		Vector3[] array = new Vector3[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			// Units with the scroll already applied are skipped, so nothing is stacked twice.
+			// Simple units are always skipped.
+			if (!((UnityEngine.Object)unit) || !unit.IsObstacle() || unit.simple || (!(enemy && Party.AreEnemies((int)party, (int)unit.party)) && (enemy || (int)unit.party != (int)party)) || (unit.hero && !hero) || (unit.immuneToMagic && enemy) || (woundedOnly && unit.GetMaxHeal() <= 0) || (armed && unit.attack <= 0) || unit.HasScroll(scrollID))
+			{
+				continue;
+			}
+			if (unit.untargetableByScrolls && scrollID != eScroll.none && enemy)
+			{
+				continue;
+			}
+			// Multiplayer-only exclusions: own stone and lava golems, frozen or rooted enemies,
+			// units with a scroll from the same group, and heroes hit by the listed area scrolls
+			// outside Royale.
+			if ((bool)MultiplayerGame.instance)
+			{
+				if (unit.GetCreatedBy() == eUnitCreateType.scroll && !enemy && (ScrollsParam.Get(eScroll.golem_stone).Prefab().GetComponent<Unit>().prefabPath == unit.prefabPath || ScrollsParam.Get(eScroll.golem_lava).Prefab().GetComponent<Unit>().prefabPath == unit.prefabPath))
+				{
+					continue;
+				}
+				if (unit.IsFrozenOrRooted() && enemy)
+				{
+					continue;
+				}
+				if (unit.HasScrollFromGroup(scrollID))
+				{
+					continue;
+				}
+				if (unit.hero && MultiplayerGame.instance.GetGameConfig().gameType != eMultiGameType.Royale && (scrollID == eScroll.fireRain || scrollID == eScroll.freeze || scrollID == eScroll.petrify || scrollID == eScroll.storm))
+				{
+					continue;
+				}
+			}
+			if (Map.Distance(unit.pos, pos) <= range)
+			{
+				array[num] = unit.pos;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Vector3[] array3 = new Vector3[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Unit FindNearestUnitForCivil(Vector3 pos, eParty party)
+	{
+		Unit result = null;
+		// -1 means no candidate yet, so the first enemy found always wins.
+		int num = -1;
+		foreach (Unit unit in units)
+		{
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && Party.AreEnemies((int)party, (int)unit.party))
+			{
+				int distance = Map.Distance(pos, unit.GetPos());
+				if (num == -1 || num > distance)
+				{
+					result = unit;
+					num = distance;
+				}
+			}
+		}
+		return result;
+	}
+
+	public static Unit FindNearestUnit(Vector3 pos, eUnitType type, eParty party, bool enemy, bool flying)
+	{
+		// Fills the map labels with path distances from pos. Labels of 0 or below are treated as
+		// unreachable, and 32000 is the starting best distance.
+		Map.FillLabelsNoUnits(pos, type, flying);
+		Unit result = null;
+		int num = 32000;
+		foreach (Unit unit in units)
+		{
+			if (((UnityEngine.Object)unit) && unit.IsObstacle() && Map.GetLabel(unit.pos) < num && Map.GetLabel(unit.pos) > 0 && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			{
+				result = unit;
+				num = Map.GetLabel(unit.pos);
+			}
+		}
+		return result;
+	}
+
+	public static Unit[] GetUnitsByMissionId(int missionId)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			{
+				array[num] = unit;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Unit[] GetUnitsByUnitName(string unitName)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.uName == unitName)
+			{
+				array[num] = unit;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Unit[] GetUnits(eParty party)
+	{
+		return GetUnits(party, true, true);
+	}
+
+	public static Unit[] GetUnits(eParty party, bool inclSimple, bool inclInanimate)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (!((UnityEngine.Object)unit) || unit.party != party || (!inclSimple && unit.simple) || (!inclInanimate && unit.inanimate) || !unit.IsAlive())
+			{
+				continue;
+			}
+			array[num] = unit;
+			num++;
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Unit[] GetUnits(eParty[] parties)
+	{
+		return GetUnits(parties, true, true);
+	}
+
+	public static Unit[] GetUnits(eParty[] parties, bool inclSimple, bool inclInanimate)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && Party.IsInParty(unit, parties) && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
+			{
+				array[num] = unit;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	public static Unit GetFirstAliveUnit(eParty party)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsAlive())
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static Unit GetFirstAliveUnit(eParty[] parties)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && Party.IsInParty(unit, parties))
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static int CountUnits(eParty party)
+	{
+		return CountUnits(party, false, false);
+	}
+
+	public static int CountUnits(eParty party, bool inclSimple, bool inclInanimate)
+	{
+		if (units == null)
+		{
+			return 0;
+		}
+		int num = 0;
+		int num2 = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num2 < length; num2++)
+		{
+			Unit unit = array[num2];
+			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public static int CountUnits(eParty[] parties)
+	{
+		return CountUnits(parties, false, false);
+	}
+
+	public static int CountUnits(eParty[] parties, bool inclSimple, bool inclInanimate)
+	{
+		if (units == null)
+		{
+			return 0;
+		}
+		int num = 0;
+		int num2 = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num2 < length; num2++)
+		{
+			Unit unit = array[num2];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && Party.IsInParty(unit, parties))
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public static int CountAllUnits()
+	{
+		if (units == null)
+		{
+			return 0;
+		}
+		int num = 0;
+		int num2 = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num2 < length; num2++)
+		{
+			Unit unit = array[num2];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && !unit.simple)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public static int CountUnits(string unitName, eParty party)
+	{
+		if (units == null)
+		{
+			return 0;
+		}
+		int num = 0;
+		int num2 = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num2 < length; num2++)
+		{
+			Unit unit = array[num2];
+			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)party && unit.uName == unitName)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public static int CountUnits(GameObject prefab1, GameObject prefab2, eParty party)
+	{
+		if (units == null)
+		{
+			return 0;
+		}
+		int num = 0;
+		Unit unit = prefab1.GetComponent<Unit>();
+		// prefab2 is optional; a null prefab2 only matches prefab1. prefab1 must not be null.
+		Unit unit2 = ((!((UnityEngine.Object)prefab2 != (UnityEngine.Object)null)) ? ((Unit)null) : ((Unit)prefab2.GetComponent(typeof(Unit))));
+		int num2 = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num2 < length; num2++)
+		{
+			Unit unit3 = array[num2];
+			if (((UnityEngine.Object)unit3) && unit3.IsAlive() && (int)unit3.party == (int)party && (unit3.prefabPath == unit.prefabPath || ((bool)(UnityEngine.Object)prefab2 && unit3.prefabPath == unit2.prefabPath)))
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public static Unit[] GetActiveUnits(eParty party)
+	{
+		Unit[] array = new Unit[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Unit[] array2 = units;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Unit unit = array2[num2];
+			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsObstacle() && unit.CanDoSomething())
+			{
+				array[num] = unit;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Unit[] array3 = new Unit[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+
+	/// <summary>
+	/// Scroll durations step first, then every living unit gets NewTurn. The scroll step runs even
+	/// before the null check, because StepScrollsTurn checks for null on its own.
+	/// </summary>
+	public static void EndTurn(bool newTurn)
+	{
+		StepScrollsTurn();
+		if (units == null)
+		{
+			return;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			{
+				unit.NewTurn(newTurn);
+			}
+		}
+	}
+
+	public static void StepScrollsTurn()
+	{
+		if (units == null)
+		{
+			return;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			{
+				unit.StepScrollsTurn();
+			}
+		}
+	}
+
+	public virtual void Update()
+	{
+		// Reacts only when the body-display setting changes, so ShowBodies is not called every
+		// frame.
+		if (lastBodies != MUI_data.Get(eCheck.unitBody))
+		{
+			lastBodies = MUI_data.Get(eCheck.unitBody);
+			if (units != null)
+			{
+				int num = 0;
+				Unit[] array = units;
+				for (int length = ((Array)array).Length; num < length; num++)
+				{
+					Unit unit = array[num];
+					if ((bool)(UnityEngine.Object)unit)
+					{
+						unit.ShowBodies(lastBodies);
+					}
+				}
+			}
+		}
+	}
+
+	public static void RemoveUnitsOfRemovedMultiplayerParty(eParty party)
+	{
+		// This local shadows the static registry. It holds only living units of the party, and
+		// simple units are kept.
+		Unit[] units = GetUnits(party);
+		if (units != null)
+		{
+			int num = 0;
+			Unit[] array = units;
+			for (int length = ((Array)array).Length; num < length; num++)
+			{
+				Unit unit = array[num];
+				if (!unit.simple)
+				{
+					unit.Remove();
+				}
+			}
+		}
+	}
+
+	public static Unit GetFirstUnitWithUpgrade(eUpgrade upgrade, eParty party)
+	{
+		if (units == null)
+		{
+			return null;
+		}
+		int num = 0;
+		Unit[] array = units;
+		for (int length = ((Array)array).Length; num < length; num++)
+		{
+			Unit unit = array[num];
+			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsAlive() && unit.upgrade == upgrade)
+			{
+				return unit;
+			}
+		}
+		return null;
+	}
+
+	public static Vector3[] LatePosFilter(Boo.Lang.ICallable condition, Vector3[] unitArray)
+	{
+		if (unitArray == null || ((Array)unitArray).Length == 0)
+		{
+			return null;
+		}
+		if (condition == null)
+		{
+			return unitArray;
+		}
+		// The buffer is sized from the registry, not from unitArray, so it assumes unitArray is no
+		// longer than the registry.
+		Vector3[] array = new Vector3[((Array)units).Length];
+		int num = 0;
+		int num2 = 0;
+		Vector3[] array2 = unitArray;
+		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		{
+			Vector3 val = array2[num2];
+			// Keeps only the positions for which the Boo callable returns a truthy value.
+			if (RuntimeServices.ToBool(condition.Call(new object[1] { val })))
+			{
+				array[num] = val;
+				num++;
+			}
+		}
+		if (num < 1)
+		{
+			return null;
+		}
+		Vector3[] array3 = new Vector3[num];
+		for (int i = 0; i < num; i++)
+		{
+			array3[i] = array[i];
+		}
+		return array3;
+	}
+}
