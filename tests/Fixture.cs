@@ -1,0 +1,18 @@
+using System.IO;
+using StandIn;
+using Xunit;
+
+// The engine stand-in and the game keep static state, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Fixture
+{
+	/// <summary>A new start of the program: no objects, no scenes, an empty data folder.</summary>
+	public static string NewStart()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "hexgame-tests", System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		EngineHost.Reset(dir);
+		return dir;
+	}
+}
