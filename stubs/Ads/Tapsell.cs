@@ -1,0 +1,91 @@
+// Stand-in for the Tapsell ad SDK (namespace TapsellSDK). Nothing is shown: an ad or banner asked
+// for is filled at once (the "available"/"filled" callback), and an ad shown closes at once and
+// reports to the reward listener that it was watched to the end and rewarded (the kind of a zone is
+// kept on the ad server, so every finished ad is reported so). An ad is shown at most once.
+using System.Collections.Generic;
+
+namespace TapsellSDK
+{
+	public class TapsellAd
+	{
+		public string adId;
+		public string zoneId;
+		internal bool shown;
+		public override string ToString() { return "TapsellAd " + adId + " zone " + zoneId; }
+	}
+
+	public class TapsellError
+	{
+		public string zoneId;
+		public string message;
+		public override string ToString() { return message + " (zone " + zoneId + ")"; }
+	}
+
+	public class TapsellAdFinishedResult
+	{
+		public string adId;
+		public string zoneId;
+		public bool completed;
+		public bool rewarded;
+	}
+
+	public class TapsellShowOptions
+	{
+		public const int ROTATION_LOCKED_LANDSCAPE = 2;
+		public bool backDisabled;
+		public bool immersiveMode;
+		public int rotationMode;
+		public bool showDialog;
+	}
+
+	public static class BannerType { public const int BANNER_320x50 = 1; }
+	public static class Gravity { public const int TOP = 1, BOTTOM = 2, LEFT = 3, RIGHT = 4, CENTER = 5; }
+
+	public static class Tapsell
+	{
+		public static string AppKey { get; private set; }
+		public static bool DebugMode { get; private set; }
+		public static int PermissionHandlerConfig { get; private set; }
+		static System.Action<TapsellAdFinishedResult> rewardListener;
+		static int nextAdId = 1;
+		static readonly Dictionary<string, System.Action<string>> bannerHide = new Dictionary<string, System.Action<string>>();
+		static readonly HashSet<string> bannersShown = new HashSet<string>();
+
+		public static void initialize(string key) { AppKey = key; }
+		public static string getVersion() { return "stand-in"; }
+		public static void setDebugMode(bool debug) { DebugMode = debug; }
+		public static void setPermissionHandlerConfig(int config) { PermissionHandlerConfig = config; }
+		public static void setRewardListener(System.Action<TapsellAdFinishedResult> listener) { rewardListener = listener; }
+		public static bool IsBannerShown(string zoneId) { return bannersShown.Contains(zoneId); }
+
+		public static void requestAd(string zoneId, bool cached, System.Action<TapsellAd> onAdAvailable, System.Action<string> onNoAdAvailable,
+			System.Action<TapsellError> onError, System.Action<string> onNoNetwork, System.Action<TapsellAd> onExpiring)
+		{
+			TapsellAd ad = new TapsellAd { adId = "ad" + nextAdId++, zoneId = zoneId };
+			if(onAdAvailable != null) onAdAvailable(ad);
+		}
+
+		public static void showAd(TapsellAd ad, TapsellShowOptions options)
+		{
+			if(ad == null || ad.shown) return;
+			ad.shown = true;
+			if(rewardListener != null) rewardListener(new TapsellAdFinishedResult { adId = ad.adId, zoneId = ad.zoneId, completed = true, rewarded = true });
+		}
+
+		// A banner asked for is filled and shown at once; hiding it reports through its hide callback.
+		public static void requestBannerAd(string zoneId, int bannerType, int horizontalGravity, int verticalGravity, System.Action<string> onRequestFilled,
+			System.Action<string> onNoAdAvailable, System.Action<TapsellError> onError, System.Action<string> onNoNetwork, System.Action<string> onHideBanner)
+		{
+			bannerHide[zoneId] = onHideBanner;
+			bannersShown.Add(zoneId);
+			if(onRequestFilled != null) onRequestFilled(zoneId);
+		}
+		public static void showBannerAd(string zoneId) { if(bannerHide.ContainsKey(zoneId)) bannersShown.Add(zoneId); }
+		public static void hideBannerAd(string zoneId)
+		{
+			System.Action<string> hide;
+			if(!bannersShown.Remove(zoneId)) return;
+			if(bannerHide.TryGetValue(zoneId, out hide) && hide != null) hide(zoneId);
+		}
+	}
+}
