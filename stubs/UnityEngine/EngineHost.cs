@@ -24,6 +24,7 @@ namespace StandIn
 			Resources.Reset();
 			UnityEngine.SceneManagement.SceneManager.Reset();
 			PlayerPrefs.Reload();
+			Input.Reset();
 			if(dataPath != null) Application.dataPath = dataPath;
 			log.Clear();
 			openedUrls.Clear();
@@ -86,6 +87,7 @@ namespace StandIn
 			string line = (type == LogType.Log ? "" : type + ": ") + (message == null ? "Null" : message.ToString());
 			log.Add(line);
 			if(echo) Console.WriteLine(line);
+			Application.RaiseLogMessage(message == null ? "Null" : message.ToString(), type);
 		}
 
 		public static IEnumerable<string> Errors() { return log.FindAll(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")); }

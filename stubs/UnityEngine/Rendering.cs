@@ -102,6 +102,8 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = Color.black;
 		public float fieldOfView = 60f;
+		/// <summary>A ray from the camera along its view; the point is not projected (picking answers with the host's object, Physics.cs).</summary>
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position, transform.forward); }
 		public static Camera main { get { foreach(Camera c in Object.FindObjectsOfType<Camera>()) if(c.CompareTag("MainCamera")) return c; return null; } }
 	}
 
