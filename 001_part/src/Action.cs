@@ -1418,7 +1418,7 @@ public class Action {
 						{
 							Debug.LogError(MissionLogic.NO_LOGIC_COMPLEX_DATA);
 						}
-						else if (data.integers == null || data.integers.Length != 2)
+						else if (data.objects == null || data.objects.Length < 2)
 						{
 							Debug.LogError(MissionLogic.INCOMPLETE_LOGIC_DATA);
 						}

@@ -76,7 +76,7 @@ public class AdsManager : MonoBehaviour
 
     private bool finishedReward;
 
-    private ICallable finishedRewardCallback;
+    private System.Action finishedRewardCallback;
 
     private bool tapsellInitialized;
 
@@ -174,7 +174,7 @@ public class AdsManager : MonoBehaviour
         }
     }
 
-    public static void ShowVideoRewardViewQuestion(string msg, ICallable finishedCallback)
+    public static void ShowVideoRewardViewQuestion(string msg, System.Action finishedCallback)
     {
         Log("Ads: AdsManager.ShowVideoRewardViewQuestion");
         if (instance == null)
@@ -759,7 +759,7 @@ public class AdsManager : MonoBehaviour
         // reward twice.
         if (finishedRewardCallback != null)
         {
-            finishedRewardCallback.Call(new object[0]);
+            finishedRewardCallback();
             finishedRewardCallback = null;
         }
     }
@@ -898,7 +898,7 @@ public class AdsManager : MonoBehaviour
         {
             if (finishedRewardCallback != null)
             {
-                finishedRewardCallback.Call(new object[0]);
+                finishedRewardCallback();
                 finishedRewardCallback = null;
             }
             videRewardRequested = false;

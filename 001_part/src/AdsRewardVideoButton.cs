@@ -103,7 +103,7 @@ public class AdsRewardVideoButton : MonoBehaviour
         if (currType == eVideoRewardType.gem) {
             if (ObscuredPrefs.HasKey("VideoRewardGem")) {
                 System.DateTime lastGemTime = System.DateTime.Parse(ObscuredPrefs.GetString("VideoRewardGem"));
-                if (lastGemTime.DayOfYear == System.DateTime.Now.DayOfYear) currType = eVideoRewardType.gold;
+                if (lastGemTime.Date == System.DateTime.Now.Date) currType = eVideoRewardType.gold;
             }
         }
 

@@ -22,6 +22,7 @@ public class AnimatedCharacter : MonoBehaviour
 	public string animIdle = "idle_03";
 	public string animAttack = "attack_01";
 	public string animAttack2 = "";
+	string animAttackPlayed;
 	public string animDeath = "death";
 	public string animDeath2 = "";
 	public string animRun = "run_fast";
@@ -460,9 +461,10 @@ public class AnimatedCharacter : MonoBehaviour
 				// Either attack clip with even chance; both default to the same clip when
 				// animAttack2 is empty.
 				if(UnityEngine.Random.Range(0, 100) < 50)
-					bones.GetComponent<Animation>().CrossFade(animAttack, 0.1f);
+					animAttackPlayed = animAttack;
 				else
-					bones.GetComponent<Animation>().CrossFade(animAttack2, 0.1f);
+					animAttackPlayed = animAttack2;
+				bones.GetComponent<Animation>().CrossFade(animAttackPlayed, 0.1f);
 				break;
 			case BodyState.dead:
 				// Picks the second death clip about 40% of the time. animDeath is overwritten, so
@@ -585,9 +587,8 @@ public class AnimatedCharacter : MonoBehaviour
 			}
 
 		// Waits out the rest of the attack clip after the hit. Example: a 1.2 s clip with
-		// attackHitDelay 0.2 waits 1.0 s more. The length of animAttack is used even when
-		// animAttack2 was played.
-		float tmpDelay = bones.GetComponent<Animation>()[animAttack].length - attackHitDelay;
+		// attackHitDelay 0.2 waits 1.0 s more, for whichever attack clip was played.
+		float tmpDelay = bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay;
 		yield return new WaitForSeconds(tmpDelay);
 		
 		// Only return to idle if nothing else took over meanwhile, so a later move or death is not
@@ -679,7 +680,7 @@ public class AnimatedCharacter : MonoBehaviour
 				t.Hit(d, a, a, remote);
 		}
 
-		float tmpDelay = bones.GetComponent<Animation>()[animAttack].length - attackHitDelay;
+		float tmpDelay = bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay;
 		yield return new WaitForSeconds(tmpDelay);
 		
 		if(state != BodyState.attack)

@@ -308,16 +308,16 @@ public class Condition
 		{
 			Unit unit = UnitManager.GetUnitByID( param );
 			if( !unit ){ return false; }
-			// True for a missing unit is blocked by the early return; any state other than full_hp
-			// counts as wounded.
-			result = ( unit.GetCondition() != Unit.eContidion.full_hp );
+			// True for a missing unit is blocked by the early return; GetCondition is HP over max HP,
+			// so anything below 1 counts as wounded.
+			result = ( unit.GetCondition() < 1f );
 		} 
 		else
 		if( e == eCondition.isUnitIdAtFullHealth )
 		{
 			Unit unit = UnitManager.GetUnitByID( param );
 			if( !unit ){ return false; }
-			result = ( unit.GetCondition() == Unit.eContidion.full_hp );
+			result = ( unit.GetCondition() >= 1f );
 		}
 		else
 		if( e == eCondition.blockableSpawnerManagerGeneratedUnitThisTurn )

@@ -73,6 +73,15 @@ public enum eScroll
 	mindControl = 16,
 	golem_stone = 17,
 	golem_lava = 18,
+	iron_golem_list = 19,
+	clay_golem_shield = 20,
+	clay_golem_spear = 21,
+	goblin_golem_2 = 22,
+	goblin_golem_3 = 23,
+	mind_steal = 24,
+	beggar_to_worker = 25,
+	fireball = 26,
+	energy_wave = 27,
 	/// <summary>
 	/// This marker and ___POTIONS__LAST__ are not items. Potions take values strictly between 100
 	/// and 199, spells sit below 100, and abilities start above 200.
@@ -91,8 +100,15 @@ public enum eScroll
 	reg_10 = 111,
 	reg_20 = 112,
 	/// <summary>
-	/// 199 closes the potion range and leaves room for new potions after reg_20 (112) without
-	/// touching the ability numbers.
+	/// The Royale heals are drunk like the other potions; ScrollManager heals with them at once and
+	/// counts them toward the Royale healing limit.
+	/// </summary>
+	healing_royale = 113,
+	firstaid_royale = 114,
+	moraleBoost_royale = 115,
+	/// <summary>
+	/// 199 closes the potion range and leaves room for new potions after moraleBoost_royale (115)
+	/// without touching the ability numbers.
 	/// </summary>
 	___POTIONS__LAST__ = 199,
 	/// <summary>

@@ -105,7 +105,7 @@ public class FightManager : MonoBehaviour
     if (hexesH == null)
     {
       hexesH = new GameObject[32];
-      hexAttack.SetActive(false);
+      hexHeal.SetActive(false);
       int k = 0;
       GameObject[] arr2 = hexesH;
       for (int l3 = arr2.Length; k < l3; k++)
@@ -471,13 +471,13 @@ public class FightManager : MonoBehaviour
     HideArrows();
   }
 
-  public static void ConditionalRefreshClickedUnit(ICallable condition, Unit summonedUnit)
+  public static void ConditionalRefreshClickedUnit(System.Func<Unit, Unit, bool> condition, Unit summonedUnit)
   {
     if (condition != null && selected && summonedUnit)
     {
       // condition is called as (selected, summonedUnit). A true result refreshes the selection's
       // overlays.
-      if (RuntimeServices.ToBool(condition.Call(new object[] {selected, summonedUnit})))
+      if (condition(selected, summonedUnit))
       {
         instance.ProcessClickUnit(selected);
       }
@@ -952,7 +952,7 @@ public class FightManager : MonoBehaviour
     if (count < 1)
       return;
     w = 0;
-    for (; w < count; w++)
+    for (; w < count && w < hexesH.Length; w++)
     {
       hexesH[w].transform.position = Map.Cube2World(unitArr[w].GetPos());
       float newHeight = Map.GetH(hexesH[w].transform.position) + 1.1f;
@@ -1054,7 +1054,7 @@ public class FightManager : MonoBehaviour
     if (count < 1)
       return;
     w = 0;
-    for (; w < count; w++)
+    for (; w < count && w < hexesAM.Length; w++)
     {
       hexesAM[w].transform.position = Map.Cube2World(unitArr[w].GetPos());
       float newHeight = Map.GetH(hexesAM[w].transform.position) + 1.1f;
@@ -2109,7 +2109,7 @@ public class FightManager : MonoBehaviour
     {
       // Without a heal target in reach, the healer walks toward a healable unit within 22 hexes,
       // or else the nearest unit.
-      units2 = UnitManager.GetUnitsForHealing(pos, 22, u);
+      units2 = UnitManager.GetUnitsForHealing(u.GetPos(), 22, u);
       if (units2 != null)
         bestTarget = units2[0];
       else

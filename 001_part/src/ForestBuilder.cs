@@ -193,7 +193,7 @@ public class ForestBuilder : MonoBehaviour
         h = Map.GetH(t.position + new Vector3(0, 0, offset));
         if (h < min)
             min = h;
-        h = Map.GetH(t.position - new Vector3(offset, 0, offset));
+        h = Map.GetH(t.position - new Vector3(0, 0, offset));
         if (h < min)
             min = h;
         float height = min;

@@ -183,5 +183,21 @@ public class IAPListener : IStoreListener
         if (restoringTransactions) {
             return;
         }
+        if (!initializedSuccess || extensions == null) {
+            if (IAPManager.Instance()) IAPManager.Instance().OnIAPRestoreFinished();
+            return;
+        }
+
+        // The store sends each owned product to ProcessPurchase while restoringTransactions is
+        // set, then calls OnTransactionsRestored.
+        restoringTransactions = true;
+        extensions.GetExtension<IAppleExtensions>().RestoreTransactions(OnTransactionsRestored);
+    }
+
+    protected virtual void OnTransactionsRestored(bool success)
+    {
+        IAPManager.Log("IAP: Listener OnTransactionsRestored " + success);
+        restoringTransactions = false;
+        if (IAPManager.Instance()) IAPManager.Instance().OnIAPRestoreFinished();
     }
 }

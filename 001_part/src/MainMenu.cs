@@ -181,7 +181,7 @@ using System.Collections;
 
 		if(specialVersionInfo && Platform.testVersionWithoutSaves)
 			specialVersionInfo.text = "INTERNAL TESTING VERSION";
-		else 
+		else if(specialVersionInfo)
 			specialVersionInfo.gameObject.SetActive(false);
 
 		if(updateAvailableInfo)
@@ -359,7 +359,7 @@ using System.Collections;
 		else startRace = eRace.human;
 		
 		// Fallback order: tutorial if none is finished, then the start race's first map, then the
-		// human base.
+		// start race's base.
 		if(!Player.IsAnyTutorialFinished())
 		{
 			Player.SetCurrentMission(string.Empty);
@@ -376,7 +376,7 @@ using System.Collections;
 		}
 		else
 		{
-			race = eRace.human;
+			race = startRace;
 			
 			Player.SetCurrentRace(race);
 			LoadingLevel.LoadLevel(Player.GetBaseSceneName(race), false);
@@ -498,9 +498,9 @@ using System.Collections;
 		
 		// FindObjectsOfTypeAll also returns inactive objects, so hidden screens are retranslated
 		// too.
-		var trans = (MUI_text_translate[]) Resources.FindObjectsOfTypeAll(typeof(MUI_text_translate));
+		var trans = (ey[]) Resources.FindObjectsOfTypeAll(typeof(ey));
 		Debug.Log("Set Language " + lan + "  tran len: " + trans.Length);
-		foreach(MUI_text_translate tran in trans)
+		foreach(ey tran in trans)
 			tran.Translate();
 
 		if(GameConfig.instance)

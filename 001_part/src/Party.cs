@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang;
 using Boo.Lang.Runtime;
 using UnityScript.Lang;
 using System.Collections.Generic;
@@ -24,7 +23,7 @@ public class Party : MonoBehaviour
     /// Alpha is given in 0–255 as well, so 210 becomes about 0.82 after the divide in GetTextColor.
     /// </summary>
     [NonSerialized]
-    private static Color[] textColor = new Color[] { new Color(116, 184, 125, 255), new Color(255, 207, 122, 210), new Color(188, 188, 188, 255), new Color(84, 182, 182, 255), new Color(255, 207, 122, 210), new Color(116, 184, 125, 255), new Color(188, 188, 188, 255), new Color(188, 188, 188, 255), new Color(255, 255, 255) };
+    private static Color[] textColor = new Color[] { new Color(116, 184, 125, 255), new Color(255, 207, 122, 210), new Color(188, 188, 188, 255), new Color(84, 182, 182, 255), new Color(255, 207, 122, 210), new Color(116, 184, 125, 255), new Color(188, 188, 188, 255), new Color(188, 188, 188, 255), new Color(255, 255, 255, 255) };
 
     /// <summary>
     /// Every value from netPlayer1 upward counts as a network player, so those values must stay

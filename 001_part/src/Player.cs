@@ -1038,11 +1038,11 @@ public class Player
     if( race == eRace.human )
       ret = eUpgrade.none;
     else if( race == eRace.greenskin )
-      ret = eUpgrade.greenskin_Unlock;
+      ret = eUpgrade.greenskin_Race;
     else if( race == eRace.elf )
-      ret = eUpgrade.elf_Unlock;
+      ret = eUpgrade.elf_Race;
     else if( race == eRace.dwarf )
-      ret = eUpgrade.dwarf_Unlock;
+      ret = eUpgrade.dwarf_Race;
     else
       Debug.LogError ("Wrong race " + race);
 
@@ -1090,6 +1090,12 @@ public class Player
 
     return MissionManager.GetTutorialMissionRace( race );
   }
+
+  //scene to go back to for the current race (base, map or main menu), from a mission or from the map
+  static public string GetBaseSceneName() { return GetLoadBaseOrMapSceneName( (eRace)currentRace, false ); }
+  static public string GetBaseSceneNameFromMap() { return GetLoadBaseOrMapSceneName( (eRace)currentRace, true ); }
+  //the current race has its base once its first mission is won
+  static public bool HasBaseForCurrentRace() { return IsFirstRaceMissionFinished( (eRace)currentRace ); }
 
 //return scene base name for race
   static public string GetBaseSceneName( eRace race )

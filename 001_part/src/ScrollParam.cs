@@ -279,6 +279,15 @@ public class ScrollParam : MonoBehaviour
 				case eScroll.healing_200:
 						amount = 200;
 						break;
+				case eScroll.healing_royale:
+						amount = 100;
+						break;
+				case eScroll.firstaid_royale:
+						amount = 50;
+						break;
+				case eScroll.moraleBoost_royale:
+						amount = 25;
+						break;
 				}
 				return amount;
 		}
@@ -309,7 +318,7 @@ public class ScrollParam : MonoBehaviour
 						amount = -40;
 						break;
 				case eScroll.poisonCloudAbility:
-						amount -= -2;
+						amount = -2;
 						break;
 				}
 				return amount;

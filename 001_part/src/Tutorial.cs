@@ -303,7 +303,7 @@ public class Tutorial : MonoBehaviour
 		}
         // Completion is saved to disk before the victory screen, keyed by the race this scene
         // teaches.
-        Player.SetTutorialFinished(dwarfTutorial ? eRace.Dwarf : eRace.Elf);
+        Player.SetTutorialFinished(dwarfTutorial ? eRace.dwarf : eRace.elf);
 		Player.SaveToDisk();
 		UI_Victory.FinishTutorial( "tEndTutorial" );
 	}

@@ -50,7 +50,7 @@ public class UI_Base : MonoBehaviour
 		yield return null;		
 		
 		//Destroy elves hero 2 unit if we have no mission to unlock it
-		if(Player.currentRace == (int)eRace.Elf)
+		if(Player.currentRace == (int)eRace.elf)
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.elfHero2Mission))
 				{
@@ -59,7 +59,7 @@ public class UI_Base : MonoBehaviour
 				}
 		
 		//Destroy orc hero unit if we have no mission to unlock it
-		if(Player.currentRace == (int)eRace.Greenskin)
+		if(Player.currentRace == (int)eRace.greenskin)
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.greenskinOrcHeroMission))
 				{
@@ -68,7 +68,7 @@ public class UI_Base : MonoBehaviour
 				}		
 		
 		//Destroy crossbow hero unit if we have no mission to unlock it
-		if(Player.currentRace == (int)eRace.Dwarf)
+		if(Player.currentRace == (int)eRace.dwarf)
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.dwarfCrossbowHeroMission))
 				{

@@ -84,7 +84,7 @@ public class UI_ColorConfig : MonoBehaviour{
 	public Color GetColorFromTexture ( float val  ){
 		// val is expected in 0..1 along the texture width; a val of 0.5 on a 256-pixel texture
 		// samples pixel 128 of the middle row.
-		return colorTexture.GetPixel(((int)(((float)val * colorTexture.width))), ((int)colorTexture.height / 2));
+		return colorTexture.GetPixel(Mathf.Min((int)(((float)val * colorTexture.width)), colorTexture.width - 1), ((int)colorTexture.height / 2));
 	}
 
 	/// <summary>

@@ -10,7 +10,7 @@ public class UI_Goal : MonoBehaviour {
 		// built from the race name.
 		string missionGoal = "t" + Player.currentMission + "_Goal";
 		if(Trl.Has(missionGoal)) text.text = Trl.Get(missionGoal);
-		else if(Player.currentRace == (int)eRace.Human) text.text = Trl.Get("tGoalHuman");
+		else if(Player.currentRace == (int)eRace.human) text.text = Trl.Get("tGoalHuman");
 		else  text.text = Trl.Get("tGoal_" + (eRace)Player.currentRace);
 	}
 }

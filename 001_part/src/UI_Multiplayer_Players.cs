@@ -114,7 +114,7 @@ public class UI_Multiplayer_Players : MonoBehaviour
 			return;
 		}
 		int num = 0;
-		for (int i = this.firstVisibleIndex; i < this.playersNetworkNums.Count; ++i)
+		for (int i = 0; i < this.playersNetworkNums.Count; ++i)
 		{
 			this.UpdatePlayerPing(this.playersNetworkNums[i], num++);
 			if (num >= this.playersNames.Length)
@@ -135,11 +135,22 @@ public class UI_Multiplayer_Players : MonoBehaviour
 			MultiplayerPlayer[] allPlayersOnStart = MultiplayerGame.instance.GetAllPlayersOnStart();
 			if (allPlayersOnStart != null)
 			{
-				for (int i = this.firstVisibleIndex; i < allPlayersOnStart.Length; i++)
+				int skipped = 0;
+				for (int i = 0; i < allPlayersOnStart.Length; i++)
 				{
 					if (allPlayersOnStart[i].networkNum != MultiplayerGame.instance.LocalPlayerNum() && allPlayersOnStart[i].accountUID != 0)
 					{
+						// The rows start at the firstVisible-th listed player.
+						if (skipped < this.firstVisibleIndex)
+						{
+							skipped++;
+							continue;
+						}
 						this.playersNames[num].gameObject.SetActive(true);
+						if (this.playersPingTexts != null && num < this.playersPingTexts.Length)
+						{
+							this.playersPingTexts[num].gameObject.SetActive(true);
+						}
 						this.playersNames[num].text = MultiplayerGame.GetNameWithClan(allPlayersOnStart[i]);
 						if (Player.IsNetBannedPlayerID(allPlayersOnStart[i].accountUID))
 						{

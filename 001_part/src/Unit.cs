@@ -1272,7 +1272,7 @@ public class Unit : MonoBehaviour
                 break;
 
             float flyingMoveRangeIgnore = 0;
-            if (IsFlying() && Map.Get(Map.World2Cube(p)) == eMapObject.noMove)
+            if (IsFlying() && Map.Get(p) == eMapObject.noMove)
                 flyingMoveRangeIgnore = 0.25f;
 
             if (MUI_data.Get(eCheck.forceNoWait) && visible && !fastMovesMode)
@@ -1653,7 +1653,7 @@ public class Unit : MonoBehaviour
                     if (breakAttacking)
                         break;
                     int i = orderIndex[z];
-                    if (soldier[i] || gameObject.activeSelf)
+                    if (soldier[i] && gameObject.activeSelf)
                     {
                         StartCoroutine(soldier[i].Attack(this, u, dmg, false, remote));
                         // wait between attacks so that effects do not overlap                       
@@ -1710,8 +1710,12 @@ public class Unit : MonoBehaviour
 
     public IEnumerator Attack(Unit[] defenders, bool remote)
     {
+        didAttackThisTurn = true;
+
         if (!endTurn)
         {
+            if (doubleHit)
+                doubleHit.OnAfterAttack();
             EndTurn();
             if (count < 1)
                 yield break;
@@ -2391,7 +2395,7 @@ public class Unit : MonoBehaviour
     {
         if (this == u && HasStance())
             return 0;
-        if (this.attack == 0 && (object)this == null && !this.CanAttackTargetEnemies())
+        if (this.attack == 0 && !this.CanAttackTargetEnemies())
             return 0.25f;
         float t = 0;
         if (FightManager.IsFastAttackMode())

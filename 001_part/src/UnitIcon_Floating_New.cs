@@ -140,7 +140,7 @@ using UnityEngine;
 			counter = unit.count;
 			// Shown level is one less than the upgrade value, giving a zero-based column in a
 			// 16-wide strip.
-			level = unit.GetDisplayUpgradeVal() - 1;
+			this.level = unit.GetDisplayUpgradeVal() - 1;
 			hp = unit.GetCondition();
 			index = unit.iconIndex;
 			party = unit.party;

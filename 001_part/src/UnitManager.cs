@@ -1088,7 +1088,7 @@ public class UnitManager : MonoBehaviour
 		return null;
 	}
 
-	public static Vector3[] LatePosFilter(Boo.Lang.ICallable condition, Vector3[] unitArray)
+	public static Vector3[] LatePosFilter(Func<Vector3, bool> condition, Vector3[] unitArray)
 	{
 		if (unitArray == null || ((Array)unitArray).Length == 0)
 		{
@@ -1107,8 +1107,8 @@ public class UnitManager : MonoBehaviour
 		for (int length = ((Array)array2).Length; num2 < length; num2++)
 		{
 			Vector3 val = array2[num2];
-			// Keeps only the positions for which the Boo callable returns a truthy value.
-			if (RuntimeServices.ToBool(condition.Call(new object[1] { val })))
+			// Keeps only the positions for which the condition returns true.
+			if (condition(val))
 			{
 				array[num] = val;
 				num++;

@@ -28,7 +28,10 @@ namespace UnityEngine.Purchasing
 		void InitiatePurchase(string productId);
 	}
 
-	public interface IExtensionProvider { }
+	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
+	public interface IStoreExtension { }
+	// Restore of owned products: the store sends each to ProcessPurchase, then calls back (success).
+	public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
 
 	public class ProductDefinition
 	{
@@ -117,7 +120,12 @@ namespace UnityEngine.Purchasing
 			return true;
 		}
 
-		internal class Extensions : IExtensionProvider { }
+		// Restore: nothing was bought from this store in an earlier run, so it brings nothing back.
+		internal class Extensions : IExtensionProvider, IAppleExtensions
+		{
+			public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
+			public void RestoreTransactions(Action<bool> callback) { if(callback != null) callback(true); }
+		}
 
 		internal class Controller : IStoreController
 		{

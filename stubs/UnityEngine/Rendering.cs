@@ -128,10 +128,14 @@ namespace UnityEngine
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
 		public int vertexCount { get { return vertices.Length; } }
+		// Bounds set by the game hold until Clear or RecalculateBounds; else they follow the vertices.
+		[System.NonSerialized] Bounds? setBounds;
 		public Bounds bounds
 		{
+			set { setBounds = value; }
 			get
 			{
+				if(setBounds.HasValue) return setBounds.Value;
 				if(vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
 				Bounds b = new Bounds(vertices[0], Vector3.zero);
 				foreach(Vector3 v in vertices) b.Encapsulate(v);
@@ -140,6 +144,7 @@ namespace UnityEngine
 		}
 		public void Clear()
 		{
+			setBounds = null;
 			vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0];
 			uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; triangles = new int[0];
 		}
@@ -156,7 +161,7 @@ namespace UnityEngine
 			for(int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			normals = n;
 		}
-		public void RecalculateBounds() { }
+		public void RecalculateBounds() { setBounds = null; }
 	}
 
 	public class MeshFilter : Component
