@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using StandIn;
 using Xunit;
 
@@ -14,5 +15,12 @@ public static class Fixture
 		Directory.CreateDirectory(dir);
 		EngineHost.Reset(dir);
 		return dir;
+	}
+
+	/// <summary>Player's statics as at a new start of the program: the profile is read again from the saves at Player.Init.</summary>
+	public static void NewPlayer()
+	{
+		typeof(Player).TypeInitializer.Invoke(null, null); // (it skips fields set to their default value)
+		typeof(Player).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 }

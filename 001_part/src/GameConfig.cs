@@ -29,6 +29,16 @@ public class GameConfig : MonoBehaviour
 		}
 		instance = this;
 		DontDestroyOnLoad(gameObject);
+		DownloadConfig();
+	}
+
+	/// <summary>
+	/// Asks the game's server (MultiplayerWWW.serverUrl) for fresh values; they are applied when
+	/// the answer arrives.
+	/// </summary>
+	public static void DownloadConfig()
+	{
+		MultiplayerWWW.Get("/config", ApplyDownloadedConfigValues, err => OnConfigDownloadFailed());
 	}
 
 	public virtual void OnDestroy()

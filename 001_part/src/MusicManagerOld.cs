@@ -113,8 +113,6 @@ public class MusicManagerOld : MonoBehaviour {
 	}
 	
 	public virtual void  Start (){
-		MUI_data.Set(2, true);
-		MUI_data.SetFloat(eSlider.MusicSlider, 1);
 		Play();
 		StartCoroutine(Idle());
 	}
@@ -139,7 +137,10 @@ public class MusicManagerOld : MonoBehaviour {
 	}
 	
 	public virtual void  Play (){
-		Play(playSongNum);
+		// playSongNum is the song set to play; cleared first so Play(int) does not take it as already playing.
+		int i = playSongNum;
+		playSongNum = -1;
+		if (i >= 0) Play(i);
 	}
 	
 	public static void  PlaySong (int i){

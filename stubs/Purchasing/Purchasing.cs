@@ -94,13 +94,14 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			if(builder.products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
-			Product[] all = builder.products.ConvertAll(d => new Product(d, new ProductMetadata(StandInStore.GetPrice(d.id)))).ToArray();
+			Product[] all = builder.products.ConvertAll(d => new Product(d, new ProductMetadata(StandInStore.GetPrice(d.id, builder.module)))).ToArray();
 			listener.OnInitialized(new StandInStore.Controller(listener, new ProductCollection(all)), new StandInStore.Extensions());
 		}
 	}
 
 	// The billing stand-in. Test hooks: SetPaid(id) pays for one purchase of the product, SetPrice
-	// gives the price text the store shows for it (none otherwise), Reset forgets both.
+	// gives the price text the store shows for it (else a third-party store module shows the price
+	// the game set up with it, and the standard store none), Reset forgets both.
 	public static class StandInStore
 	{
 		static readonly Dictionary<string, int> paid = new Dictionary<string, int>();
@@ -110,7 +111,15 @@ namespace UnityEngine.Purchasing
 		public static void SetPaid(string productId) { int n; paid.TryGetValue(productId, out n); paid[productId] = n + 1; }
 		public static void SetPrice(string productId, string localizedPrice) { prices[productId] = localizedPrice; }
 		public static void Reset() { paid.Clear(); prices.Clear(); }
-		internal static string GetPrice(string productId) { string p; return prices.TryGetValue(productId, out p) ? p : ""; }
+		internal static string GetPrice(string productId, IPurchasingModule module)
+		{
+			string p;
+			if(prices.TryGetValue(productId, out p)) return p;
+			StoreItemSetup s = null;
+			if(module is SoomlaPurchasingModule) SoomlaIAPStore.items.TryGetValue(productId, out s);
+			else if(module is OnetNKPurchasingModule) OnetNKIAPStore.items.TryGetValue(productId, out s);
+			return s != null ? "$" + s.price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "";
+		}
 
 		static bool TakePaid(string productId)
 		{

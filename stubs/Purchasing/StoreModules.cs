@@ -1,6 +1,6 @@
 // Stand-in for the third-party store modules for Unity IAP (Soomla for Cafe Bazaar, Onet NK): the
 // modules route to the same billing stand-in as the standard one (see Purchasing.cs); the stores
-// keep the prices and exchange rates the game sets up.
+// keep the prices and exchange rates the game sets up, and the store shows those prices.
 using System.Collections.Generic;
 using UnityEngine.Purchasing.Extension;
 

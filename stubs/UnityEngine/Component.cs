@@ -61,7 +61,6 @@ namespace UnityEngine
 		internal bool started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Loop.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Loop.Call(this, methodName)); }
 		public void StopCoroutine(Coroutine routine) { Loop.StopCoroutines(this, routine); }
 		public void StopAllCoroutines() { Loop.StopCoroutines(this, null); }
 

@@ -299,6 +299,9 @@ namespace UnityEngine
 		{
 			inFrame = true;
 			frameCount++;
+			// Objects destroyed between frames (as in Awake at a scene load) go before any Start, as in Unity.
+			foreach(KeyValuePair<Object, float> d in destroyQueue.ToArray())
+				if(d.Value <= time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
 			time += deltaTime;
 			foreach(MonoBehaviour mb in Running())
 				if(Runs(mb) && !mb.started) { mb.started = true; Call(mb, "Start"); }

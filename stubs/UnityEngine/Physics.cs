@@ -2,7 +2,8 @@
 // simulated: a raycast hits the object the host set under the pointer (Input.pointerObject) when
 // that object is active, its layer is in the mask and it has no disabled Collider; the ray's
 // geometry is not looked at. LayerMask stands in for the project's layer table: Unity's built-in
-// layers, and each other name gets the next free layer from 8 when first asked for.
+// layers, the game's own (FightManager puts clickable markers on layer 9, "hex"), and each other
+// name gets the next free layer when first asked for.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,7 +37,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "unit", "hex", "ground" };
 
 		public static int NameToLayer(string layerName)
 		{
