@@ -115,6 +115,7 @@ public static class BattleScene
 		fight.hexSelect = Shown("hexSelect"); fight.hexRange = Shown("hexRange");
 		fight.arrowMove = new GameObject[] { Shown("arrow1"), Shown("arrow2"), Shown("arrow3") };
 		Button(fight.endTurnButton, fight.gameObject, "EndTurn");
+		Button(fight.undoMoveButton, fight.gameObject, "UndoMove");
 		newTurnButton = Button(Shown("newTurnOk"), fight.gameObject, "StartNewTurn");
 		newTurnButton.transform.parent = fight.newTurnWindow.transform;
 		MUI_click_ShowObject close = newTurnButton.AddComponent<MUI_click_ShowObject>();
@@ -181,6 +182,23 @@ public static class BattleScene
 		Input.SetMouseButton(0, false);
 		EngineHost.Step(2);
 		Input.pointerObject = null;
+	}
+
+	/// <summary>The player ends the turn (end-turn button), the AI parties play, and the player starts the next turn (new-turn window's button).</summary>
+	public static void NextTurn()
+	{
+		Click(fight.endTurnButton);
+		Xunit.Assert.True(EngineHost.RunUntil(() => fight.newTurnWindow.activeSelf, 3000), "the turn did not end");
+		Click(newTurnButton);
+	}
+
+	/// <summary>Clicks the shown marker of the tag on the cell twice: the first click shows the plan, the second carries it out.</summary>
+	public static void Order(string tag, Vector3 cell)
+	{
+		GameObject marker = MarkerAt(tag, cell);
+		Xunit.Assert.True(marker, "no " + tag + " marker on " + cell);
+		Click(marker);
+		Click(marker);
 	}
 
 	/// <summary>The shown marker of the tag standing on the cell, or null.</summary>
