@@ -14,6 +14,8 @@ public static class Fixture
 		string dir = Path.Combine(Path.GetTempPath(), "hexgame-tests", System.Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		EngineHost.Reset(dir);
+		// The clock starts again at 0: a fade left running by an earlier test would cover the new one's first seconds.
+		typeof(MUI_Fade).GetField("fadeEnd", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
 		return dir;
 	}
 
