@@ -12,8 +12,6 @@ public class FlagSetup
 	public Color color3;
 	public int textureNum;
 
-	public FlagSetup() {}
-
 	public FlagSetup(Color color1, Color color2, Color color3, int textureNum)
 	{
 		this.color1 = color1;

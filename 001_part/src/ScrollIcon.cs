@@ -8,7 +8,6 @@ using UnityEngine;
 public class ScrollIcon : MonoBehaviour
 {
 	public eScroll id;
-	public int num;
 	public TextMesh numText;
 
 	public virtual void SetScroll(eScroll scroll)
@@ -21,7 +20,6 @@ public class ScrollIcon : MonoBehaviour
 
 	public virtual void SetScrollNum(int n)
 	{
-		num = n;
 		if (numText) numText.text = string.Empty + n;
 	}
 

@@ -13,7 +13,6 @@ public class Trl
 	[System.NonSerialized] public static string languagesPath = "Languages/";
 
 	[System.NonSerialized] private static Dictionary<string, string> texts;
-	[System.NonSerialized] private static string language = string.Empty;
 
 	private static void Init()
 	{
@@ -45,7 +44,6 @@ public class Trl
 			t[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Replace("\\n", "\n");
 		}
 		texts = t;
-		language = lan;
 		return true;
 	}
 
@@ -87,11 +85,5 @@ public class Trl
 			return;
 		PlayerPrefs.SetString("Language", lan);
 		PlayerPrefs.Save();
-	}
-
-	public static string GetLanguage()
-	{
-		Init();
-		return language;
 	}
 }

@@ -6,7 +6,6 @@ using UnityEngine;
 [System.Serializable]
 public class MUI_Scroll : MonoBehaviour {
 	public Vector2 scrollSize;
-	public float sizeMinY;
 	Vector3 startPosition;
 
 	public Vector2 size { get { return scrollSize; } }
@@ -20,7 +19,6 @@ public class MUI_Scroll : MonoBehaviour {
 	}
 
 	public void SetSizeMinY(float y){
-		sizeMinY = y;
 	}
 
 	public void ResetScroll(){

@@ -5,10 +5,8 @@
 #pragma warning disable CS0067 // events the game subscribes to that nothing here raises (clicks, consent answers)
 public static class AdinCube
 {
-	public static string AndroidAppKey { get; private set; }
-	public static string IOSAppKey { get; private set; }
-	public static void SetAndroidAppKey(string key) { AndroidAppKey = key; }
-	public static void SetIOSAppKey(string key) { IOSAppKey = key; }
+	public static void SetAndroidAppKey(string key) { }
+	public static void SetIOSAppKey(string key) { }
 
 	public static class UserConsent
 	{
@@ -17,15 +15,13 @@ public static class AdinCube
 
 	public static class Banner
 	{
-		public enum Size { Adaptive, Banner320x50, Banner728x90 }
+		public enum Size { Adaptive }
 		public enum Position { Top, Bottom }
-		public static bool IsLoaded { get; private set; }
 		public static bool IsVisible { get; private set; }
 
-		public static void Load(Size size, Position position) { IsLoaded = true; }
+		public static void Load(Size size, Position position) { }
 		public static void Show(Size size, Position position)
 		{
-			IsLoaded = true;
 			IsVisible = true;
 			AdinCubeBannerEventManager.RaiseOnAdShown();
 		}

@@ -39,24 +39,20 @@ namespace TapsellSDK
 	}
 
 	public static class BannerType { public const int BANNER_320x50 = 1; }
-	public static class Gravity { public const int TOP = 1, BOTTOM = 2, LEFT = 3, RIGHT = 4, CENTER = 5; }
+	public static class Gravity { public const int BOTTOM = 2, CENTER = 5; }
 
 	public static class Tapsell
 	{
-		public static string AppKey { get; private set; }
-		public static bool DebugMode { get; private set; }
-		public static int PermissionHandlerConfig { get; private set; }
 		static System.Action<TapsellAdFinishedResult> rewardListener;
 		static int nextAdId = 1;
 		static readonly Dictionary<string, System.Action<string>> bannerHide = new Dictionary<string, System.Action<string>>();
 		static readonly HashSet<string> bannersShown = new HashSet<string>();
 
-		public static void initialize(string key) { AppKey = key; }
+		public static void initialize(string key) { }
 		public static string getVersion() { return "stand-in"; }
-		public static void setDebugMode(bool debug) { DebugMode = debug; }
-		public static void setPermissionHandlerConfig(int config) { PermissionHandlerConfig = config; }
+		public static void setDebugMode(bool debug) { }
+		public static void setPermissionHandlerConfig(int config) { }
 		public static void setRewardListener(System.Action<TapsellAdFinishedResult> listener) { rewardListener = listener; }
-		public static bool IsBannerShown(string zoneId) { return bannersShown.Contains(zoneId); }
 
 		public static void requestAd(string zoneId, bool cached, System.Action<TapsellAd> onAdAvailable, System.Action<string> onNoAdAvailable,
 			System.Action<TapsellError> onError, System.Action<string> onNoNetwork, System.Action<TapsellAd> onExpiring)

@@ -1,19 +1,17 @@
 // Stand-in for the Anti-Cheat Toolkit's detectors (CodeStage.AntiCheat.Detectors). Nothing here
-// watches the clock or memory, so a detector only reports a cheat that a test reports through
-// SimulateDetection(); it calls the game's callback once, while running, and then stops.
+// watches the clock or memory, so the speed-hack detector only reports a cheat that a test reports
+// through SimulateDetection(); it calls the game's callback once, while running, and then stops. The
+// obscured-values detector reports nothing.
 namespace CodeStage.AntiCheat.Detectors
 {
 	public static class SpeedHackDetector
 	{
 		static System.Action callback;
 		public static bool IsRunning { get; private set; }
-		public static float Interval { get; private set; }
-		public static byte MaxFalsePositives { get; private set; }
-		public static int CoolDown { get; private set; }
 
 		public static void StartDetection(System.Action detectionCallback, float interval, byte maxFalsePositives, int coolDown)
 		{
-			callback = detectionCallback; Interval = interval; MaxFalsePositives = maxFalsePositives; CoolDown = coolDown;
+			callback = detectionCallback;
 			IsRunning = detectionCallback != null;
 		}
 		public static void StopDetection() { IsRunning = false; }
@@ -32,22 +30,10 @@ namespace CodeStage.AntiCheat.Detectors
 
 	public static class ObscuredCheatingDetector
 	{
-		static System.Action callback;
 		public static bool IsRunning { get; private set; }
 
-		public static void StartDetection(System.Action detectionCallback) { callback = detectionCallback; IsRunning = detectionCallback != null; }
+		public static void StartDetection(System.Action detectionCallback) { IsRunning = detectionCallback != null; }
 		public static void StopDetection() { IsRunning = false; }
-		public static void Dispose() { IsRunning = false; callback = null; }
-
-		// Test hook: a change of an obscured value from outside is detected. Returns whether the
-		// callback was called.
-		public static bool SimulateDetection()
-		{
-			if(!IsRunning || callback == null) return false;
-			System.Action c = callback;
-			StopDetection();
-			c();
-			return true;
-		}
+		public static void Dispose() { IsRunning = false; }
 	}
 }

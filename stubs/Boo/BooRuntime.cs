@@ -1,6 +1,6 @@
 // Stand-in for the Boo/UnityScript runtime (Boo.Lang, Boo.Lang.Runtime, UnityScript.Lang) that the
 // converted scripts call: ICallable, and the RuntimeServices / UnityBuiltins helpers with their
-// usual meaning (truth of a value, string joins, equality across numeric types and arrays).
+// usual meaning (string joins, equality across numeric types and arrays, parseInt).
 // Boo.Lang declares no List<T> on purpose: Party.cs imports it beside System.Collections.Generic.
 using System;
 using System.Globalization;
@@ -14,18 +14,6 @@ namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		// Truth of a value: null, false, a zero number and an empty string are false; a Unity
-		// object is false once destroyed; anything else is true.
-		public static bool ToBool(object value)
-		{
-			if(value == null) return false;
-			if(value is bool) return (bool)value;
-			if(value is string) return ((string)value).Length > 0;
-			if(value is UnityEngine.Object) return (UnityEngine.Object)value;
-			if(IsNumber(value)) return IsFloating(value) ? Convert.ToDouble(value, CultureInfo.InvariantCulture) != 0.0 : Convert.ToDecimal(value, CultureInfo.InvariantCulture) != 0m;
-			return true;
-		}
-
 		public static string op_Addition(string lhs, string rhs) { return string.Concat(lhs, rhs); }
 		public static string op_Addition(string lhs, object rhs) { return string.Concat(lhs, rhs); }
 
@@ -77,19 +65,7 @@ namespace UnityScript.Lang
 {
 	public static class UnityBuiltins
 	{
-		// parseInt: the integer part of a number, or the leading integer of a text (0 if none).
+		// parseInt of an integer: the integer itself.
 		public static int parseInt(int value) { return value; }
-		public static int parseInt(float value) { return (int)value; }
-		public static int parseInt(double value) { return (int)value; }
-		public static int parseInt(string value)
-		{
-			if(value == null) return 0;
-			string s = value.Trim();
-			int end = 0;
-			if(end < s.Length && (s[end] == '-' || s[end] == '+')) end++;
-			while(end < s.Length && char.IsDigit(s[end])) end++;
-			int result;
-			return int.TryParse(s.Substring(0, end), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out result) ? result : 0;
-		}
 	}
 }

@@ -20,9 +20,8 @@ public static class CloudSave_Game
 public class CloudSave_Controller
 {
 	public static readonly CloudSave_Controller Instance = new CloudSave_Controller();
-	static DateTime lastSendTime = DateTime.MinValue;	// sends are spaced from this time
 
-	public static void ResetLastSendTime() { lastSendTime = DateTime.MinValue; }
+	public static void ResetLastSendTime() { }
 	public bool IsLoggingIn() { return false; }
 	// Sending needs the cloud and a signed-in account; neither is here, so nothing is sent.
 	public void TrySendDeletedSave() { if(!CloudSave_Game.IsCloudEnabled() || !CloudSave_UserSession.IsLoggedIn()) return; }

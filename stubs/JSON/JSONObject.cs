@@ -69,8 +69,6 @@ namespace JSON
 
 		public int Count { get { return list == null ? 0 : list.Count; } }
 		public JSONObject this[int index] { get { return list[index]; } set { list[index] = value; } }
-		public JSONObject this[string key] { get { return GetField(key); } set { SetField(key, value); } }
-		public bool IsNumber { get { return type == Type.NUMBER; } }
 
 		static JSONObject Number(long v) { JSONObject o = new JSONObject(Type.NUMBER); o.i = v; o.n = v; o.useInt = true; return o; }
 		static JSONObject Number(float v) { JSONObject o = new JSONObject(Type.NUMBER); o.n = v; o.i = (long)v; return o; }
@@ -86,9 +84,7 @@ namespace JSON
 		}
 		public void Add(int val) { Add(Number(val)); }
 		public void Add(uint val) { Add(Number(val)); }
-		public void Add(long val) { Add(Number(val)); }
 		public void Add(float val) { Add(Number(val)); }
-		public void Add(bool val) { Add(Bool(val)); }
 		public void Add(string val) { Add(Text(val)); }
 
 		// Object fields. A NULL object becomes an object on its first field; a name already present
@@ -96,8 +92,6 @@ namespace JSON
 		public void AddField(string name, JSONObject obj) { SetField(name, obj); }
 		public void AddField(string name, int val) { SetField(name, Number(val)); }
 		public void AddField(string name, uint val) { SetField(name, Number(val)); }
-		public void AddField(string name, long val) { SetField(name, Number(val)); }
-		public void AddField(string name, float val) { SetField(name, Number(val)); }
 		public void AddField(string name, bool val) { SetField(name, Bool(val)); }
 		public void AddField(string name, string val) { SetField(name, Text(val)); }
 		public void SetField(string name, JSONObject obj)
@@ -110,26 +104,17 @@ namespace JSON
 			else { keys.Add(name); list.Add(obj); }
 		}
 
-		public bool HasField(string name) { return type == Type.OBJECT && keys.Contains(name); }
 		public JSONObject GetField(string name)
 		{
 			if(type != Type.OBJECT) return null;
 			int at = keys.IndexOf(name);
 			return at < 0 ? null : list[at];
 		}
-		public void RemoveField(string name)
-		{
-			if(type != Type.OBJECT) return;
-			int at = keys.IndexOf(name);
-			if(at >= 0) { keys.RemoveAt(at); list.RemoveAt(at); }
-		}
 
 		// Typed reads: the field is copied into the variable when present with a fitting value, and
 		// the result says whether it was; otherwise the variable keeps its value.
 		public bool GetField(ref int field, string name) { long v; if(!ReadInt(name, out v)) return false; field = (int)v; return true; }
 		public bool GetField(ref uint field, string name) { long v; if(!ReadInt(name, out v)) return false; field = (uint)v; return true; }
-		public bool GetField(ref long field, string name) { long v; if(!ReadInt(name, out v)) return false; field = v; return true; }
-		public bool GetField(ref float field, string name) { JSONObject f = GetField(name); if(f == null || f.type != Type.NUMBER) return false; field = f.n; return true; }
 		public bool GetField(ref bool field, string name) { JSONObject f = GetField(name); if(f == null || f.type != Type.BOOL) return false; field = f.b; return true; }
 		public bool GetField(ref string field, string name) { JSONObject f = GetField(name); if(f == null || f.type != Type.STRING) return false; field = f.str; return true; }
 		bool ReadInt(string name, out long v)

@@ -9,10 +9,10 @@ using UnityEngine.Purchasing.Extension;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined }
+	public enum PurchaseProcessingResult { Complete }
 
 	public interface IStoreListener
 	{
@@ -36,8 +36,7 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public ProductType type { get; private set; }
-		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+		public ProductDefinition(string id, ProductType type) { this.id = id; }
 	}
 
 	public class ProductMetadata
@@ -51,7 +50,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 		public string transactionID { get; internal set; }
 		internal Product(ProductDefinition definition, ProductMetadata metadata) { this.definition = definition; this.metadata = metadata; }
 	}
@@ -99,22 +97,18 @@ namespace UnityEngine.Purchasing
 		}
 	}
 
-	// The billing stand-in. Test hooks: SetPaid(id) pays for one purchase of the product, SetPrice
-	// gives the price text the store shows for it (else a third-party store module shows the price
-	// the game set up with it, and the standard store none), Reset forgets both.
+	// The billing stand-in. Test hooks: SetPaid(id) pays for one purchase of the product, Reset
+	// forgets it. A third-party store module shows the price the game set up with it, the standard
+	// store none.
 	public static class StandInStore
 	{
 		static readonly Dictionary<string, int> paid = new Dictionary<string, int>();
-		static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
 		static int nextTransaction = 1;
 
 		public static void SetPaid(string productId) { int n; paid.TryGetValue(productId, out n); paid[productId] = n + 1; }
-		public static void SetPrice(string productId, string localizedPrice) { prices[productId] = localizedPrice; }
-		public static void Reset() { paid.Clear(); prices.Clear(); }
+		public static void Reset() { paid.Clear(); }
 		internal static string GetPrice(string productId, IPurchasingModule module)
 		{
-			string p;
-			if(prices.TryGetValue(productId, out p)) return p;
 			StoreItemSetup s = null;
 			if(module is SoomlaPurchasingModule) SoomlaIAPStore.items.TryGetValue(productId, out s);
 			else if(module is OnetNKPurchasingModule) OnetNKIAPStore.items.TryGetValue(productId, out s);

@@ -18,21 +18,19 @@ public class OnetNKPurchasingModule : IPurchasingModule
 
 public class StoreItemSetup
 {
-	public string sku, title;
 	public decimal price;	// in dollars, as the game's catalogue gives it
-	public bool consumable;
 }
 
 public static class SoomlaIAPStore
 {
 	public static int exchangeRateToman;
 	public static readonly Dictionary<string, StoreItemSetup> items = new Dictionary<string, StoreItemSetup>();
-	public static void SetupPrice(string sku, decimal price, bool consumable) { items[sku] = new StoreItemSetup { sku = sku, price = price, consumable = consumable }; }
+	public static void SetupPrice(string sku, decimal price, bool consumable) { items[sku] = new StoreItemSetup { price = price }; }
 }
 
 public static class OnetNKIAPStore
 {
 	public static int exchangeRateEGB;
 	public static readonly Dictionary<string, StoreItemSetup> items = new Dictionary<string, StoreItemSetup>();
-	public static void SetupPrice(string sku, decimal price, bool consumable, string title) { items[sku] = new StoreItemSetup { sku = sku, price = price, consumable = consumable, title = title }; }
+	public static void SetupPrice(string sku, decimal price, bool consumable, string title) { items[sku] = new StoreItemSetup { price = price }; }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
 		public AndroidJavaException(string message) : base(message) { }
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		public string className { get; private set; }
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
@@ -22,7 +22,6 @@ namespace UnityEngine
 			if(className == "android.content.pm.PackageManager" && methodName == "getLaunchIntentForPackage") return default(T);	// no such app installed
 			throw new AndroidJavaException("java.lang.NoSuchMethodError: " + className + "." + methodName);
 		}
-		public void Call(string methodName, params object[] args) { Call<object>(methodName, args); }
 
 		public T GetStatic<T>(string fieldName)
 		{
@@ -35,8 +34,6 @@ namespace UnityEngine
 			if(value is T) return (T)(object)value;
 			throw new AndroidJavaException("java.lang.ClassCastException: " + name + " is a " + value.className);
 		}
-
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

@@ -15,28 +15,18 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner == null ? null : owner.transform; } }
 		public override string name { get { return owner == null ? base.name : owner.name; } set { if(owner != null) owner.name = value; else base.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public bool CompareTag(string t) { return owner.tag == t; }
 
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return owner.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { owner.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -53,7 +43,6 @@ namespace UnityEngine
 				Loop.EnabledChanged(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return isEnabled && owner != null && owner.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -61,14 +50,10 @@ namespace UnityEngine
 		internal bool started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Loop.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { Loop.StopCoroutines(this, routine); }
 		public void StopAllCoroutines() { Loop.StopCoroutines(this, null); }
 
 		public void Invoke(string methodName, float time) { Loop.Invoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Loop.Invoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Loop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { Loop.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return Loop.IsInvoking(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

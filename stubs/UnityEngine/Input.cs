@@ -1,8 +1,8 @@
 // Engine stand-in for UnityEngine.Input: the host plays the user. It sets the pointer position, the
-// mouse buttons and keys held, and the object under the pointer (`pointerObject`, which
+// mouse buttons held, and the object under the pointer (`pointerObject`, which
 // Physics.Raycast answers with). A press or release the host sets between frames is what the next
-// frame sees as GetMouseButtonDown/GetMouseButtonUp (GetKeyDown/GetKeyUp); GetMouseButton/GetKey
-// are true while held.
+// frame sees as GetMouseButtonDown/GetMouseButtonUp; GetMouseButton
+// is true while held.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +12,6 @@ namespace UnityEngine
 		struct State { public bool held; public int changedFrame; }
 
 		static readonly Dictionary<int, State> buttons = new Dictionary<int, State>();
-		static readonly Dictionary<KeyCode, State> keys = new Dictionary<KeyCode, State>();
 
 		/// <summary>The pointer's position in screen pixels (the host sets it).</summary>
 		public static Vector3 mousePosition;
@@ -32,16 +31,11 @@ namespace UnityEngine
 
 		/// <summary>Host: presses (true) or releases (false) a mouse button; 0 = left.</summary>
 		public static void SetMouseButton(int button, bool held) { Set(buttons, button, held); }
-		/// <summary>Host: presses or releases a key.</summary>
-		public static void SetKey(KeyCode key, bool held) { Set(keys, key, held); }
 		/// <summary>Host: nothing held, no pointer object, the pointer at the origin.</summary>
-		public static void Reset() { buttons.Clear(); keys.Clear(); pointerObject = null; mousePosition = Vector3.zero; }
+		public static void Reset() { buttons.Clear(); pointerObject = null; mousePosition = Vector3.zero; }
 
 		public static bool GetMouseButton(int button) { return Get(buttons, button).held; }
 		public static bool GetMouseButtonDown(int button) { return Down(Get(buttons, button)); }
 		public static bool GetMouseButtonUp(int button) { return Up(Get(buttons, button)); }
-		public static bool GetKey(KeyCode key) { return Get(keys, key).held; }
-		public static bool GetKeyDown(KeyCode key) { return Down(Get(keys, key)); }
-		public static bool GetKeyUp(KeyCode key) { return Up(Get(keys, key)); }
 	}
 }

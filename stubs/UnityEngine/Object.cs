@@ -14,7 +14,6 @@ namespace UnityEngine
 		int id = nextId++;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
-		public int GetInstanceID() { return id; }
 		/// <summary>Instantiate of an asset that is not a GameObject (a Material, a Mesh): a copy of its fields.</summary>
 		internal virtual Object CloneAsset() { Object copy = (Object)MemberwiseClone(); copy.id = nextId++; copy.name = name + "(Clone)"; return copy; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -31,19 +30,14 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static Object Instantiate(Object original) { return Loop.Clone(original, null, null, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Loop.Clone(original, null, null, parent); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Loop.Clone(original, position, rotation, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Loop.Clone(original, null, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Loop.Clone(original, position, rotation, null); }
 
 		public static void Destroy(Object obj) { Loop.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Loop.Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Loop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Loop.KeepOnLoad(target); }
 
 		public static Object FindObjectOfType(Type type) { Object[] all = FindObjectsOfType(type); return all.Length > 0 ? all[0] : null; }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 		/// <summary>Live objects of the type in the loaded scenes; inactive ones and assets are left out. The array's element type is the asked type.</summary>
 		public static Object[] FindObjectsOfType(Type type) { return Loop.Find(type, false); }

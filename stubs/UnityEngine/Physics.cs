@@ -10,14 +10,12 @@ namespace UnityEngine
 {
 	public struct Ray
 	{
-		public Vector3 origin, direction;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+		public Ray(Vector3 origin, Vector3 direction) { }
 	}
 
 	public struct RaycastHit
 	{
 		public Transform transform;
-		public Collider collider;
 	}
 
 	public static class Physics
@@ -30,7 +28,6 @@ namespace UnityEngine
 			Collider c = go.GetComponent<Collider>();
 			if(c != null && !c.enabled) return false;
 			hit.transform = go.transform;
-			hit.collider = c;
 			return true;
 		}
 	}

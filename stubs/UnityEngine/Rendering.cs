@@ -6,19 +6,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum FilterMode { Point, Bilinear }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
 	public class Shader : Object
 	{
 		internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
-		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static void SetGlobalFloat(string property, float value) { globals[property] = value; }
 		public static void SetGlobalColor(string property, Color value) { globals[property] = value; }
 		public static void SetGlobalTexture(string property, Texture value) { globals[property] = value; }
 		public static float GetGlobalFloat(string property) { object v; return globals.TryGetValue(property, out v) && v is float ? (float)v : 0f; }
 		public static Color GetGlobalColor(string property) { object v; return globals.TryGetValue(property, out v) && v is Color ? (Color)v : new Color(0f, 0f, 0f, 0f); }
-		public static Texture GetGlobalTexture(string property) { object v; return globals.TryGetValue(property, out v) ? v as Texture : null; }
 	}
 
 	public class Material : Object
@@ -31,8 +29,6 @@ namespace UnityEngine
 
 		T Get<T>(string p, T otherwise) { object v; return properties.TryGetValue(p, out v) && v is T ? (T)v : otherwise; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public bool HasProperty(string p) { return properties.ContainsKey(p); }
 		public void SetColor(string p, Color v) { properties[p] = v; }
 		public Color GetColor(string p) { return Get(p, Color.white); }
 		public void SetFloat(string p, float v) { properties[p] = v; }
@@ -57,14 +53,12 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { w = width; h = height; pixels = new Color[width * height]; }
 		public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, w - 1); y = Mathf.Clamp(y, 0, h - 1); return pixels[y * w + x]; }
 		public void SetPixel(int x, int y, Color c) { if(x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
-		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture
 	{
-		public readonly int depth;
 		public bool released;
-		public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth) { w = width; h = height; }
 		public void Release() { released = true; }
 	}
 
@@ -82,7 +76,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; ownMaterial = false; }
 		}
-		public Material[] materials { get { return new Material[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
 		public Bounds bounds
 		{
 			get
@@ -100,18 +93,12 @@ namespace UnityEngine
 	{
 		public RenderTexture targetTexture;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
-		public float fieldOfView = 60f;
 		/// <summary>A ray from the camera along its view; the point is not projected (picking answers with the host's object, Physics.cs).</summary>
 		public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position, transform.forward); }
 		public static Camera main { get { foreach(Camera c in Object.FindObjectsOfType<Camera>()) if(c.CompareTag("MainCamera")) return c; return null; } }
 	}
 
-	public class Light : Behaviour
-	{
-		public Color color = Color.white;
-		public float intensity = 1f;
-	}
+	public class Light : Behaviour { }
 
 	public static class RenderSettings
 	{
@@ -128,7 +115,7 @@ namespace UnityEngine
 		public Color[] colors = new Color[0];
 		public int[] triangles = new int[0];
 		public int vertexCount { get { return vertices.Length; } }
-		// Bounds set by the game hold until Clear or RecalculateBounds; else they follow the vertices.
+		// Bounds set by the game hold until Clear; else they follow the vertices.
 		[System.NonSerialized] Bounds? setBounds;
 		public Bounds bounds
 		{
@@ -161,7 +148,6 @@ namespace UnityEngine
 			for(int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			normals = n;
 		}
-		public void RecalculateBounds() { setBounds = null; }
 	}
 
 	public class MeshFilter : Component
@@ -171,8 +157,8 @@ namespace UnityEngine
 	}
 
 	public class Collider : Component { public bool enabled = true; }
-	public class BoxCollider : Collider { public Vector3 center, size = new Vector3(1f, 1f, 1f); }
-	public class MeshCollider : Collider { public Mesh sharedMesh; }
+	public class BoxCollider : Collider { }
+	public class MeshCollider : Collider { }
 
 	public static class Gizmos
 	{

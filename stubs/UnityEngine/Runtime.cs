@@ -8,13 +8,9 @@ namespace UnityEngine
 	{
 		public static float time { get { return Loop.time; } }
 		public static float unscaledTime { get { return Loop.time; } }
-		public static float realtimeSinceStartup { get { return Loop.time; } }
 		public static float deltaTime { get { return Loop.deltaTime; } }
-		public static float unscaledDeltaTime { get { return Loop.deltaTime; } }
 		public static int frameCount { get { return Loop.frameCount; } }
 	}
-
-	public enum RuntimePlatform { LinuxPlayer = 13 }
 
 	public static class Application
 	{
@@ -23,7 +19,6 @@ namespace UnityEngine
 		public static string identifier = "com.example.hexgame";
 		public static string version = "1.0";
 		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		/// <summary>Where PlayerPrefs are written: the host's setting, else $GAME_DATA_PATH, else the user's local data folder.</summary>
 		public static string persistentDataPath
 		{
@@ -60,12 +55,11 @@ namespace UnityEngine
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 	}
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Log = 3, Exception = 4 }
 
 	public static class Debug
 	{
 		public static void Log(object message) { StandIn.EngineHost.Write(LogType.Log, message); }
-		public static void LogWarning(object message) { StandIn.EngineHost.Write(LogType.Warning, message); }
 		public static void LogError(object message) { StandIn.EngineHost.Write(LogType.Error, message); }
 		public static void LogException(Exception exception) { StandIn.EngineHost.Write(LogType.Exception, exception); }
 	}
@@ -75,5 +69,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 }

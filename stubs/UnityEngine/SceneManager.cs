@@ -5,14 +5,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{
 		readonly string sceneName;
 		internal Scene(string name) { sceneName = name; }
 		public string name { get { return sceneName; } }
-		public bool IsValid() { return !string.IsNullOrEmpty(sceneName); }
 	}
 
 	public static class SceneManager
@@ -34,6 +33,5 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
