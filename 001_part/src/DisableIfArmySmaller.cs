@@ -27,7 +27,7 @@ public class DisableIfArmySmaller : MonoBehaviour
 		return instance && GetArmySize() < instance.minArmySize;
 	}
 
-	public static int GetArmySize()
+	static int GetArmySize()
 	{
 		int n = 0;
 		foreach (eUpgrade u in Enum.GetValues(typeof(eUpgrade)))

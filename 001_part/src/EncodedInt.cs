@@ -22,7 +22,7 @@ public struct EncodedInt
 	/// </summary>
 	public void setValue(int val)
 	{
-		lock(keys) key = keys.Next(1, int.MaxValue);
+		key = keys.Next(1, int.MaxValue);
 		encoded = val ^ key;
 	}
 

@@ -29,11 +29,7 @@ public class Lift : MonoBehaviour
 	/// <summary>The lift on the cell of a world point, or null.</summary>
 	public static Lift GetLift(Vector3 world)
 	{
-		Vector3 cube = Map.World2Cube(world);
-		foreach (Lift l in lifts)
-			if (l && Map.World2Cube(l.transform.position) == cube)
-				return l;
-		return null;
+		return Map.FindOnCell(lifts, world);
 	}
 
 	/// <summary>

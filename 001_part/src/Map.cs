@@ -181,6 +181,16 @@ public class Map : MonoBehaviour
 		return !UnitManager.GetUnitAt(cube);
 	}
 
+	/// <summary>The first of the objects that stands on the cell of a world point, or null.</summary>
+	public static T FindOnCell<T>(List<T> objects, Vector3 world) where T : Component
+	{
+		Vector3 cube = World2Cube(world);
+		foreach (T o in objects)
+			if (o && World2Cube(o.transform.position) == cube)
+				return o;
+		return null;
+	}
+
 	/// <summary>Armour the terrain gives, in percent; 10 is one shield icon.</summary>
 	public static float GetArmor(Vector3 cube)
 	{
@@ -195,7 +205,7 @@ public class Map : MonoBehaviour
 	public static int GetSoundType(Vector3 cube)
 	{
 		int i = Index(cube);
-		return (i < 0 || sound == null || i >= sound.Length) ? 0 : sound[i];
+		return i < 0 ? 0 : sound[i];
 	}
 
 	// ================================================
@@ -388,8 +398,6 @@ public class Map : MonoBehaviour
 	public static void FillLabelsNoUnits(Vector3 pos, eUnitType type, bool flying)
 	{
 		int n = sizeX * sizeY;
-		if (labels == null || labels.Length != n)
-			labels = new int[n];
 		for (int i = 0; i < n; i++)
 			labels[i] = 0;
 		int s = Index(pos);
@@ -423,7 +431,7 @@ public class Map : MonoBehaviour
 	public static int GetLabel(Vector3 cube)
 	{
 		int i = Index(cube);
-		return (i < 0 || labels == null || i >= labels.Length) ? 0 : labels[i];
+		return i < 0 ? 0 : labels[i];
 	}
 
 	// ================================================
@@ -522,14 +530,12 @@ public class Map : MonoBehaviour
 
 	static eMapObject CellType(int i)
 	{
-		if (i < 0)
-			return eMapObject.noMoveNoShoot;
-		return (cell == null || i >= cell.Length) ? eMapObject.none : cell[i];
+		return i < 0 ? eMapObject.noMoveNoShoot : cell[i];
 	}
 
 	static float CellHeight(int i)
 	{
-		return (i < 0 || height == null || i >= height.Length) ? 0 : height[i];
+		return i < 0 ? 0 : height[i];
 	}
 
 	static bool IsStandable(eMapObject o)

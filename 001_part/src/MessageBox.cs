@@ -14,7 +14,6 @@ public class MessageBox : MonoBehaviour
 	public GameObject buttonOk;
 	public GameObject buttonYes;
 	public GameObject buttonNo;
-	public GameObject warningIcon;
 
 	static MessageBox instance;
 	static Boo.Lang.ICallable onAnswer;
@@ -40,8 +39,8 @@ public class MessageBox : MonoBehaviour
 		Show(t, false, false, null);
 	}
 
-	/// <summary>warning shows the warning icon (the last of two confirmations).</summary>
-	public static void Show(string t, bool yesNo, bool warning, Boo.Lang.ICallable answer)
+	/// <summary>The flag is set on the second of two confirmations; it changes nothing here.</summary>
+	public static void Show(string t, bool yesNo, bool flag, Boo.Lang.ICallable answer)
 	{
 		shownText = t;
 		onAnswer = answer;
@@ -55,7 +54,6 @@ public class MessageBox : MonoBehaviour
 		if (instance.buttonOk) instance.buttonOk.SetActive(!yesNo);
 		if (instance.buttonYes) instance.buttonYes.SetActive(yesNo);
 		if (instance.buttonNo) instance.buttonNo.SetActive(yesNo);
-		if (instance.warningIcon) instance.warningIcon.SetActive(warning);
 		instance.window.SetActive(true);
 	}
 

@@ -12,7 +12,6 @@ using UnityEngine;
 public class Missile : MonoBehaviour
 {
 	public float speed = 40f;
-	public eSoundFX hitSound = eSoundFX.none;
 
 	protected Unit attacker;
 	protected Unit shooter;
@@ -64,8 +63,6 @@ public class Missile : MonoBehaviour
 			transform.position = targetPos;
 			flying = false;
 			active.Remove(this);
-			if (hitSound != eSoundFX.none)
-				SoundManager.Play(hitSound, targetPos);
 			Strike();
 			Destroy(gameObject);
 			return;

@@ -87,6 +87,11 @@ public class MissionManager : MonoBehaviour
 	public static void SetStars(string mission, int n)
 	{
 		Player.Init();
+		Set(mission, n, (eRace)Player.currentRace);
+	}
+
+	static void Set(string mission, int n, eRace race)
+	{
 		Stars s = Find(mission);
 		if (s == null)
 		{
@@ -95,7 +100,7 @@ public class MissionManager : MonoBehaviour
 			stars.Add(s);
 		}
 		s.stars = n;
-		s.race = (eRace)Player.currentRace;
+		s.race = race;
 	}
 
 	public static void AddStar(string mission)
@@ -152,15 +157,7 @@ public class MissionManager : MonoBehaviour
 				continue;
 			m.GetField(ref n, "s");
 			m.GetField(ref race, "r");
-			Stars s = Find(mission);
-			if (s == null)
-			{
-				s = new Stars();
-				s.mission = mission;
-				stars.Add(s);
-			}
-			s.stars = n;
-			s.race = (eRace)race;
+			Set(mission, n, (eRace)race);
 		}
 	}
 

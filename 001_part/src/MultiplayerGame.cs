@@ -97,8 +97,6 @@ public class MultiplayerGame : MonoBehaviour
 
 	public static string GetNameWithClan(MultiplayerPlayer p)
 	{
-		if (p == null)
-			return string.Empty;
 		return string.IsNullOrEmpty(p.clanName) ? p.playerName : MultiplayerConfig.ClanTag(p.clanName) + " " + p.playerName;
 	}
 
@@ -372,14 +370,7 @@ public class MultiplayerGame : MonoBehaviour
 			if (!seatMessage && (!FightManager.instance || FightManager.Busy()))
 				return;
 			inbox.Dequeue();
-			try
-			{
-				Apply(m.Key, m.Value.Split(' '));
-			}
-			catch (Exception e)
-			{
-				Debug.LogError("MultiplayerGame: bad message from seat " + m.Key + ": " + m.Value + " (" + e.Message + ")");
-			}
+			Apply(m.Key, m.Value.Split(' '));
 		}
 	}
 
@@ -400,14 +391,14 @@ public class MultiplayerGame : MonoBehaviour
 					FightManager.EndPausedPlayerTurn();
 				}
 				break;
-			case "end": if (fm) fm.OnRemoteEndTurn((eParty)I(a[1]), a[2] == "1", IntArray(a[3])); break;
-			case "move": if (fm) fm.OnRemoteCommandMove(ToUnit(a[1]), ToPath(a[2])); break;
-			case "fmove": if (fm) fm.OnRemoteFinishMove(ToUnit(a[1]), ToV(a[2]), ToF(a[3])); break;
-			case "undo": if (fm) fm.OnRemoteCommandUndoMove(ToUnit(a[1]), ToV(a[2]), ToF(a[3]), I(a[4])); break;
-			case "attack": if (fm) fm.OnRemoteCommandAttack(ToUnit(a[1]), ToUnit(a[2])); break;
-			case "fattack": if (fm) fm.OnRemoteFinishAttack(ToUnit(a[1])); break;
-			case "heal": if (fm) fm.OnRemoteCommandHeal(ToUnit(a[1]), ToUnit(a[2])); break;
-			case "fheal": if (fm) fm.OnRemoteFinishHeal(ToUnit(a[1])); break;
+			case "end": fm.OnRemoteEndTurn((eParty)I(a[1]), a[2] == "1", IntArray(a[3])); break;
+			case "move": fm.OnRemoteCommandMove(ToUnit(a[1]), ToPath(a[2])); break;
+			case "fmove": fm.OnRemoteFinishMove(ToUnit(a[1]), ToV(a[2]), ToF(a[3])); break;
+			case "undo": fm.OnRemoteCommandUndoMove(ToUnit(a[1]), ToV(a[2]), ToF(a[3]), I(a[4])); break;
+			case "attack": fm.OnRemoteCommandAttack(ToUnit(a[1]), ToUnit(a[2])); break;
+			case "fattack": fm.OnRemoteFinishAttack(ToUnit(a[1])); break;
+			case "heal": fm.OnRemoteCommandHeal(ToUnit(a[1]), ToUnit(a[2])); break;
+			case "fheal": fm.OnRemoteFinishHeal(ToUnit(a[1])); break;
 			case "cast":
 				ScrollManager sm = ScrollManager.GetInstance();
 				if (sm)

@@ -94,7 +94,7 @@ public class MultiplayerWWW : MonoBehaviour
 	/// <summary>Any GET of the server (e.g. "/config"); ok gets the answer's text.</summary>
 	public static MultiplayerWWW Get(string path, System.Action<string> ok, System.Action<MultiplayerWWWErrorCode> err)
 	{
-		return Send(HttpMethod.Get, path, null, answer => () => { if (ok != null) ok(answer); }, err);
+		return Send(HttpMethod.Get, path, null, answer => () => ok(answer), err);
 	}
 
 	public virtual void CancelRequest()
@@ -125,7 +125,7 @@ public class MultiplayerWWW : MonoBehaviour
 		}, token);
 	}
 
-	// parse turns the answer into the call of the callback (a fault while parsing is an error).
+	// parse turns the answer into the call of the callback.
 	static MultiplayerWWW Send(HttpMethod method, string path, string body, Func<string, System.Action> parse,
 		System.Action<MultiplayerWWWErrorCode> err)
 	{
@@ -169,23 +169,9 @@ public class MultiplayerWWW : MonoBehaviour
 
 		if (done.Status == TaskStatus.RanToCompletion && done.Result != null)
 		{
-			if (onAnswer == null)
-				return;
-			System.Action call = null;
-			try
-			{
-				call = onAnswer(done.Result);
-			}
-			catch (Exception e)
-			{
-				Debug.Log("MultiplayerWWW: bad answer: " + e.Message);
-				errorCode = MultiplayerWWWErrorCode.ErrorConnectingServer;
-			}
-			if (call != null)
-			{
-				call();
-				return;
-			}
+			if (onAnswer != null)
+				onAnswer(done.Result)();
+			return;
 		}
 		if (onError != null)
 			onError(errorCode);

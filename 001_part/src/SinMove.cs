@@ -10,7 +10,6 @@ public class SinMove : MonoBehaviour
 	public Vector3 axis = Vector3.up;
 	public float amplitude = 1f;
 	public float speed = 3f;
-	public Vector3 offset = Vector3.zero;
 	Vector3 originalPosition;
 
 	public virtual void Awake()
@@ -20,7 +19,7 @@ public class SinMove : MonoBehaviour
 
 	public virtual void UpdateOriginalPosition(Vector3 world)
 	{
-		originalPosition = world + offset;
+		originalPosition = world;
 		Update();
 	}
 

@@ -24,10 +24,6 @@ public class Teleport : MonoBehaviour
 	/// <summary>The teleport on the cell of a world point, or null.</summary>
 	public static Teleport FindTeleportAtPoint(Vector3 world)
 	{
-		Vector3 cube = Map.World2Cube(world);
-		foreach (Teleport tp in teleports)
-			if (tp && Map.World2Cube(tp.transform.position) == cube)
-				return tp;
-		return null;
+		return Map.FindOnCell(teleports, world);
 	}
 }

@@ -71,12 +71,7 @@ public class Upgrades : MonoBehaviour
 			all[i] = p;
 			newGameUnitsCount[i] = p.unitsCount;
 			if ((int)p.id > (int)eUpgrade.none && (int)p.id < byId.Length)
-			{
-				if (byId[(int)p.id])
-					Debug.LogError("Upgrades: " + p.id + " is held twice in " + prefabPath);
-				else
-					byId[(int)p.id] = p;
-			}
+				byId[(int)p.id] = p;
 		}
 		if (all.Length == 0)
 			Debug.LogError("Missing UParam children in Upgrades object");
