@@ -32,13 +32,7 @@ public class AdsTests : IDisposable
 	// The profile as the program reads it at start; the build's upgrades hold remove-ads.
 	static void NewProgramStart()
 	{
-		EngineHost.CreatePrefab(Upgrades.prefabPath, () =>
-		{
-			UParam removeAds = new GameObject("Upgrades").AddComponent<UParam>();
-			removeAds.id = eUpgrade.removeAds;
-			removeAds.maxVal = 1;
-			return removeAds.gameObject;
-		});
+		Fixture.RemoveAdsUpgrade();
 		Fixture.NewPlayer();
 		Player.Init();
 	}
@@ -89,6 +83,7 @@ public class AdsTests : IDisposable
 	[Fact]
 	public void RewardVideoButtonOffersTheRewardAndYesGrantsIt()
 	{
+		Fixture.AwayFromMidnight();   // a gem is given once a day
 		GameConfig.ApplyDownloadedConfigValues("WatchRewardVideoParams=0 1 0 0 20 100 2");
 		Player.SaveToDisk();
 		UnityEngine.Random.InitState(3);

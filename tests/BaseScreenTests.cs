@@ -44,29 +44,12 @@ public class BaseScreenTests : IDisposable
 
 	static string Active() { return SceneManager.GetActiveScene().name; }
 
-	static GameObject Text(string name, GameObject parent = null)
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<TextMesh>();
-		go.AddComponent<MUI_text_layout>();
-		if (parent) go.transform.parent = parent.transform;
-		return go;
-	}
-
 	static GameObject Button(GameObject target, string function)
 	{
 		MUI_click_CallFunction_String b = new GameObject(function).AddComponent<MUI_click_CallFunction_String>();
 		b.objectToCall = target;
 		b.functionToCall = function;
 		return b.gameObject;
-	}
-
-	// A press and release over the button through the interface layer (the scene holds a MUI_Input).
-	static void Click(GameObject go)
-	{
-		Input.pointerObject = go;
-		Input.SetMouseButton(0, true); EngineHost.Step(1);
-		Input.SetMouseButton(0, false); EngineHost.Step(2);
 	}
 
 	static MessageBox box;
@@ -143,13 +126,13 @@ public class BaseScreenTests : IDisposable
 	public void SkirmishIsRefusedWhileTheArmyIsTooSmall()
 	{
 		BaseScene();
-		Click(Button(uiBase, "OnEnterSkirmish"));
+		Fixture.Click(Button(uiBase, "OnEnterSkirmish"));
 		EngineHost.RunSeconds(2);
 		Assert.Equal(Trl.Get("tNoSkirmishInfo"), MessageBox.GetText());
 		Assert.Equal("base_human", Active());
 		box.SendMessage("OnOk");
 		Upgrades.GetParam((int)eUpgrade.human_Militia).SetUnitsCount(3);
-		Click(GameObject.Find("OnEnterSkirmish"));
+		Fixture.Click(GameObject.Find("OnEnterSkirmish"));
 		Assert.True(EngineHost.RunUntil(() => Active() == "map_skirmish", 100));
 	}
 
@@ -158,13 +141,13 @@ public class BaseScreenTests : IDisposable
 	{
 		BaseScene();
 		GameObject button = Button(uiBase, "OnEnterMultiplayer");
-		Click(button);
+		Fixture.Click(button);
 		EngineHost.RunSeconds(2);
 		Assert.Equal(Trl.Get("tNetInfoMustBeLoggedInToEnterMultiplayer"), MessageBox.GetText());
 		Assert.Equal("base_human", Active());
 		box.SendMessage("OnOk");
 		CloudSave_UserSession.SignIn(7, 0);
-		Click(button);
+		Fixture.Click(button);
 		Assert.True(EngineHost.RunUntil(() => Active() == "MultiStart", 100));
 	}
 
@@ -175,7 +158,7 @@ public class BaseScreenTests : IDisposable
 		EngineHost.RegisterAsset("Languages/en", new TextAsset(en + "\nth02_Goal=Hold the bridge"));
 		Trl.SetLanguage("en");
 		TextMesh text = null;
-		Scene("h02", () => { text = Text("goal").GetComponent<TextMesh>(); text.gameObject.AddComponent<UI_Goal>().text = text; });
+		Scene("h02", () => { text = Fixture.Text("goal"); text.gameObject.AddComponent<UI_Goal>().text = text; });
 		Player.SetCurrentMission("h02");
 		text.gameObject.SetActive(false); text.gameObject.SetActive(true);
 		Assert.Equal("Hold the bridge", text.text);
@@ -189,7 +172,7 @@ public class BaseScreenTests : IDisposable
 	public void GemCountFollowsAddGem()
 	{
 		TextMesh text = null;
-		Scene("base_human", () => { text = Text("gems").GetComponent<TextMesh>(); text.gameObject.AddComponent<UI_Gem>().text = text; });
+		Scene("base_human", () => { text = Fixture.Text("gems"); text.gameObject.AddComponent<UI_Gem>().text = text; });
 		EngineHost.Step();
 		Assert.Equal("1", text.text);
 		text.gameObject.SendMessage("AddGem", 4);
@@ -201,7 +184,7 @@ public class BaseScreenTests : IDisposable
 	public void MenuWindowSavesAndClearSaveResetsTheProfile()
 	{
 		MenuWindow menu = null;
-		Scene("base_human", () => { menu = new GameObject("menu").AddComponent<MenuWindow>(); menu.textMessage = Text("message").GetComponent<TextMesh>(); });
+		Scene("base_human", () => { menu = new GameObject("menu").AddComponent<MenuWindow>(); menu.textMessage = Fixture.Text("message"); });
 		Player.AddGems(9);
 		menu.SendMessage("Save");
 		Assert.True(Player.HaveGameSave());
@@ -223,8 +206,7 @@ public class BaseScreenTests : IDisposable
 		{
 			confirm = new GameObject("exitConfirm");
 			confirm.SetActive(false);
-			Text("warning", confirm);
-			confirm.AddComponent<UI_ExitMissionConfirm>().text = confirm.transform.Find("warning").GetComponent<TextMesh>();
+			confirm.AddComponent<UI_ExitMissionConfirm>().text = Fixture.Text("warning", confirm.transform);
 			yes = new GameObject("yes");
 			yes.transform.parent = confirm.transform;
 			yes.AddComponent<SetupBaseScene>();
@@ -236,7 +218,7 @@ public class BaseScreenTests : IDisposable
 		Assert.False(menu.activeSelf);
 		Assert.True(confirm.activeSelf);
 		Assert.Equal(Trl.Get("tExitMissionWarning"), confirm.GetComponent<UI_ExitMissionConfirm>().text.text);
-		Click(yes);
+		Fixture.Click(yes);
 		Assert.Equal("base_human", Active());
 	}
 
@@ -295,20 +277,21 @@ public class BaseScreenTests : IDisposable
 				UI_Settings s = Settings();
 				Assert.True(s.newsletterCheckbox.gameObject.activeSelf);
 				s.SendMessage("OnChangedSignToNewsletterCheckbox", true);
-				Assert.True(EngineHost.RunUntil(() => server.GetNewsletter(7) == true, 200));
+				Assert.True(Fixture.Until(() => server.GetNewsletter(7) == true));
 			}
 			finally { MultiplayerWWW.serverUrl = url; CloudSave_UserSession.SignOut(); }
 	}
 
-	TextMesh DailyScene(DateTime lastReward)
+	TextMesh DailyScene(int daysSinceReward)
 	{
+		Fixture.AwayFromMidnight();
 		Player.SaveToDisk();
 		ObscuredPrefs.SetString("DailyReward_FirstTime", DateTime.Now.AddDays(-3).ToString("s"));
-		ObscuredPrefs.SetString("DailyReward_Prev", lastReward.ToString("s"));
+		ObscuredPrefs.SetString("DailyReward_Prev", DateTime.Now.AddDays(-daysSinceReward).ToString("s"));
 		TextMesh text = null;
 		Scene("mainmenu", () =>
 		{
-			text = Text("rewardInfo").GetComponent<TextMesh>();
+			text = Fixture.Text("rewardInfo");
 			new GameObject("dailyReward").AddComponent<DailyReward>().rewardInfoText = text;
 		});
 		EngineHost.Step();
@@ -318,7 +301,7 @@ public class BaseScreenTests : IDisposable
 	[Fact]
 	public void DailyRewardShowsTheTimeLeftBeforeTheDayHasPassed()
 	{
-		TextMesh text = DailyScene(DateTime.Now);
+		TextMesh text = DailyScene(0);
 		TimeSpan left = DateTime.Today.AddDays(1) - DateTime.Now;
 		string[] shown = text.text.Substring("Next daily reward in ".Length).Split(':');
 		Assert.StartsWith("Next daily reward in ", text.text);
@@ -332,7 +315,7 @@ public class BaseScreenTests : IDisposable
 	[Fact]
 	public void DailyRewardClickLoadsTheRewardAndStoresTheDate()
 	{
-		TextMesh text = DailyScene(DateTime.Now.AddDays(-1));
+		TextMesh text = DailyScene(1);
 		Assert.Equal(Trl.Get("tMMDailyReward"), text.text);
 		GameObject.Find("dailyReward").SendMessage("OnClickDailyReward");
 		EngineHost.Step();

@@ -173,23 +173,12 @@ public static class BattleScene
 
 	public static Vector3 Cube(int x, int y) { return new Vector3(x, y, -x - y); }
 
-	/// <summary>A tap on the object as the user gives it: pointer over it, press, release (MUI_Input reads it).</summary>
-	public static void Click(GameObject go)
-	{
-		Input.pointerObject = go;
-		Input.SetMouseButton(0, true);
-		EngineHost.Step(1);
-		Input.SetMouseButton(0, false);
-		EngineHost.Step(2);
-		Input.pointerObject = null;
-	}
-
 	/// <summary>The player ends the turn (end-turn button), the AI parties play, and the player starts the next turn (new-turn window's button).</summary>
 	public static void NextTurn()
 	{
-		Click(fight.endTurnButton);
+		Fixture.Click(fight.endTurnButton);
 		Xunit.Assert.True(EngineHost.RunUntil(() => fight.newTurnWindow.activeSelf, 3000), "the turn did not end");
-		Click(newTurnButton);
+		Fixture.Click(newTurnButton);
 	}
 
 	/// <summary>Clicks the shown marker of the tag on the cell twice: the first click shows the plan, the second carries it out.</summary>
@@ -197,8 +186,8 @@ public static class BattleScene
 	{
 		GameObject marker = MarkerAt(tag, cell);
 		Xunit.Assert.True(marker, "no " + tag + " marker on " + cell);
-		Click(marker);
-		Click(marker);
+		Fixture.Click(marker);
+		Fixture.Click(marker);
 	}
 
 	/// <summary>The shown marker of the tag standing on the cell, or null.</summary>

@@ -21,7 +21,7 @@ public class BattleTests
 	{
 		Unit u = null;
 		BattleScene.Build(more: () => u = BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 2, 2));
-		BattleScene.Click(u.gameObject);
+		Fixture.Click(u.gameObject);
 		Assert.Equal(u, FightManager.selected);
 		Vector3[] moves = BattleScene.MarkedCells("hexMove");
 		Assert.Contains(Cube(6, 2), moves);
@@ -42,7 +42,7 @@ public class BattleTests
 			u = BattleScene.Add(BattleScene.UnitPrefab("Infantry", hp: 10, attack: 5, count: 3), eParty.player, 2, 2);
 			enemy = BattleScene.Add(BattleScene.UnitPrefab("Orc", hp: 4, count: 2), eParty.enemy, 3, 2);
 		});
-		BattleScene.Click(u.gameObject);
+		Fixture.Click(u.gameObject);
 		BattleScene.Order("hexAttack", Cube(3, 2));
 		EngineHost.RunUntil(() => enemy.HP < 8, 100);
 		Assert.Equal(3, enemy.HP);
@@ -63,7 +63,7 @@ public class BattleTests
 			friend = BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 4, 2);
 		});
 		friend.HP -= 12;
-		BattleScene.Click(healer.gameObject);
+		Fixture.Click(healer.gameObject);
 		BattleScene.Order("hexHeal", Cube(4, 2));
 		EngineHost.RunSeconds(2f);
 		Assert.Equal(22, friend.HP);
@@ -83,7 +83,7 @@ public class BattleTests
 		a.Hit(20, null, null, false);
 		b.Hit(10, null, null, false);
 		Assert.True(b.CanJoin(a));
-		BattleScene.Click(a.gameObject);
+		Fixture.Click(a.gameObject);
 		// The game shows no join markers of its own (BuildHexesJoin is empty); the scene's marker is put on b.
 		BattleScene.fight.hexJoin.SetActive(true);
 		BattleScene.fight.hexJoin.transform.position = b.transform.position;
@@ -103,18 +103,18 @@ public class BattleTests
 			u = BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 2, 2);
 			enemy = BattleScene.Add(BattleScene.UnitPrefab("Orc"), eParty.enemy, 8, 2);
 		});
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Assert.Equal(1, Mission.turn);
-		BattleScene.Click(u.gameObject);
+		Fixture.Click(u.gameObject);
 		BattleScene.Order("hexMove", Cube(3, 2));
 		EngineHost.RunSeconds(3f);
 		Assert.Equal(9, u.MoveRange());
 
-		BattleScene.Click(BattleScene.fight.endTurnButton);
+		Fixture.Click(BattleScene.fight.endTurnButton);
 		Assert.True(EngineHost.RunUntil(() => BattleScene.fight.newTurnWindow.activeSelf, 2000));
 		Assert.Equal(Cube(4, 2), enemy.GetPos());
 		Assert.True(u.HP < 30);
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Assert.Equal(2, Mission.turn);
 		Assert.Equal(12, u.MoveRange());
 		Assert.True(BattleScene.fight.ingameUI.activeSelf);
@@ -126,7 +126,7 @@ public class BattleTests
 	{
 		Assert.True(EngineHost.RunUntil(() => global::Dialogue.IsOpen(), 1000), "no dialogue " + key);
 		Assert.Equal(Trl.Get(key), BattleScene.dialogueText.text);
-		BattleScene.Click(BattleScene.dialogueWindow);
+		Fixture.Click(BattleScene.dialogueWindow);
 	}
 
 	[Fact]
@@ -146,9 +146,9 @@ public class BattleTests
 		EngineHost.LoadScene("Tutorial");
 		EngineHost.Step(15);
 		Assert.False(enemies[0].gameObject.activeSelf);
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Dialogue("tDT_3");
-		BattleScene.Click(units[0].gameObject);
+		Fixture.Click(units[0].gameObject);
 		EngineHost.RunSeconds(1f); // the script looks for the selection twice a second
 		BattleScene.Order("hexMove", Cube(3, 2));
 		Dialogue("tDT_4");
@@ -161,7 +161,7 @@ public class BattleTests
 		units[0].TeleportTo(Map.World2Cube(points[1].position));
 		units[2].TeleportTo(Map.World2Cube(points[2].position));
 		Dialogue("tDT_6");
-		BattleScene.Click(units[1].gameObject);
+		Fixture.Click(units[1].gameObject);
 		EngineHost.RunSeconds(1f);
 		units[1].TeleportTo(Map.World2Cube(points[0].position));
 		foreach (int[] wave in new[] { new[] { 1, 2 }, new[] { 3, 4, 5 }, new[] { 6, 7, 8 } })
@@ -185,7 +185,7 @@ public class BattleTests
 			enemy.shield = 50;
 			BattleScene.Add(BattleScene.UnitPrefab("Orc"), eParty.enemy, 12, 2);
 		});
-		BattleScene.Click(archer.gameObject);
+		Fixture.Click(archer.gameObject);
 		Assert.Equal(new[] { Cube(5, 2) }, BattleScene.MarkedCells("hexAttack"));
 		BattleScene.Order("hexAttack", Cube(5, 2));
 		Assert.True(EngineHost.RunUntil(() => Missile.HaveActiveMissiles(), 200));
@@ -208,7 +208,7 @@ public class BattleTests
 		});
 		wounded.HP = 10;
 		wounded.SetAIsetting(eAIType.PassTurn);
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		BattleScene.NextTurn();
 		Assert.Equal(14, wounded.HP);
 		Assert.Equal(1, Map.Distance(near.GetPos(), wounded.GetPos()));
@@ -224,11 +224,11 @@ public class BattleTests
 			u = BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 2, 2);
 			enemy = BattleScene.Add(BattleScene.UnitPrefab("Orc", hp: 20), eParty.enemy, 6, 2);
 		});
-		BattleScene.Click(BattleScene.newTurnButton);
-		BattleScene.Click(u.gameObject);
+		Fixture.Click(BattleScene.newTurnButton);
+		Fixture.Click(u.gameObject);
 		BattleScene.Order("hexMove", Cube(2, 4));
 		Assert.True(EngineHost.RunUntil(() => BattleScene.fight.undoMoveButton.activeSelf, 500));
-		BattleScene.Click(BattleScene.fight.undoMoveButton);
+		Fixture.Click(BattleScene.fight.undoMoveButton);
 		Assert.Equal(Cube(2, 2), u.GetPos());
 		Assert.Equal(12, u.MoveRange());
 

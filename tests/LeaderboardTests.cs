@@ -29,32 +29,6 @@ public class LeaderboardTests : System.IDisposable
 		CloudSave_UserSession.SignOut();
 	}
 
-	static TextMesh Text(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.AddComponent<MUI_text_layout>();
-		return go.AddComponent<TextMesh>();
-	}
-
-	// A button that calls the screen's function on Click, as the scene's buttons do.
-	static GameObject Button(string name, GameObject target, string function, int param = -1)
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<MUI_button_enabled>();
-		if (param < 0)
-		{
-			MUI_click_CallFunction_OpenUrl c = go.AddComponent<MUI_click_CallFunction_OpenUrl>();
-			c.objectToCall = target; c.functionToCall = function;
-		}
-		else
-		{
-			MUI_click_CallFunction_Int_OpenUrl c = go.AddComponent<MUI_click_CallFunction_Int_OpenUrl>();
-			c.objectToCall = target; c.functionToCall = function; c.param = param;
-		}
-		return go;
-	}
-
 	// The multiplayer scene with its session, start and clan screens and the leaderboard screen (3 rows), opened.
 	void OpenLeaderboards()
 	{
@@ -71,28 +45,28 @@ public class LeaderboardTests : System.IDisposable
 			clanScreen.SetActive(false);
 			board = screen.AddComponent<MultiplayerLeaderboardsScreen>();
 			board.session = session;
-			typeText = board.leaderboardTypeText = Text("type", screen.transform);
-			pos = board.positionsValues = Enumerable.Range(0, 3).Select(i => Text("pos" + i, screen.transform)).ToArray();
-			names = board.playerNamesValues = Enumerable.Range(0, 3).Select(i => Text("name" + i, screen.transform)).ToArray();
-			points = board.pointsValues = Enumerable.Range(0, 3).Select(i => Text("points" + i, screen.transform)).ToArray();
-			games = board.gamesCntValues = Enumerable.Range(0, 3).Select(i => Text("games" + i, screen.transform)).ToArray();
-			prev = board.scrollPrevButton = Button("prev", screen, "OnPrevLeaderboard");
-			board.scrollNextButton = Button("next", screen, "OnNextLeaderboard");
-			switchType = Button("switchType", screen, "OnSwitchLeaderboardType");
-			switchClans = Button("switchClans", screen, "OnSwitchPlayersClans");
+			typeText = board.leaderboardTypeText = Fixture.Text("type", screen.transform);
+			pos = board.positionsValues = Enumerable.Range(0, 3).Select(i => Fixture.Text("pos" + i, screen.transform)).ToArray();
+			names = board.playerNamesValues = Enumerable.Range(0, 3).Select(i => Fixture.Text("name" + i, screen.transform)).ToArray();
+			points = board.pointsValues = Enumerable.Range(0, 3).Select(i => Fixture.Text("points" + i, screen.transform)).ToArray();
+			games = board.gamesCntValues = Enumerable.Range(0, 3).Select(i => Fixture.Text("games" + i, screen.transform)).ToArray();
+			prev = board.scrollPrevButton = Fixture.Button("prev", screen, "OnPrevLeaderboard");
+			board.scrollNextButton = Fixture.Button("next", screen, "OnNextLeaderboard");
+			switchType = Fixture.Button("switchType", screen, "OnSwitchLeaderboardType");
+			switchClans = Fixture.Button("switchClans", screen, "OnSwitchPlayersClans");
 			for (int i = 0; i < 3; i++)
-				Button("line" + i, screen, "OnClickScoreLine", i);
+				Fixture.Button("line" + i, screen, "OnClickScoreLine", i);
 		});
 	}
 
 	// Runs frames until the screen's request to the server has been answered.
-	static void Answered() { Assert.True(EngineHost.RunUntil(() => !GameObject.Find("MultiplayerWWW"), 200)); }
+	static void Answered() { Assert.True(Fixture.Until(() => !GameObject.Find("MultiplayerWWW"))); }
 
 	void Click(GameObject button, System.Func<bool> shown)
 	{
 		Answered();
 		button.SendMessage("Click");
-		Assert.True(EngineHost.RunUntil(shown, 200));
+		Assert.True(Fixture.Until(shown));
 	}
 
 	static bool Enabled(GameObject button) { return button.GetComponent<MUI_button_enabled>().isEnabled; }
@@ -155,7 +129,7 @@ public class LeaderboardTests : System.IDisposable
 		server.AddLeaderboardRow(false, 0, 0, 7, "Ann", 1, 120, 10);
 		server.Stop();
 		OpenLeaderboards();
-		Assert.True(EngineHost.RunUntil(() => EngineHost.log.Contains("CallbackGetScoreLeaderboardError: ErrorConnectingServer"), 200));
+		Assert.True(Fixture.Until(() => EngineHost.log.Contains("CallbackGetScoreLeaderboardError: ErrorConnectingServer")));
 		Assert.All(names.Concat(pos).Concat(points), t => Assert.Equal("", t.text));
 
 		CloudSave_UserSession.SignOut();
@@ -198,8 +172,8 @@ public class LeaderboardTests : System.IDisposable
 			startScreen.SetActive(false);
 			MultiplayerGameRulesScreen screen = rules.AddComponent<MultiplayerGameRulesScreen>();
 			screen.session = session;
-			info = screen.infoText = Text("info", rules.transform);
-			Button("back", rules, "OnBack");
+			info = screen.infoText = Fixture.Text("info", rules.transform);
+			Fixture.Button("back", rules, "OnBack");
 		});
 		EngineHost.Step(1);
 

@@ -87,15 +87,6 @@ public class MainMenuTests
 		menu.langButtonBack = new GameObject("langBack");
 	}
 
-	static void Click(GameObject go)
-	{
-		Input.pointerObject = go;
-		Input.SetMouseButton(0, true);
-		EngineHost.Step(1);
-		Input.SetMouseButton(0, false);
-		EngineHost.Step(2);
-	}
-
 	[Fact]
 	public void StartShowsTheVersionAndALanguageButtonEachAndSwitchingRetranslates()
 	{
@@ -111,7 +102,7 @@ public class MainMenuTests
 		Assert.Equal("Exit", exitLabel.text);
 		Assert.Equal("Version 2.0 is available. Tap here to update.", formatLabel.text);
 
-		Click(de);
+		Fixture.Click(de);
 		Assert.Equal("Beenden", exitLabel.text);
 		Assert.Equal("de", PlayerPrefs.GetString("Language"));
 		Assert.Empty(EngineHost.Errors());
@@ -237,7 +228,7 @@ public class MainMenuTests
 				server.config["UpdatesLink_Google"] = "https://example.com/update";
 				MultiplayerWWW.serverUrl = server.Url;
 				EngineHost.LoadScene("mainmenu");
-				Assert.True(EngineHost.RunUntil(() => GameConfig.IsCurrentConfigDownloadConnectionSucceeded(), 200));
+				Assert.True(Fixture.Until(() => GameConfig.IsCurrentConfigDownloadConnectionSucceeded()));
 				EngineHost.Step(2);
 				Assert.Equal(shown, menu.updateAvailableInfo.gameObject.activeSelf);
 				if(!shown) return;

@@ -32,9 +32,9 @@ public class MissionLogicTests
 			enemy = BattleScene.Add(BattleScene.UnitPrefab("Orc", hp: 4, count: 2), eParty.enemy, 3, 2);
 			Node("win", new[] { new Condition { condition = Condition.eCondition.enemyPartyDestroyed } }, new Action { action = Action.eAction.victory });
 		});
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Assert.False(BattleScene.victoryWindow.activeSelf);
-		BattleScene.Click(u.gameObject);
+		Fixture.Click(u.gameObject);
 		BattleScene.Order("hexAttack", BattleScene.Cube(3, 2));
 		EngineHost.RunSeconds(3f);
 		Assert.False(enemy.IsAlive());
@@ -66,7 +66,7 @@ public class MissionLogicTests
 				new Action { action = Action.eAction.activateNode, go = next.gameObject });
 		});
 		boss.SetAIsetting(eAIType.PassTurn);
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Assert.False(BattleScene.dialogueWindow.activeSelf);
 		BattleScene.NextTurn();
 		Assert.True(BattleScene.dialogueWindow.activeSelf);
@@ -90,7 +90,7 @@ public class MissionLogicTests
 			Node("badCondition", new[] { new Condition { condition = Condition.eCondition.turnModuloIsEqualTo, param = 0 } },
 				new Action { action = Action.eAction.setStep, id = 5 });
 		});
-		BattleScene.Click(BattleScene.newTurnButton);
+		Fixture.Click(BattleScene.newTurnButton);
 		Assert.False(Dialogue.IsOpen());
 		Assert.Equal(3, Mission.step);
 		Assert.Contains(EngineHost.Errors(), l => l.Contains("tNoSuchText"));

@@ -10,6 +10,10 @@ using Xunit;
 public class MultiplayerTests : System.IDisposable
 {
 	readonly GameServer server;
+	// Each test plays a match of its own: a message the game still had queued when a test ended
+	// (sent to the server address of that moment) can reach the next test's server, but not its match.
+	static int matches;
+	readonly string match = "m" + ++matches;
 	MultiplayerGame game;
 	UI_Multiplayer ui;
 
@@ -41,7 +45,7 @@ public class MultiplayerTests : System.IDisposable
 	void Match(params MultiplayerPlayer[] seats)
 	{
 		game = new GameObject("MultiplayerGame").AddComponent<MultiplayerGame>();
-		game.matchId = "m1";
+		game.matchId = match;
 		game.players = seats.ToList();
 		ui = new GameObject("UI_Multiplayer").AddComponent<UI_Multiplayer>();
 	}
@@ -51,44 +55,11 @@ public class MultiplayerTests : System.IDisposable
 	// The other seat says hello and the match starts.
 	void StartMatch()
 	{
-		server.Post("m1", 1, "hello");
-		Assert.True(EngineHost.RunUntil(() => game.IsGameStarted(), 200));
+		server.Post(match, 1, "hello");
+		Assert.True(Fixture.Until(() => game.IsGameStarted()));
 	}
 
-	bool Sent(string message) { return server.Messages("m1").Contains(new KeyValuePair<int, string>(0, message)); }
-
-	static TextMesh Text(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.AddComponent<MUI_text_layout>();
-		return go.AddComponent<TextMesh>();
-	}
-
-	static GameObject Button(string name, GameObject target, string function, int param = -1)
-	{
-		GameObject go = new GameObject(name);
-		if (param < 0)
-		{
-			MUI_click_CallFunction_OpenUrl c = go.AddComponent<MUI_click_CallFunction_OpenUrl>();
-			c.objectToCall = target; c.functionToCall = function;
-		}
-		else
-		{
-			MUI_click_CallFunction_Int_OpenUrl c = go.AddComponent<MUI_click_CallFunction_Int_OpenUrl>();
-			c.objectToCall = target; c.functionToCall = function; c.param = param;
-		}
-		return go;
-	}
-
-	// Clicks the marker of the tag on the cell twice: the first shows the plan, the second does it.
-	static void Order(string tag, Vector3 cell)
-	{
-		GameObject marker = BattleScene.MarkerAt(tag, cell);
-		Assert.NotNull(marker);
-		BattleScene.Click(marker);
-		BattleScene.Click(marker);
-	}
+	bool Sent(string message) { return server.Messages(match).Contains(new KeyValuePair<int, string>(0, message)); }
 
 	[Fact]
 	public void MovesAndAttacksGoBetweenTheSeatsAndEndingTheTurnHandsItOver()
@@ -106,24 +77,24 @@ public class MultiplayerTests : System.IDisposable
 		Assert.True(EngineHost.RunUntil(() => MultiplayerMission.IsCurrentTurnOfLocalPlayer(), 100));
 		string m = mine.GetMultiUID().ToString(), t = theirs.GetMultiUID().ToString();
 
-		BattleScene.Click(mine.gameObject);
-		Order("hexMove", BattleScene.Cube(5, 2));
+		Fixture.Click(mine.gameObject);
+		BattleScene.Order("hexMove", BattleScene.Cube(5, 2));
 		Assert.True(EngineHost.RunUntil(() => mine.GetPos() == BattleScene.Cube(5, 2) && !FightManager.Busy(), 500));
-		Order("hexAttack", BattleScene.Cube(6, 2));
+		BattleScene.Order("hexAttack", BattleScene.Cube(6, 2));
 		EngineHost.RunSeconds(3f);
 		Assert.Equal(15, theirs.HP);
-		BattleScene.Click(BattleScene.fight.endTurnButton);
-		Assert.True(EngineHost.RunUntil(() => Sent("end 21 0 0,0"), 100));
+		Fixture.Click(BattleScene.fight.endTurnButton);
+		Assert.True(Fixture.Until(() => Sent("end 21 0 0,0")));
 		Assert.False(MultiplayerMission.IsCurrentTurnOfLocalPlayer());
 		Assert.Equal(new[] { $"move {m} 3,2,-5;4,2,-6;5,2,-7", $"fmove {m} 5,2,-7 90", $"attack {m} {t}", $"hit {t} {m} {m} 5 25",
 			$"fattack {m}", $"hit {t} {m} {m} 5 20", $"hit {t} {m} {m} 5 15", "end 21 0 0,0" },
-			server.Messages("m1").Where(kv => kv.Key == 0 && !kv.Value.StartsWith("rtt") && kv.Value != "hello").Select(kv => kv.Value));
+			server.Messages(match).Where(kv => kv.Key == 0 && !kv.Value.StartsWith("rtt") && kv.Value != "hello").Select(kv => kv.Value));
 
 		// The other seat plays the same commands: its unit steps next to ours and hits it.
 		int turn = Mission.turn;
 		foreach (string command in new[] { $"move {t} 6,1,-7", $"fmove {t} 6,1,-7 270", $"attack {t} {m}", $"hit {m} {t} {t} 5 25", $"fattack {t}", "end 20 1 0,0" })
-			server.Post("m1", 1, command);
-		Assert.True(EngineHost.RunUntil(() => MultiplayerMission.IsCurrentTurnOfLocalPlayer(), 500));
+			server.Post(match, 1, command);
+		Assert.True(Fixture.Until(() => MultiplayerMission.IsCurrentTurnOfLocalPlayer()));
 		Assert.Equal(BattleScene.Cube(6, 1), theirs.GetPos());
 		Assert.Equal(25, mine.HP);
 		Assert.Equal(turn + 1, Mission.turn);
@@ -146,8 +117,8 @@ public class MultiplayerTests : System.IDisposable
 			theirs = BattleScene.Add(BattleScene.UnitPrefab("Orc"), eParty.netPlayer2, 6, 2);
 		});
 		StartMatch();
-		server.Post("m1", 1, "leave");
-		Assert.True(EngineHost.RunUntil(() => finish.activeSelf, 100));
+		server.Post(match, 1, "leave");
+		Assert.True(Fixture.Until(() => finish.activeSelf));
 		Assert.False(theirs);
 		Assert.Equal(1, game.GetLocalResult());
 
@@ -174,13 +145,13 @@ public class MultiplayerTests : System.IDisposable
 		Assert.True(MultiplayerMission.IsCurrentTurnOfLocalPlayer());
 		EngineHost.RunSeconds(1.5f);
 		Assert.False(MultiplayerMission.IsCurrentTurnOfLocalPlayer());
-		Assert.True(EngineHost.RunUntil(() => Sent("end 21 0 0,0"), 100));
+		Assert.True(Fixture.Until(() => Sent("end 21 0 0,0")));
 
-		BattleScene.Click(mine.gameObject);
-		Order("hexMove", BattleScene.Cube(4, 2));
+		Fixture.Click(mine.gameObject);
+		BattleScene.Order("hexMove", BattleScene.Cube(4, 2));
 		EngineHost.RunSeconds(2f);
 		Assert.Equal(BattleScene.Cube(2, 2), mine.GetPos());
-		Assert.DoesNotContain(server.Messages("m1"), kv => kv.Value.StartsWith("move"));
+		Assert.DoesNotContain(server.Messages(match), kv => kv.Value.StartsWith("move"));
 		Assert.Empty(EngineHost.Errors());
 	}
 
@@ -197,7 +168,7 @@ public class MultiplayerTests : System.IDisposable
 		EngineHost.Step(1);
 		Assert.Equal("base_human", SceneManager.GetActiveScene().name);
 		Assert.False(ObscuredCheatingDetector.IsRunning);
-		Assert.True(System.Threading.SpinWait.SpinUntil(() => Sent("leave"), 2000));	// sent as the match object goes
+		Assert.True(Fixture.Until(() => Sent("leave")));	// sent as the match object goes
 	}
 
 	[Fact]
@@ -226,17 +197,17 @@ public class MultiplayerTests : System.IDisposable
 		{
 			Match(Seat(0, 100, "Me"), Seat(1, 200, "Rival", "Wolves"), Seat(2, 0, "AI"), Seat(3, 300, "Slow"));
 			list = new GameObject("Players").AddComponent<UI_Multiplayer_Players>();
-			names = list.playersNames = new[] { Text("name0", list.transform), Text("name1", list.transform), Text("name2", list.transform) };
-			pings = list.playersPingTexts = new[] { Text("ping0", list.transform), Text("ping1", list.transform), Text("ping2", list.transform) };
-			bans = list.playersBanButtons = new[] { Button("ban0", list.gameObject, "OnBanPlayer", 0), Button("ban1", list.gameObject, "OnBanPlayer", 1), Button("ban2", list.gameObject, "OnBanPlayer", 2) };
+			names = list.playersNames = new[] { Fixture.Text("name0", list.transform), Fixture.Text("name1", list.transform), Fixture.Text("name2", list.transform) };
+			pings = list.playersPingTexts = new[] { Fixture.Text("ping0", list.transform), Fixture.Text("ping1", list.transform), Fixture.Text("ping2", list.transform) };
+			bans = list.playersBanButtons = new[] { Fixture.Button("ban0", list.gameObject, "OnBanPlayer", 0), Fixture.Button("ban1", list.gameObject, "OnBanPlayer", 1), Fixture.Button("ban2", list.gameObject, "OnBanPlayer", 2) };
 			list.buttonClose = new GameObject("close");
 			list.buttonClose.AddComponent<MUI_click_ShowObject>();
 			list.buttonScrollPrev = new GameObject("prev");
 			list.buttonScrollNext = new GameObject("next");
 		});
-		server.Post("m1", 1, "rtt 90");
-		server.Post("m1", 3, "rtt 400");
-		Assert.True(EngineHost.RunUntil(() => pings[1].text == "400 ms", 200));
+		server.Post(match, 1, "rtt 90");
+		server.Post(match, 3, "rtt 400");
+		Assert.True(Fixture.Until(() => pings[1].text == "400 ms"));
 
 		Assert.Equal("[Wolves] Rival", names[0].text);
 		Assert.Equal("Slow", names[1].text);
@@ -266,9 +237,9 @@ public class MultiplayerTests : System.IDisposable
 			confirm = new GameObject("ExitConfirm");
 			confirm.SetActive(false);
 			menu.AddComponent<UI_Menu>().exitConfirmWindow = confirm;
-			text = confirm.AddComponent<UI_ExitMissionConfirm>().text = Text("text", confirm.transform);
-			Button("exit", menu, "OnExit").transform.parent = menu.transform;
-			Button("yes", confirm, "OnExitMultiplayer").transform.parent = confirm.transform;
+			text = confirm.AddComponent<UI_ExitMissionConfirm>().text = Fixture.Text("text", confirm.transform);
+			Fixture.Button("exit", menu, "OnExit").transform.parent = menu.transform;
+			Fixture.Button("yes", confirm, "OnExitMultiplayer").transform.parent = confirm.transform;
 		});
 		StartMatch();
 		int rating = Player.GetMultiplayerFairnessRating();
@@ -280,7 +251,7 @@ public class MultiplayerTests : System.IDisposable
 		GameObject.Find("yes").SendMessage("Click");
 		EngineHost.Step(1);
 		Assert.Equal("base_human", SceneManager.GetActiveScene().name);
-		Assert.True(System.Threading.SpinWait.SpinUntil(() => Sent("leave"), 2000));	// sent as the match object goes
+		Assert.True(Fixture.Until(() => Sent("leave")));	// sent as the match object goes
 		Assert.Equal(rating, Player.GetMultiplayerFairnessRating());
 		Assert.Empty(EngineHost.Errors());
 	}

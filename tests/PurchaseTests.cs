@@ -15,13 +15,7 @@ public class PurchaseTests : IDisposable
 	public PurchaseTests()
 	{
 		Fixture.NewStart();
-		EngineHost.CreatePrefab(Upgrades.prefabPath, () =>
-		{
-			UParam removeAds = new GameObject("Upgrades").AddComponent<UParam>();
-			removeAds.id = eUpgrade.removeAds;
-			removeAds.maxVal = 1;
-			return removeAds.gameObject;
-		});
+		Fixture.RemoveAdsUpgrade();
 		Fixture.NewPlayer();
 		Player.Init();
 		GameConfig.ReloadLocalValues();
@@ -148,10 +142,10 @@ public class PurchaseTests : IDisposable
 			BuildShop(IAPSku.sku_hexheroes_remove_ads);
 			int gems = Player.GetGems();
 
-			Assert.True(EngineHost.RunUntil(() => MessageBox.IsShown(), 500));
+			Assert.True(Fixture.Until(() => MessageBox.IsShown()));
 			Assert.Equal("Your tournament prize:\n5 gems\nA premium item of your choice\nChoose it in the shop.", MessageBox.GetText());
 			Assert.Equal(gems + 5, Player.GetGems());
-			Assert.True(EngineHost.RunUntil(() => server.GetAddSkuItems(7) == "", 500));
+			Assert.True(Fixture.Until(() => server.GetAddSkuItems(7) == ""));
 
 			Buy(IAPSku.sku_hexheroes_remove_ads);   // the item of choice: no payment asked
 			Assert.True(Player.HasRemovedAds());

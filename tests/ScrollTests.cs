@@ -86,9 +86,9 @@ public class ScrollTests
 	// The player selects the caster, opens the scroll window and clicks the scroll's icon.
 	void Pick(Unit caster, eScroll id)
 	{
-		BattleScene.Click(caster.gameObject);
-		BattleScene.Click(window.button);
-		BattleScene.Click(window.window.GetComponentsInChildren<ScrollIcon>().First(i => i.id == id).gameObject);
+		Fixture.Click(caster.gameObject);
+		Fixture.Click(window.button);
+		Fixture.Click(window.window.GetComponentsInChildren<ScrollIcon>().First(i => i.id == id).gameObject);
 	}
 
 	void Cast(Unit caster, eScroll id, Unit target)
@@ -96,7 +96,7 @@ public class ScrollTests
 		Pick(caster, id);
 		GameObject hex = BattleScene.MarkerAt("hexScroll", target.GetPos());
 		Assert.NotNull(hex);
-		BattleScene.Click(hex);
+		Fixture.Click(hex);
 	}
 
 	int Stock(eScroll id)
@@ -116,7 +116,7 @@ public class ScrollTests
 		hero.castCount = 1;
 		Pick(hero, eScroll.iron_golem_list);
 		Assert.Equal(new[] { enemy.GetPos() }, BattleScene.MarkedCells("hexScroll"));
-		BattleScene.Click(BattleScene.MarkerAt("hexScroll", enemy.GetPos()));
+		Fixture.Click(BattleScene.MarkerAt("hexScroll", enemy.GetPos()));
 		Assert.Equal(18, enemy.HP);
 		Assert.Equal(1, Stock(eScroll.iron_golem_list));
 		Assert.Equal(0, hero.castCount);
@@ -145,7 +145,7 @@ public class ScrollTests
 		Cast(hero, eScroll.fireball, enemy);
 		Assert.Equal(7, BattleScene.MarkedCells("hexScroll").Length);
 		Assert.Equal(30, enemy.HP);
-		BattleScene.Click(BattleScene.MarkerAt("hexScroll", enemy.GetPos()));
+		Fixture.Click(BattleScene.MarkerAt("hexScroll", enemy.GetPos()));
 		EngineHost.RunSeconds(6f);
 		Assert.Equal(new float[] { 23, 23, 30 }, new[] { enemy.HP, enemy2.HP, far.HP });
 		Assert.Equal(0, Stock(eScroll.fireball));
@@ -213,7 +213,7 @@ public class ScrollTests
 		Pick(hero, eScroll.iron_golem_list);
 		Assert.NotEmpty(BattleScene.MarkedCells("hexScroll"));
 		Assert.Null(BattleScene.MarkerAt("hexScroll", friend.GetPos()));
-		BattleScene.Click(friend.gameObject);
+		Fixture.Click(friend.gameObject);
 		Assert.Equal(30, friend.HP);
 		Assert.Equal(2, Stock(eScroll.iron_golem_list));
 		Assert.Equal(1, hero.castCount);
@@ -233,8 +233,8 @@ public class ScrollTests
 		Mission.AddScroll(eScroll.healing_50, 1);
 		Mission.AddScroll(eScroll.iron_golem_list, 2);
 		Assert.False(window.button.activeSelf);
-		BattleScene.Click(hero.gameObject);
-		BattleScene.Click(window.button);
+		Fixture.Click(hero.gameObject);
+		Fixture.Click(window.button);
 		Assert.True(window.window.activeSelf);
 		Assert.Equal(new[] { "iron_golem_list 2", "shield_50 1", "healing_50 4" }, Listed());
 		Assert.Empty(EngineHost.Errors());
@@ -252,9 +252,8 @@ public class ScrollTests
 			chest.scroll = eScroll.shield_50; chest.scrollCount = 2; chest.gold = 100;
 		});
 		int gold = Player.GetGold();
-		BattleScene.Click(u.gameObject);
-		BattleScene.Click(BattleScene.MarkerAt("hexMove", BattleScene.Cube(4, 2)));
-		BattleScene.Click(BattleScene.MarkerAt("hexMove", BattleScene.Cube(4, 2)));
+		Fixture.Click(u.gameObject);
+		BattleScene.Order("hexMove", BattleScene.Cube(4, 2));
 		EngineHost.RunSeconds(4f);
 		Assert.Equal(BattleScene.Cube(4, 2), u.GetPos());
 		Assert.True(chestUI.window.activeSelf);

@@ -5,6 +5,9 @@
 #pragma warning disable CS0067 // events the game subscribes to that nothing here raises (clicks, consent answers)
 public static class AdinCube
 {
+	// Not the SDK's: the host's new start of the program (EngineHost.Reset), where the SDK holds no banner and no ad.
+	internal static void Reset() { Banner.Hide(); Interstitial.Reset(); Rewarded.Reset(); }
+
 	public static void SetAndroidAppKey(string key) { }
 	public static void SetIOSAppKey(string key) { }
 
@@ -37,6 +40,7 @@ public static class AdinCube
 			AdinCubeInterstitialEventManager.RaiseOnAdCached();
 		}
 		public static bool IsReady() { return ready; }
+		internal static void Reset() { ready = false; }
 		public static void Show()
 		{
 			if(!ready) { AdinCubeInterstitialEventManager.RaiseOnError("NO_AD_AVAILABLE"); return; }
@@ -55,6 +59,7 @@ public static class AdinCube
 			AdinCubeRewardedEventManager.RaiseOnAdFetched();
 		}
 		public static bool IsReady() { return ready; }
+		internal static void Reset() { ready = false; }
 		public static void Show()
 		{
 			if(!ready) { AdinCubeRewardedEventManager.RaiseOnError("NO_AD_AVAILABLE"); return; }

@@ -48,6 +48,9 @@ namespace TapsellSDK
 		static readonly Dictionary<string, System.Action<string>> bannerHide = new Dictionary<string, System.Action<string>>();
 		static readonly HashSet<string> bannersShown = new HashSet<string>();
 
+		// Not the SDK's: the host's new start of the program (EngineHost.Reset).
+		internal static void Reset() { rewardListener = null; bannerHide.Clear(); bannersShown.Clear(); }
+
 		public static void initialize(string key) { }
 		public static string getVersion() { return "stand-in"; }
 		public static void setDebugMode(bool debug) { }

@@ -30,6 +30,11 @@ namespace StandIn
 			openedUrls.Clear();
 			quitRequested = false;
 			SceneActivated = null;
+			// The ad SDKs start again with the program (no banner up, no ad ready), and the random
+			// stream from one seed, so that a run does not depend on the runs before it or the clock.
+			AdinCube.Reset();
+			TapsellSDK.Tapsell.Reset();
+			UnityEngine.Random.InitState(0);
 		}
 
 		public static float deltaTime { get { return Loop.deltaTime; } set { Loop.deltaTime = value; } }
