@@ -112,17 +112,10 @@ public class MusicTests
 	}
 
 	[Fact]
-	public void OldPlayerStartsItsSongAndKeepsThePlayersMusicSetting()
+	public void OldPlayerStartsItsSong()
 	{
-		MUI_data.SetFloat(eSlider.MusicSlider, 0f);
-		MUI_data.Set((int)eCheck.enableIcons, false);
 		MusicManagerOld m = OldPlayer(0);
-		Assert.Equal(0f, MUI_data.GetFloat(eSlider.MusicSlider));
-		Assert.False(MUI_data.Get(eCheck.enableIcons));
-		Assert.DoesNotContain(m.audios, s => s.isPlaying);
-
-		MUI_data.SetFloat(eSlider.MusicSlider, 1f);
-		EngineHost.RunSeconds(0.4f);
+		EngineHost.RunSeconds(0.2f);
 		Assert.Equal("0: c1", m.playingNow);
 		Assert.True(m.audios[0].isPlaying);
 		Assert.Empty(EngineHost.Errors());

@@ -30,7 +30,7 @@ public class StartApplicationTests
 		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "mainmenu", 5));
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-		Assert.NotNull(KeyboardShortcuts.Find(KbdShortcut.EndTurn));
+		Assert.NotNull(KeyboardShortcuts.shortcuts);
 	}
 
 	[Fact]

@@ -21,26 +21,4 @@ public class KeyboardShortcuts
 			new KbdShortcutCode(KbdShortcut.Menu,             KeyCode.Escape,    false)
 		};
 	}
-
-	/// <summary>
-	/// The row bound to the shortcut, or null when it has none.
-	/// </summary>
-	public static KbdShortcutCode Find(KbdShortcut shortcut)
-	{
-		if(shortcuts == null)
-			Init();
-		for(int i = 0; i < shortcuts.Length; i++)
-			if(shortcuts[i].shortcut == shortcut)
-				return shortcuts[i];
-		return null;
-	}
-
-	/// <summary>
-	/// The key bound to the shortcut, or KeyCode.None.
-	/// </summary>
-	public static KeyCode GetKey(KbdShortcut shortcut)
-	{
-		KbdShortcutCode code = Find(shortcut);
-		return code != null ? code.key : KeyCode.None;
-	}
 }

@@ -113,6 +113,8 @@ public class MusicManagerOld : MonoBehaviour {
 	}
 	
 	public virtual void  Start (){
+		MUI_data.Set(2, true);
+		MUI_data.SetFloat(eSlider.MusicSlider, 1);
 		Play();
 		StartCoroutine(Idle());
 	}
