@@ -161,7 +161,7 @@ public class MainMenuTests
 	{
 		EngineHost.LoadScene("mainmenu");
 		EngineHost.Step(2);
-		Assert.Equal("Version 1.0\nLead your army across the hex fields.\nKeys: Enter ends the turn, Backspace undoes a move, Esc opens the menu.",
+		Assert.Equal("Version 1.0\nLead your army across the hex fields.",
 			menu.versionInfo.text);
 	}
 
