@@ -29,7 +29,7 @@ namespace UnityEngine
 				return dataPath;
 			}
 		}
-		public static void Quit() { StandIn.EngineHost.quitRequested = true; }
+		public static void Quit() { PlayerPrefs.Save(); StandIn.EngineHost.quitRequested = true; }
 		public static void OpenURL(string url) { StandIn.EngineHost.openedUrls.Add(url); }
 		/// <summary>As in Unity: told of every message the Debug class logs, as it is logged.</summary>
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
