@@ -34,6 +34,16 @@ public class StartApplicationTests
 	}
 
 	[Fact]
+	public void WithTheCloudOnTheStartLoadsTheCloudSaveScene()
+	{
+		CloudSave_Game.SetCloudEnabled(true);
+		EngineHost.LoadScene("start");
+		EngineHost.Step(10);
+		Assert.Equal("start", SceneManager.GetActiveScene().name);
+		Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "cloudsave", 5));
+	}
+
+	[Fact]
 	public void SteamBuildWithoutSteamStopsAtTheGateAndQuitsOnConfirm()
 	{
 		Platform.steam = true;

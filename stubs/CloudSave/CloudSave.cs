@@ -1,7 +1,7 @@
 // Stand-in for the cloud save and sign-in service (the CloudSave_* plug-in). The cloud is off and
-// nobody is signed in unless a test's own call signs an account in (CloudSave_UserSession.SignIn);
-// sending saves does nothing while the cloud is off. Its helpers (Base64, random strings) do their
-// real work.
+// nobody is signed in unless a test's own call turns the cloud on (CloudSave_Game.SetCloudEnabled)
+// or signs an account in (CloudSave_UserSession.SignIn); sending saves does nothing while the cloud
+// is off. Its helpers (Base64, random strings) do their real work.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -14,7 +14,11 @@ public static class CloudSave_Config
 
 public static class CloudSave_Game
 {
-	public static bool IsCloudEnabled() { return false; }
+	static bool cloudEnabled;
+
+	public static bool IsCloudEnabled() { return cloudEnabled; }
+	// Test hook: the cloud on or off (off again at each new start, EngineHost.Reset).
+	public static void SetCloudEnabled(bool enabled) { cloudEnabled = enabled; }
 }
 
 public class CloudSave_Controller
@@ -65,7 +69,16 @@ public static class CloudSave_Utils
 	}
 }
 
+// A tap (the Click that MUI_Input sends) flips the box and sends the new value to the function on the target.
 public class CloudSave_Checkbox : MonoBehaviour
 {
 	public bool isChecked;
+	public GameObject objectToCall;
+	public string functionToCall;
+
+	void Click()
+	{
+		isChecked = !isChecked;
+		if(objectToCall && functionToCall != string.Empty) objectToCall.SendMessage(functionToCall, isChecked);
+	}
 }

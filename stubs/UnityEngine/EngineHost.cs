@@ -30,10 +30,11 @@ namespace StandIn
 			openedUrls.Clear();
 			quitRequested = false;
 			SceneActivated = null;
-			// The ad SDKs start again with the program (no banner up, no ad ready), and the random
-			// stream from one seed, so that a run does not depend on the runs before it or the clock.
+			// The ad SDKs start again with the program (no banner up, no ad ready), the cloud off, and
+			// the random stream from one seed, so that a run does not depend on the runs before it or the clock.
 			AdinCube.Reset();
 			TapsellSDK.Tapsell.Reset();
+			CloudSave_Game.SetCloudEnabled(false);
 			UnityEngine.Random.InitState(0);
 		}
 
