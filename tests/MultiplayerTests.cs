@@ -172,6 +172,19 @@ public class MultiplayerTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AnObscuredValueDetectionLeavesTheMatchAndStopsTheDetectors()
+	{
+		AntiCheat.Initialize();
+		EngineHost.Build(() => Match(TwoSeats()));
+		StartMatch();
+		Assert.True(ObscuredCheatingDetector.SimulateDetection());
+		EngineHost.Step(1);
+		Assert.Equal("base_human", SceneManager.GetActiveScene().name);
+		Assert.False(SpeedHackDetector.IsRunning);
+		Assert.True(Fixture.Until(() => Sent("leave")));	// sent as the match object goes
+	}
+
+	[Fact]
 	public void OnIOSTheMatchRunsNoCheatDetectors()
 	{
 		AntiCheat.Initialize();
