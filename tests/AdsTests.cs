@@ -33,6 +33,7 @@ public class AdsTests : IDisposable
 	static void NewProgramStart()
 	{
 		Fixture.RemoveAdsUpgrade();
+		TapsellSDK.Tapsell.RegisterRewardedZone((string)typeof(AdsManager).GetField("tapsellZoneId_rewarded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));   // the ad server's rewarded zone
 		Fixture.NewPlayer();
 		Player.Init();
 	}

@@ -1,7 +1,8 @@
 // Stand-in for the Tapsell ad SDK (namespace TapsellSDK). Nothing is shown: an ad or banner asked
 // for is filled at once (the "available"/"filled" callback), and an ad shown closes at once and
-// reports to the reward listener that it was watched to the end and rewarded (the kind of a zone is
-// kept on the ad server, so every finished ad is reported so). An ad is shown at most once.
+// reports to the reward listener that it was watched to the end, and rewarded only if its zone is a
+// rewarded zone (kept on the ad server: the host registers it, RegisterRewardedZone). An ad is shown
+// at most once.
 using System.Collections.Generic;
 
 namespace TapsellSDK
@@ -47,9 +48,12 @@ namespace TapsellSDK
 		static int nextAdId = 1;
 		static readonly Dictionary<string, System.Action<string>> bannerHide = new Dictionary<string, System.Action<string>>();
 		static readonly HashSet<string> bannersShown = new HashSet<string>();
+		static readonly HashSet<string> rewardedZones = new HashSet<string>();
 
 		// Not the SDK's: the host's new start of the program (EngineHost.Reset).
-		internal static void Reset() { rewardListener = null; bannerHide.Clear(); bannersShown.Clear(); }
+		internal static void Reset() { rewardListener = null; bannerHide.Clear(); bannersShown.Clear(); rewardedZones.Clear(); }
+		// Not the SDK's: the host registers a zone that the ad server pays a reward for.
+		public static void RegisterRewardedZone(string zoneId) { rewardedZones.Add(zoneId); }
 
 		public static void initialize(string key) { }
 		public static string getVersion() { return "stand-in"; }
@@ -68,7 +72,7 @@ namespace TapsellSDK
 		{
 			if(ad == null || ad.shown) return;
 			ad.shown = true;
-			if(rewardListener != null) rewardListener(new TapsellAdFinishedResult { adId = ad.adId, zoneId = ad.zoneId, completed = true, rewarded = true });
+			if(rewardListener != null) rewardListener(new TapsellAdFinishedResult { adId = ad.adId, zoneId = ad.zoneId, completed = true, rewarded = rewardedZones.Contains(ad.zoneId) });
 		}
 
 		// A banner asked for is filled and shown at once; hiding it reports through its hide callback.
