@@ -112,6 +112,7 @@ public static class BattleScene
 		fight.enemyTurnText = Shown("enemyTurn").AddComponent<TextMesh>();
 		fight.hex = Marker("hex", "hexMove"); fight.hexAttack = Marker("hexAttack", "hexAttack");
 		fight.hexHeal = Marker("hexHeal", "hexHeal"); fight.hexJoin = Marker("hexJoin", "hexJoin");
+		fight.hexJoin.SetActive(false); // a template, as the scene holds it: the game shows its copies
 		fight.hexSelect = Shown("hexSelect"); fight.hexRange = Shown("hexRange");
 		fight.arrowMove = new GameObject[] { Shown("arrow1"), Shown("arrow2"), Shown("arrow3") };
 		Button(fight.endTurnButton, fight.gameObject, "EndTurn");

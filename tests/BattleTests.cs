@@ -72,27 +72,28 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void AUnitJoinsAWoundedUnitOfItsKind()
+	public void AJoinMarkerStandsOnlyOnAWoundedUnitOfItsKindInReachAndJoinsThem()
 	{
-		Unit a = null, b = null;
+		Unit a = null, b = null, other = null, far = null;
 		BattleScene.Build(more: () => {
 			GameObject infantry = BattleScene.UnitPrefab("Infantry");
 			a = BattleScene.Add(infantry, eParty.player, 2, 2);
 			b = BattleScene.Add(infantry, eParty.player, 3, 2);
+			BattleScene.Add(infantry, eParty.player, 1, 2);
+			other = BattleScene.Add(BattleScene.UnitPrefab("Archer", range: 3), eParty.player, 2, 3);
+			far = BattleScene.Add(infantry, eParty.player, 14, 14);
 		});
 		a.Hit(20, null, null, false);
-		b.Hit(10, null, null, false);
-		Assert.True(b.CanJoin(a));
+		foreach (Unit u in new[] { b, other, far }) u.Hit(10, null, null, false);
 		Fixture.Click(a.gameObject);
-		// The game shows no join markers of its own (BuildHexesJoin is empty); the scene's marker is put on b.
-		BattleScene.fight.hexJoin.SetActive(true);
-		BattleScene.fight.hexJoin.transform.position = b.transform.position;
+		Assert.Equal(new[] { Cube(3, 2) }, BattleScene.MarkedCells("hexJoin"));
 		BattleScene.Order("hexJoin", Cube(3, 2));
 		EngineHost.Step(3);
 		Assert.Equal(3, b.count);
 		Assert.Equal(30, b.HP);
 		Assert.False(a);
-		Assert.Equal(1, UnitManager.CountUnits(eParty.player));
+		Assert.Empty(BattleScene.MarkedCells("hexJoin"));
+		Assert.Empty(EngineHost.Errors());
 	}
 
 	[Fact]

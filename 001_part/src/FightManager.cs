@@ -875,6 +875,37 @@ public class FightManager : MonoBehaviour
 
   public void BuildHexesJoin()
   {
+    // Join markers are made from the template on each build (ClearHexes destroys them): one on each
+    // unit of the selected unit's party that it reaches this turn, beside its hex or beside a hex
+    // it can move to, and that can take it in (CanJoin). Same ownership and turn check as
+    // CommandMove.
+    if (!selected || !selected.CanDoSomething() || !Party.IsLocalPlayerParty(selected) ||
+        (MultiplayerGame.instance && !MultiplayerMission.IsCurrentTurnOfLocalPlayer()))
+      return;
+    Vector3[] posArr = Map.HexesToMove(selected.GetPos(), selected.type, selected.MoveRange(), selected.party,
+      selected);
+    System.Collections.Generic.List<GameObject> list = new System.Collections.Generic.List<GameObject>();
+    if (hexesJ != null)
+      list.AddRange(hexesJ);
+    foreach (Unit u in UnitManager.GetUnits(selected.party))
+    {
+      if (u == selected || !u.CanJoin(selected))
+        continue;
+      bool reach = Map.Distance(selected.GetPos(), u.GetPos()) == 1;
+      for (int i = 0; !reach && posArr != null && i < posArr.Length; i++)
+        reach = Map.Distance(posArr[i], u.GetPos()) == 1;
+      if (!reach)
+        continue;
+      GameObject h = (GameObject) Instantiate(hexJoin, Map.Cube2World(u.GetPos()), hexJoin.transform.rotation);
+      Vector3 tmp = h.transform.position;
+      tmp.y = Map.GetH(tmp) + 1.1f;
+      h.transform.position = tmp;
+      h.tag = "hexJoin";
+      h.SetActive(true);
+      list.Add(h);
+    }
+
+    hexesJ = list.ToArray();
   }
 
   public void BuildHexesMoveHeal()
