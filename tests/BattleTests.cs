@@ -218,6 +218,22 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AnAIHealerWithNoWoundedAllyWalksTowardTheNearestUnit()
+	{
+		Unit ally = null, healer = null;
+		BattleScene.Build(more: () => {
+			BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 1, 14);
+			ally = BattleScene.Add(BattleScene.UnitPrefab("Orc"), eParty.enemy, 4, 2);
+			healer = BattleScene.Add(BattleScene.UnitPrefab("Shaman", attack: -4, count: 1, move: 2), eParty.enemy, 14, 2);
+		});
+		ally.SetAIsetting(eAIType.PassTurn);
+		Fixture.Click(BattleScene.newTurnButton);
+		BattleScene.NextTurn();
+		Assert.Equal(Cube(12, 2), healer.GetPos());
+		Assert.Empty(EngineHost.Errors());
+	}
+
+	[Fact]
 	public void AnEnemyOutOfReachIsAttackedAfterAWalkAndAMoveCanBeUndone()
 	{
 		Unit u = null, enemy = null;

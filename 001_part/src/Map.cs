@@ -392,8 +392,9 @@ public class Map : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Path distance labels from pos, ignoring units: the start gets 1, every other reachable cell
-	/// 1 plus the move cost of the cheapest way there, and unreachable cells 0. Read with GetLabel.
+	/// Path distance labels from pos, ignoring units: every reachable cell but the start gets 1 plus
+	/// the move cost of the cheapest way there; the start and unreachable cells get 0. Read with
+	/// GetLabel.
 	/// </summary>
 	public static void FillLabelsNoUnits(Vector3 pos, eUnitType type, bool flying)
 	{
@@ -413,7 +414,7 @@ public class Map : MonoBehaviour
 		{
 			if (d > dist[c])
 				continue;
-			labels[c] = d + 1;
+			labels[c] = c == s ? 0 : d + 1;
 			for (int k = 0; k < 6; k++)
 			{
 				int nb = Neighbour(c, k);
