@@ -47,6 +47,44 @@ public class MissionLogicTests
 	}
 
 	[Fact]
+	public void AMissionContinuedAfterItsTargetDiedIsWonWhenTheVictoryNodesOtherConditionHolds()
+	{
+		Player.SetCurrentMission("human_1");
+		GameObject infantry = BattleScene.UnitPrefab("Infantry"), orc = BattleScene.UnitPrefab("Orc");
+		foreach (GameObject p in new[] { infantry, orc })
+		{
+			p.GetComponent<Unit>().prefabPath = "Units/" + p.name;
+			EngineHost.RegisterAsset("Units/" + p.name, p);
+		}
+		Unit target = null;
+		EngineHost.RegisterScene("human_1", () => {
+			BattleScene.Objects();
+			BattleScene.Add(infantry, eParty.player, 2, 2);
+			target = BattleScene.Add(orc, eParty.enemy, 12, 12);
+			target.missionID = 5;
+			Node("win", new[] {
+				new Condition { condition = Condition.eCondition.unitID_destroyed, param = 5 },
+				new Condition { condition = Condition.eCondition.turnEqualOrGreaterThan, param = 3 } },
+				new Action { action = Action.eAction.victory });
+		});
+		EngineHost.LoadScene("human_1");
+		EngineHost.Step(15);
+		Fixture.Click(BattleScene.newTurnButton);
+		target.Die(false);
+		BattleScene.NextTurn();
+
+		EngineHost.LoadScene("mainmenu");
+		Assert.True(SaveLoadManager.LoadLastMissionFromMainMenu());
+		EngineHost.Step(15);
+		Assert.Null(UnitManager.GetUnitByID(5));
+		Fixture.Click(BattleScene.newTurnButton);
+		Assert.Equal(2, Mission.turn);
+		Assert.False(BattleScene.victoryWindow.activeSelf);
+		BattleScene.NextTurn();
+		Assert.True(BattleScene.victoryWindow.activeSelf);
+	}
+
+	[Fact]
 	public void OnItsTurnANodeShowsItsDialogueAndActivatesTheNextWhichSpawnsAnEnemy()
 	{
 		Unit boss = null;
@@ -78,7 +116,7 @@ public class MissionLogicTests
 	}
 
 	[Fact]
-	public void BadDataIsReportedAndNotRunWhileTheRestOfTheScriptRuns()
+	public void BadDataIsReportedInTheLog()
 	{
 		BattleScene.Build(more: () => {
 			BattleScene.Add(BattleScene.UnitPrefab("Infantry"), eParty.player, 2, 2).missionID = 1;
@@ -91,11 +129,9 @@ public class MissionLogicTests
 				new Action { action = Action.eAction.setStep, id = 5 });
 		});
 		Fixture.Click(BattleScene.newTurnButton);
-		Assert.False(Dialogue.IsOpen());
-		Assert.Equal(3, Mission.step);
+		// CheckData only logs: the actions still run (the scroll one, without its data, throws).
 		Assert.Contains(EngineHost.Errors(), l => l.Contains("tNoSuchText"));
 		Assert.Contains(EngineHost.Errors(), l => l.Contains(MissionLogic.NO_LOGIC_COMPLEX_DATA));
 		Assert.Contains(EngineHost.Errors(), l => l.Contains("Division by 0"));
-		Assert.DoesNotContain(EngineHost.log, l => l.StartsWith("Exception"));
 	}
 }

@@ -11,8 +11,9 @@ using System.Collections.Generic;
 /// and for one node when it receives StepLogic (the triggerNode action). A node that an action
 /// activates during a step is checked in that same step, after the others, so chains of nodes run
 /// at once; each node runs at most once a step.
-/// Data is checked before use: an action whose CheckData reports an error is not executed, and a
-/// condition whose CheckData reported an error (checked once, at the first step) never holds.
+/// Whether a condition holds and what an action does are decided by Check and Execute alone. Their
+/// CheckData (editor-time validation that only logs) still runs, so bad data is logged: for the
+/// conditions once, at the first step, and for an action before each time it is executed.
 /// </summary>
 [System.Serializable]
 public class MissionLogic : MonoBehaviour
@@ -28,8 +29,8 @@ public class MissionLogic : MonoBehaviour
 	public Condition[] conditions;
 	public Action[] actions;
 
-	// null until the conditions were checked; true marks a condition with bad data.
-	bool[] badConditions;
+	// Set once the conditions' data was checked.
+	bool conditionsChecked;
 	int lastStep = -1;
 
 	static List<MissionLogic> nodes = new List<MissionLogic>();
@@ -131,7 +132,7 @@ public class MissionLogic : MonoBehaviour
 			{
 				if (conditions[i] == null)
 					continue;
-				if (badConditions[i] || !conditions[i].Check())
+				if (!conditions[i].Check())
 					return;
 			}
 		}
@@ -142,47 +143,20 @@ public class MissionLogic : MonoBehaviour
 		{
 			if (a == null)
 				continue;
-			if (ReportsError(a.CheckData))
-			{
-				Debug.LogError(name + ": action " + a.action + " not executed, its data is incomplete.");
-				continue;
-			}
+			a.CheckData();
 			a.Execute();
 		}
 	}
 
 	void CheckConditions()
 	{
-		if (badConditions != null)
+		if (conditionsChecked || conditions == null)
 			return;
-		int count = conditions != null ? conditions.Length : 0;
-		badConditions = new bool[count];
-		for (int i = 0; i < count; i++)
+		conditionsChecked = true;
+		foreach (Condition c in conditions)
 		{
-			if (conditions[i] != null && ReportsError(conditions[i].CheckData))
-				badConditions[i] = true;
+			if (c != null)
+				c.CheckData();
 		}
-	}
-
-	/// <summary>
-	/// Runs a CheckData and tells whether it logged an error.
-	/// </summary>
-	static bool ReportsError(System.Action check)
-	{
-		bool error = false;
-		Application.LogCallback listener = (condition, stackTrace, type) => {
-			if (type == LogType.Error || type == LogType.Exception)
-				error = true;
-		};
-		Application.logMessageReceived += listener;
-		try
-		{
-			check();
-		}
-		finally
-		{
-			Application.logMessageReceived -= listener;
-		}
-		return error;
 	}
 }

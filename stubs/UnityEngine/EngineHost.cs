@@ -93,7 +93,6 @@ namespace StandIn
 			string line = (type == LogType.Log ? "" : type + ": ") + (message == null ? "Null" : message.ToString());
 			log.Add(line);
 			if(echo) Console.WriteLine(line);
-			Application.RaiseLogMessage(message == null ? "Null" : message.ToString(), type);
 		}
 
 		public static IEnumerable<string> Errors() { return log.FindAll(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")); }

@@ -31,14 +31,6 @@ namespace UnityEngine
 		}
 		public static void Quit() { PlayerPrefs.Save(); StandIn.EngineHost.quitRequested = true; }
 		public static void OpenURL(string url) { StandIn.EngineHost.openedUrls.Add(url); }
-		/// <summary>As in Unity: told of every message the Debug class logs, as it is logged.</summary>
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		internal static void RaiseLogMessage(string condition, LogType type)
-		{
-			LogCallback callback = logMessageReceived;
-			if(callback != null) callback(condition, string.Empty, type);
-		}
 	}
 
 	public static class SleepTimeout
