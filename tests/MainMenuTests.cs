@@ -238,4 +238,61 @@ public class MainMenuTests
 			}
 			finally { Platform.google = false; MultiplayerWWW.serverUrl = url; }
 	}
+
+	[Fact]
+	public void TheCreditsOpenAndADragScrollsTheirTextNoFartherThanTheScrollsSize()
+	{
+		EngineHost.LoadScene("mainmenu");
+		GameObject credits = null, open = null;
+		EngineHost.Build(() =>
+		{
+			// The credits window: an anchor holding the scrolled text and its background, 20 tall.
+			credits = new GameObject("credits");
+			credits.SetActive(false);
+			menu.creditsAnchor = new GameObject("anchor");
+			menu.creditsAnchor.AddComponent<MUI_Anchor>();
+			menu.creditsAnchor.transform.parent = credits.transform;
+			menu.creditsAnchorTop = new GameObject("anchorTop");
+			menu.creditsAnchorTop.transform.position = new Vector3(0, 5, 0);
+			menu.creditsScroller = new GameObject("scroller");
+			menu.creditsScroller.AddComponent<MUI_Scroll>();
+			menu.creditsScroller.transform.parent = menu.creditsAnchor.transform;
+			menu.creditsText = Label("creditsText", "", menu.creditsScroller.transform);
+			menu.creditsText.gameObject.AddComponent<MeshRenderer>();
+			menu.creditsBkg = new GameObject("creditsBkg");
+			menu.creditsBkg.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, 1, 0) } };
+			menu.creditsBkg.AddComponent<MeshRenderer>();
+			menu.creditsBkg.transform.parent = menu.creditsScroller.transform;
+			menu.creditsBkg.transform.localScale = new Vector3(1, 10, 1);
+			// Its button shows the window, then lays the credits out.
+			open = new GameObject("openCredits");
+			open.AddComponent<MUI_click_ShowObject>().objectToShow = credits;
+			MUI_click_CallFunction_OpenUrl call = open.AddComponent<MUI_click_CallFunction_OpenUrl>();
+			call.objectToCall = menu.gameObject;
+			call.functionToCall = "UpdateCreditsText";
+		});
+		EngineHost.Step(2);
+		Fixture.Click(open);
+		Assert.True(credits.activeSelf);
+		Assert.Equal("Credits\n\nThanks for playing!", menu.creditsText.text);
+		Transform text = menu.creditsText.transform;
+		float top = text.position.y, scale = menu.creditsAnchor.transform.localScale.y;
+		float size = menu.creditsScroller.GetComponent<MUI_Scroll>().size.y;
+		Assert.True(size > 20);
+
+		// The user drags the credits up: 20 pixels, then far past their end.
+		Input.pointerObject = menu.creditsBkg;
+		Input.mousePosition = new Vector3(600, 100, 0);
+		Input.SetMouseButton(0, true);
+		EngineHost.Step(1);
+		Input.mousePosition = new Vector3(600, 120, 0);
+		EngineHost.Step(1);
+		Assert.Equal(20 * scale, text.position.y - top, 3);
+		Input.mousePosition = new Vector3(600, 900, 0);
+		EngineHost.Step(1);
+		Input.SetMouseButton(0, false);
+		EngineHost.Step(2);
+		Assert.Equal(size * scale, text.position.y - top, 3);
+		Assert.Empty(EngineHost.Errors());
+	}
 }
