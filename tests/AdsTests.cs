@@ -202,4 +202,32 @@ public class AdsTests : IDisposable
 		Assert.False(AdsManager.ShowFullScreen());
 		Assert.True(AdsManager.CanShowNextVideoReward());
 	}
+
+	[Theory]
+	[InlineData(false, 1)]
+	[InlineData(true, 0)]
+	public void LeavingAFinishedMissionShowsOneInterstitialUnlessAdsAreRemoved(bool removedAds, int interstitials)
+	{
+		if (removedAds) Player.AddUpgrade(eUpgrade.removeAds);
+		BuildAdsManager();
+		MinutesPass(3.1);   // past the first delay
+		GameObject back = null;
+		EngineHost.Build(() =>
+		{
+			// The mission's end: the victory window's way out goes back to the base or the map.
+			UI_Victory end = new GameObject("Victory").AddComponent<UI_Victory>();
+			end.victoryWindow = new GameObject("VictoryWindow");
+			back = new GameObject("back");
+			back.transform.parent = end.victoryWindow.transform;
+			back.AddComponent<SetupBaseScene>();
+			back.AddComponent<LoadSceneButton>();
+		});
+		EngineHost.Step(2);
+		UI_Victory.Victory();
+		EngineHost.Step(1);
+		Assert.Empty(EngineHost.log.FindAll(l => l == "Ads: OnAdinCubeInterstitialShown"));
+		Fixture.Click(back);
+		Assert.True(back == null);
+		Assert.Equal(interstitials, EngineHost.log.FindAll(l => l == "Ads: OnAdinCubeInterstitialShown").Count);
+	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// when it was played at its own difficulty or harder, the mission's scrolls, the save) and shows
 /// the victory window with the mission's stars; Defeat shows the defeat window; FinishTutorial
 /// shows the victory window with the given text (the tutorial saves its own completion). A
-/// mission ends once: later calls do nothing.
+/// mission ends once: later calls do nothing. Leaving a finished mission (its scene ends) asks
+/// AdsManager for an interstitial.
 /// </summary>
 [System.Serializable]
 public class UI_Victory : MonoBehaviour
@@ -31,6 +32,8 @@ public class UI_Victory : MonoBehaviour
 	public virtual void OnDestroy()
 	{
 		if (instance == this) instance = null;
+		// Leaving a finished mission is the interstitial's place; AdsManager's delays and remove-ads decide.
+		if (shown) AdsManager.ShowFullScreen();
 	}
 
 	public static bool IsDefeatVisible()
