@@ -11,8 +11,8 @@ public class MergeMesh : MonoBehaviour
 {
 	/// <summary>
 	/// Builds one mesh of every child MeshFilter's mesh, its vertices and normals carried into
-	/// this object's space, and gives this object's renderer the first child material when it
-	/// has none.
+	/// this object's space, with one sub-mesh for each distinct child material, and gives this
+	/// object's renderer those materials in that order.
 	/// </summary>
 	public virtual void MergeMeshNow()
 	{
@@ -24,8 +24,8 @@ public class MergeMesh : MonoBehaviour
 		List<Vector3> vertices = new List<Vector3>();
 		List<Vector3> normals = new List<Vector3>();
 		List<Vector2> uv = new List<Vector2>();
-		List<int> triangles = new List<int>();
-		Material material = null;
+		List<List<int>> triangles = new List<List<int>>();
+		List<Material> materials = new List<Material>();
 
 		foreach (Component c in GetComponentsInChildren(typeof(MeshFilter), true))
 		{
@@ -41,11 +41,20 @@ public class MergeMesh : MonoBehaviour
 				normals.Add(i < m.normals.Length ? transform.InverseTransformDirection(ct.TransformDirection(m.normals[i])) : Vector3.up);
 				uv.Add(i < m.uv.Length ? m.uv[i] : Vector2.zero);
 			}
-			foreach (int index in m.triangles)
-				triangles.Add(first + index);
 			Renderer r = (Renderer)mf.GetComponent(typeof(Renderer));
-			if (!material && r)
-				material = r.sharedMaterial;
+			for (int s = 0; s < m.subMeshCount; s++)
+			{
+				Material material = r ? r.sharedMaterials[s] : null;
+				int sub = materials.IndexOf(material);
+				if (sub < 0)
+				{
+					sub = materials.Count;
+					materials.Add(material);
+					triangles.Add(new List<int>());
+				}
+				foreach (int index in m.GetTriangles(s))
+					triangles[sub].Add(first + index);
+			}
 		}
 
 		Mesh merged = new Mesh();
@@ -53,9 +62,11 @@ public class MergeMesh : MonoBehaviour
 		merged.vertices = vertices.ToArray();
 		merged.normals = normals.ToArray();
 		merged.uv = uv.ToArray();
-		merged.triangles = triangles.ToArray();
+		merged.subMeshCount = triangles.Count;
+		for (int s = 0; s < triangles.Count; s++)
+			merged.SetTriangles(triangles[s], s);
 		own.mesh = merged;
-		if (ownRenderer && !ownRenderer.sharedMaterial)
-			ownRenderer.sharedMaterial = material;
+		if (ownRenderer)
+			ownRenderer.sharedMaterials = materials.ToArray();
 	}
 }

@@ -1,8 +1,9 @@
 // Engine stand-in for rendering: plain data holders, nothing is drawn. Renderer (with Unity's
 // per-renderer material copy on `material`), Material and Shader properties (global ones kept),
-// Texture/Texture2D with readable pixels, RenderTexture, Camera, Light, RenderSettings, Mesh and
-// MeshFilter, colliders and Gizmos.
+// Texture/Texture2D with readable pixels, RenderTexture, Camera, Light, RenderSettings, Mesh (with
+// sub-meshes, one a material of its renderer) and MeshFilter, colliders and Gizmos.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -67,6 +68,13 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material sharedMaterial;
 		[System.NonSerialized] bool ownMaterial;
+		Material[] moreMaterials = new Material[0];
+		/// <summary>One material a sub-mesh: sharedMaterial is the first.</summary>
+		public Material[] sharedMaterials
+		{
+			get { Material[] all = new Material[moreMaterials.Length + 1]; all[0] = sharedMaterial; moreMaterials.CopyTo(all, 1); return all; }
+			set { sharedMaterial = value.Length > 0 ? value[0] : null; ownMaterial = false; moreMaterials = value.Skip(1).ToArray(); }
+		}
 		public Material material
 		{
 			get
@@ -113,7 +121,16 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public Vector2[] uv2 = new Vector2[0];
 		public Color[] colors = new Color[0];
-		public int[] triangles = new int[0];
+		int[][] subMeshes = { new int[0] };
+		/// <summary>Every sub-mesh's triangles in turn; setting them makes one sub-mesh.</summary>
+		public int[] triangles { get { return subMeshes.SelectMany(t => t).ToArray(); } set { subMeshes = new[] { value }; } }
+		public int subMeshCount
+		{
+			get { return subMeshes.Length; }
+			set { int n = subMeshes.Length; System.Array.Resize(ref subMeshes, value); for(int i = n; i < value; i++) subMeshes[i] = new int[0]; }
+		}
+		public void SetTriangles(List<int> t, int submesh) { subMeshes[submesh] = t.ToArray(); }
+		public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
 		public int vertexCount { get { return vertices.Length; } }
 		// Bounds set by the game hold until Clear; else they follow the vertices.
 		[System.NonSerialized] Bounds? setBounds;
