@@ -20,13 +20,13 @@ public class AdsTests : IDisposable
 		GameConfig.ReloadLocalValues();
 		Trl.SetLanguage("en");
 		Platform.android = true;
-		Platform.linuxStandalone = false;
+		Platform.winStandalone = false;
 	}
 
 	public void Dispose()
 	{
 		Platform.android = false;
-		Platform.linuxStandalone = true;
+		Platform.winStandalone = true;
 	}
 
 	// The profile as the program reads it at start; the build's upgrades hold remove-ads.

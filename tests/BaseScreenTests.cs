@@ -332,7 +332,7 @@ public class BaseScreenTests : IDisposable
 			steamOnly = new GameObject("steamOnly");
 			steamOnly.AddComponent<PlatformCondition>();
 			PlatformCondition c = (notSteam = new GameObject("notSteam")).AddComponent<PlatformCondition>();
-			c.showIfLinuxSteam = false; c.destroyIfNotShow = true;
+			c.showIfWindowsSteam = false; c.destroyIfNotShow = true;
 			(dwarfOnly = new GameObject("dwarfOnly")).AddComponent<GameRacesCondition>().showIfAllRaces = false;
 			(withBase = new GameObject("withBase")).AddComponent<OnlyWhenHaveBase>();
 			(unlockGreen = new GameObject("unlockGreen")).AddComponent<UnlockRaceButton>();

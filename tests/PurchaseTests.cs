@@ -26,7 +26,7 @@ public class PurchaseTests : IDisposable
 
 	public void Dispose()
 	{
-		Platform.linuxStandalone = true;
+		Platform.winStandalone = true;
 		Platform.cafeBazaar = Platform.amazon = Platform.iOS = false;
 	}
 
@@ -68,7 +68,7 @@ public class PurchaseTests : IDisposable
 	[Fact]
 	public void PriceLabelsShowTheStorePricesAfterInitialisation()
 	{
-		Platform.linuxStandalone = false;
+		Platform.winStandalone = false;
 		Platform.cafeBazaar = true;
 		TextMesh[] prices = BuildShop(IAPSku.sku_hexheroes_gems_5, IAPSku.sku_hexheroes_remove_ads);
 		Assert.Equal("$0.99", prices[0].text);
@@ -165,7 +165,7 @@ public class PurchaseTests : IDisposable
 	[Fact]
 	public void AManualRestoreEndsAndClosesTheRestoringWindow()
 	{
-		Platform.linuxStandalone = false;
+		Platform.winStandalone = false;
 		Platform.iOS = true;
 		BuildShop();
 		Assert.True(iap.CanShowManualRestoreButton());

@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Build flags: which store, device and race set this build is for. This build is a Linux desktop
-/// standalone with every race. The flags are plain statics, so a test can describe another
-/// platform (Android for the ads, Steam for the start gate).
+/// Build flags: which store, device and race set this build is for. This build is a Windows
+/// standalone, neither Steam nor Facebook, with every race. The flags are plain statics, so a
+/// test can describe another platform (Android for the ads, Steam for the start gate).
 /// </summary>
 public class Platform
 {
@@ -22,9 +22,9 @@ public class Platform
 	[System.NonSerialized] public static bool webGL = false;
 	[System.NonSerialized] public static bool winPhone = false;
 	[System.NonSerialized] public static bool winStore = false;
-	[System.NonSerialized] public static bool winStandalone = false;
+	[System.NonSerialized] public static bool winStandalone = true;
 	[System.NonSerialized] public static bool macOsStandalone = false;
-	[System.NonSerialized] public static bool linuxStandalone = true;
+	[System.NonSerialized] public static bool linuxStandalone = false;
 	[System.NonSerialized] public static bool keyboardAvailable = true;
 
 	// features
