@@ -55,6 +55,31 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void WithMoreEnemiesInReachThanAttackMarkersTheMarkersAllStandOnTargets()
+	{
+		Unit archer = null;
+		BattleScene.Build(more: () => {
+			archer = BattleScene.Add(BattleScene.UnitPrefab("Archer", range: 12), eParty.player, 2, 2);
+			GameObject orc = BattleScene.UnitPrefab("Orc", count: 1);
+			for (int i = 0; i < 36; i++) BattleScene.Add(orc, eParty.enemy, 5 + i % 6, 2 + i / 6);
+		});
+		Fixture.Click(archer.gameObject);
+		Vector3[] marked = BattleScene.MarkedCells("hexAttack");
+		Assert.Equal(32, marked.Length);
+		Assert.All(marked, c => Assert.NotNull(UnitManager.GetUnitAt(c)));
+		Assert.Empty(EngineHost.Errors());
+	}
+
+	[Fact]
+	public void UnitDataGivesTheUnitOfAPrefabUnderUnits()
+	{
+		EngineHost.RegisterAsset("Units/Unit_Catapult", BattleScene.UnitPrefab("Catapult"));
+		UnitData.prefab = null;
+		Assert.Equal("Catapult", UnitData.GetUnit(0).uName);
+		Assert.Null(UnitData.GetUnit(3));
+	}
+
+	[Fact]
 	public void AHealerHealsAWoundedFriend()
 	{
 		Unit healer = null, friend = null;

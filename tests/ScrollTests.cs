@@ -153,6 +153,22 @@ public class ScrollTests
 	}
 
 	[Fact]
+	public void TheFireTemplesRainTakesTheRemoteFlagItIsGiven()
+	{
+		Unit hero = null, enemy = null;
+		Scene(() => {
+			hero = Hero();
+			enemy = BattleScene.Add(BattleScene.UnitPrefab("Orc"), eParty.enemy, 5, 2);
+		});
+		// A remote rain only shows: the side that cast it sends the hits.
+		hero.TempleOfFireScript(hero, ScrollsParam.Get(eScroll.fireball), enemy.transform.position, 100, 1, true);
+		Assert.True(EngineHost.RunUntil(() => Missile.HaveActiveMissiles(), 100));
+		EngineHost.RunSeconds(6f);
+		Assert.Equal(30, enemy.HP);
+		Assert.Empty(EngineHost.Errors());
+	}
+
+	[Fact]
 	public void AShieldOnAFriendHalvesTheDamageItTakesUntilItsTurnsEnd()
 	{
 		Unit hero = null, friend = null, enemy = null;

@@ -2093,7 +2093,7 @@ public class Unit : MonoBehaviour
             yield break;
         }
         yield
-            return StartCoroutine(ScrollManager.GetInstance().DeployRangeSpell(caster, param, pos, 100, 1337, false));
+            return StartCoroutine(ScrollManager.GetInstance().DeployRangeSpell(caster, param, pos, damage, rseed, remote));
     }
 
     public void CastDirectSpellOnTarget(Unit target, eScroll spell) {

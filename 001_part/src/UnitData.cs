@@ -36,7 +36,7 @@ using UnityEngine;
 		prefab = new GameObject[UnitPrefabName.Length];
 		for(var i = 0; i < UnitPrefabName.Length; ++i)
 		{
-			prefab[i] = Resources.Load("Resources/Units/" + UnitPrefabName[i]) as GameObject;
+			prefab[i] = Resources.Load("Units/" + UnitPrefabName[i]) as GameObject;
 		}			
 	}
 }
