@@ -239,6 +239,35 @@ public class MultiplayerTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AScrolledPlayerListShowsTheNextPlayersAndRefreshesEachPingInItsRow()
+	{
+		UI_Multiplayer_Players list = null;
+		TextMesh[] names = null, pings = null;
+		EngineHost.Build(() =>
+		{
+			Match(Seat(0, 100, "Me"), Seat(1, 200, "A"), Seat(2, 300, "B"), Seat(3, 400, "C"));
+			list = new GameObject("Players").AddComponent<UI_Multiplayer_Players>();
+			names = list.playersNames = new[] { Fixture.Text("name0", list.transform), Fixture.Text("name1", list.transform) };
+			pings = list.playersPingTexts = new[] { Fixture.Text("ping0", list.transform), Fixture.Text("ping1", list.transform) };
+			list.playersBanButtons = new[] { new GameObject("ban0"), new GameObject("ban1") };
+			list.buttonClose = new GameObject("close");
+			list.buttonClose.AddComponent<MUI_click_ShowObject>();
+			list.buttonScrollPrev = new GameObject("prev");
+			list.buttonScrollNext = Fixture.Button("next", list.gameObject, "OnScrollNext");
+		});
+		server.Post(match, 2, "rtt 90");
+		server.Post(match, 3, "rtt 400");
+		Assert.True(Fixture.Until(() => pings[1].text == "90 ms"));
+
+		list.buttonScrollNext.SendMessage("Click");
+		Assert.Equal(new[] { "B", "C" }, names.Select(n => n.text));
+		EngineHost.RunSeconds(1.5f); // the next ping refresh
+		Assert.Equal(new[] { "90 ms", "400 ms" }, pings.Select(p => p.text));
+		Assert.False(list.buttonScrollNext.activeSelf);
+		Assert.Empty(EngineHost.Errors());
+	}
+
+	[Fact]
 	public void LeavingAStartedMatchAsksWithThePenaltyTextAndGoesBackToTheBase()
 	{
 		GameObject menu = null, confirm = null;
