@@ -189,7 +189,8 @@ public class MusicManagerOld : MonoBehaviour {
 		foreach (AudioSource audio in instance.audios){
 			if (audio) audio.Stop();
 		}
-		// A pending PlayPhrase sees this flag and schedules no further step.
+		// A pending PlayPhrase or PlayNextPhrase is cancelled; Idle's PlayCurrent starts again.
+		CancelInvoke();
 		playing = false;
 	}
 	

@@ -26,6 +26,7 @@ using UnityEngine;
 	
 	public virtual void Print()
 	{
+		color = Party.GetIconColor((int)unit.party, unit.hero);
 		if(unit.CanDoSomething())
 			bkg.GetComponent<Renderer>().material.SetColor("_Color1", color);
 		else bkg.GetComponent<Renderer>().material.SetColor("_Color1", new Color(0.6f,0.6f,0.6f));

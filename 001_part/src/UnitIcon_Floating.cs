@@ -92,6 +92,7 @@ using UnityEngine;
 		//цвет иконки обновляется только для юнитов игрока
 		if(Party.IsLocalPlayerParty(_unit))
 		{
+			color = Party.GetIconColor((int)_unit.party, _unit.hero);
 			if(_unit.CanDoSomething())
 				transform.GetComponent<Renderer>().material.SetColor("_Color1", color);
 			else transform.GetComponent<Renderer>().material.SetColor("_Color1", new Color(0.6f,0.6f,0.6f));		

@@ -360,8 +360,9 @@ using UnityEngine;
         	return;
 		}
 		
-        //set new mesh
-        filter.mesh = new Mesh();
+        //set new mesh once; later builds clear and refill it
+        if (mesh == null)
+            filter.mesh = new Mesh();
         mesh = filter.sharedMesh;
         mesh.Clear();
  
