@@ -498,9 +498,9 @@ using System.Collections;
 		
 		// FindObjectsOfTypeAll also returns inactive objects, so hidden screens are retranslated
 		// too.
-		var trans = (ey[]) Resources.FindObjectsOfTypeAll(typeof(ey));
+		var trans = (MUI_text_translate[]) Resources.FindObjectsOfTypeAll(typeof(MUI_text_translate));
 		Debug.Log("Set Language " + lan + "  tran len: " + trans.Length);
-		foreach(ey tran in trans)
+		foreach(MUI_text_translate tran in trans)
 			tran.Translate();
 
 		if(GameConfig.instance)

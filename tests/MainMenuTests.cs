@@ -65,7 +65,7 @@ public class MainMenuTests
 		menu.selectRaceText = Label("selectRaceText", "", chooseRace.transform);
 		exit = Button("exit", "OnExit");
 		exitLabel = Label("exitText", "tMainMenuExit", exit.transform);
-		exitLabel.gameObject.AddComponent<ey>();
+		exitLabel.gameObject.AddComponent<MUI_text_translate>();
 		formatLabel = Label("formatLabel", "tAppUpdateAvailableInfo");
 		formatLabel.gameObject.AddComponent<TranslateFormat>().param = "2.0";
 		menu.versionText = Label("version", "");

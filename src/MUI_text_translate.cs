@@ -1,11 +1,11 @@
 using UnityEngine;
 
 [System.Serializable()]
-public class ey : MonoBehaviour
+public class MUI_text_translate : MonoBehaviour
 {
 	private string oryginalText;
 	
-	public ey()
+	public MUI_text_translate()
 	{
 		oryginalText = string.Empty;
 	}
