@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 /// <summary>
 /// Static registry of every unit on the battlefield. Slots are reused, so the array can hold nulls
@@ -35,10 +34,10 @@ public class UnitManager : MonoBehaviour
 		bool result = false;
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.immuneToMagic != immuneToMagic)
+			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.immuneToMagic != immuneToMagic)
 			{
 				result = true;
 				unit.immuneToMagic = immuneToMagic;
@@ -56,10 +55,10 @@ public class UnitManager : MonoBehaviour
 		bool result = false;
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.AIsetting != type)
+			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.AIsetting != type)
 			{
 				result = true;
 				unit.SetAIsetting(type);
@@ -82,11 +81,11 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			// Registering the same unit twice gives it two slots, and it will be visited twice by
 			// every scan.
-			if ((UnityEngine.Object)array[num] == (UnityEngine.Object)null)
+			if (array[num] == null)
 			{
 				array[num] = u;
 				return;
@@ -95,9 +94,9 @@ public class UnitManager : MonoBehaviour
 		Unit[] array2 = units;
 		// Every old slot was full, so index i ends at the old length, which is the first new slot.
 		// For example, with 8 full slots the unit goes to index 8 of a 16-slot array.
-		units = new Unit[((Array)array2).Length + 8];
+		units = new Unit[array2.Length + 8];
 		int i;
-		for (i = 0; i < ((Array)array2).Length; i++)
+		for (i = 0; i < array2.Length; i++)
 		{
 			units[i] = array2[i];
 		}
@@ -120,12 +119,12 @@ public class UnitManager : MonoBehaviour
 		pos.z = -pos.x - pos.y;
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
 			// A squared distance below 1 counts as the same cell. Only units that block the cell
 			// are returned.
-			if (((UnityEngine.Object)unit) && !(Vector3.SqrMagnitude(unit.pos - pos) >= 1f) && unit.IsObstacle())
+			if (unit && !(Vector3.SqrMagnitude(unit.pos - pos) >= 1f) && unit.IsObstacle())
 			{
 				return unit;
 			}
@@ -141,10 +140,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.GetMultiUID() == uid)
+			if (unit && unit.GetMultiUID() == uid)
 			{
 				return unit;
 			}
@@ -160,10 +159,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			if (unit && unit.IsAlive())
 			{
 				if (Party.IsPlayerParty(unit) || unit.party == eParty.friend || unit.party == eParty.rage)
 				{
@@ -174,10 +173,10 @@ public class UnitManager : MonoBehaviour
 					unit.SetVisible(false);
 					int num2 = 0;
 					Unit[] array2 = units;
-					for (int length2 = ((Array)array2).Length; num2 < length2; num2++)
+					for (int length2 = array2.Length; num2 < length2; num2++)
 					{
 						Unit unit2 = array2[num2];
-						if (((UnityEngine.Object)unit2) && unit2.IsAlive() && (Party.IsPlayerParty(unit2) || unit2.party == eParty.friend) && Map.Distance(unit.pos, unit2.pos) < 8)
+						if (unit2 && unit2.IsAlive() && (Party.IsPlayerParty(unit2) || unit2.party == eParty.friend) && Map.Distance(unit.pos, unit2.pos) < 8)
 						{
 							unit.SetVisible(true);
 							// A single nearby observer is enough, so the inner scan stops at the
@@ -194,10 +193,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.AddScroll((int)scrollId, duration);
 			}
@@ -208,10 +207,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.party == party)
+			if (unit && unit.IsAlive() && unit.party == party)
 			{
 				unit.AddScroll((int)scrollId, duration, param1);
 			}
@@ -222,10 +221,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.SetViewRange(viewRange);
 			}
@@ -236,10 +235,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.party == p && unit.missionID == missionId)
 			{
 				// 99 serves as the extended view range and is far larger than the usual ranges.
 				// The value is the same in the other Extend methods.
@@ -252,10 +251,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p)
+			if (unit && unit.IsAlive() && unit.party == p)
 			{
 				unit.SetViewRange(99);
 			}
@@ -266,10 +265,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)p && unit.missionID != ignoreID)
+			if (unit && unit.IsAlive() && unit.party == p && unit.missionID != ignoreID)
 			{
 				unit.SetViewRange(99);
 			}
@@ -284,10 +283,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId && unit.party == eParty.enemy)
+			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.party == eParty.enemy)
 			{
 				return false;
 			}
@@ -303,10 +302,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == id)
+			if (unit && unit.IsAlive() && unit.missionID == id)
 			{
 				return unit;
 			}
@@ -318,10 +317,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.upgrade == u)
+			if (unit && unit.IsAlive() && unit.upgrade == u)
 			{
 				return unit;
 			}
@@ -339,10 +338,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.party == eParty.creatureUnprovoked && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.party == eParty.creatureUnprovoked && unit.missionID == missionId)
 			{
 				unit.SetParty(eParty.creatureAggressive);
 			}
@@ -356,10 +355,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)party)
+			if (unit && unit.IsAlive() && unit.party == party)
 			{
 				unit.Heal(unit.GetMaxHeal(), false);
 			}
@@ -370,10 +369,10 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.SetParty(pTo);
 			}
@@ -385,12 +384,12 @@ public class UnitManager : MonoBehaviour
 	{
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
 			// Simple units keep their party here, unlike ChangePartyOfGroup, which changes every
 			// living member.
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && !unit.simple && (int)unit.party == (int)pFrom)
+			if (unit && unit.IsAlive() && !unit.simple && unit.party == pFrom)
 			{
 				unit.SetParty(pTo);
 			}
@@ -408,7 +407,7 @@ public class UnitManager : MonoBehaviour
 		{
 			return false;
 		}
-		if ((bool)MultiplayerGame.instance)
+		if (MultiplayerGame.instance)
 		{
 			return false;
 		}
@@ -419,12 +418,12 @@ public class UnitManager : MonoBehaviour
 		pos.z = -pos.x - pos.y;
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
 			// Unprovoked creatures never exert zone of control, and units of the aggressive
 			// creature party ignore it.
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && unit.ControlFieldsAround() && Party.AreEnemies((int)party, (int)unit.party) && unit.party != eParty.creatureUnprovoked && party != eParty.creatureAggressive)
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && unit.ControlFieldsAround() && Party.AreEnemies((int)party, (int)unit.party) && unit.party != eParty.creatureUnprovoked && party != eParty.creatureAggressive)
 			{
 				if (unit.party == eParty.delayed)
 				{
@@ -446,14 +445,14 @@ public class UnitManager : MonoBehaviour
 	public static Unit[] GetUnitsInRange(Vector3 pos, int rangeMin, int range, eParty party, bool visibleOnly, bool enemy, Unit attacker)
 	{
 		pos.z = -pos.x - pos.y;
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
 				int num3 = Map.Distance(pos, unit.pos);
 				if (num3 >= rangeMin && num3 <= range)
@@ -462,7 +461,7 @@ public class UnitManager : MonoBehaviour
 					{
 						continue;
 					}
-					if ((UnityEngine.Object)attacker != (UnityEngine.Object)null && !attacker.CanAttackTargetFilter(unit))
+					if (attacker != null && !attacker.CanAttackTargetFilter(unit))
 					{
 						continue;
 					}
@@ -493,7 +492,7 @@ public class UnitManager : MonoBehaviour
 		pos.z = -pos.x - pos.y;
 		foreach (Unit unit in units)
 		{
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
 				int num = Map.Distance(pos, unit.pos);
 				if (num >= rangeMin && num <= range && (!visibleOnly || Map.IsVisible(pos, unit.pos)))
@@ -512,7 +511,7 @@ public class UnitManager : MonoBehaviour
 		{
 			// Compares world-space distance, taking 5 units per cell. For example, range 2 means
 			// strictly less than 15 world units.
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && (Party.IsLocalPlayerParty(unit) || Party.IsFriendOfLocalPlayerParty(unit.party)) && !((((Component)unit).transform.position - position).magnitude >= 5 * (range + 1)))
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && (Party.IsLocalPlayerParty(unit) || Party.IsFriendOfLocalPlayerParty(unit.party)) && !((unit.transform.position - position).magnitude >= 5 * (range + 1)))
 			{
 				return true;
 			}
@@ -525,7 +524,7 @@ public class UnitManager : MonoBehaviour
 		Vector3 position = go.transform.position;
 		foreach (Unit unit in units)
 		{
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && (int)unit.party == (int)party && !((((Component)unit).transform.position - position).magnitude >= 5 * (range + 1)))
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && unit.party == party && !((unit.transform.position - position).magnitude >= 5 * (range + 1)))
 			{
 				return true;
 			}
@@ -536,7 +535,7 @@ public class UnitManager : MonoBehaviour
 	public static Unit[] GetUnitsForHealing(Vector3 pos, int range, Unit healer)
 	{
 		pos.z = -pos.x - pos.y;
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num;
 		// A healer that has a stance can only target itself.
 		if (healer.HasStance())
@@ -548,15 +547,15 @@ public class UnitManager : MonoBehaviour
 		num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && unit.gameObject.activeSelf && ((int)healer.party == (int)unit.party || (MissionRules.CanHealAllies() && !Party.AreEnemies((int)healer.party, (int)unit.party) && !unit.preventHealingWhenNeutral)) && (unit.GetMaxHeal() > 0 || ((UnityEngine.Object)healer.GetAttackScrollParam() != (UnityEngine.Object)null && healer.GetAttackScrollParam().IsPositiveOrNeutral() || healer.attackScroll == eScroll.arandur_dispel)))
+			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && (healer.party == unit.party || (MissionRules.CanHealAllies() && !Party.AreEnemies((int)healer.party, (int)unit.party) && !unit.preventHealingWhenNeutral)) && (unit.GetMaxHeal() > 0 || (healer.GetAttackScrollParam() != null && healer.GetAttackScrollParam().IsPositiveOrNeutral() || healer.attackScroll == eScroll.arandur_dispel)))
 			{
 				int num3 = Map.Distance(pos, unit.pos);
 				// spiritTeleport ignores range. The null test on healer comes too late to help,
 				// since healer is already used above.
-				if ((num3 <= range || healer.attackScroll == eScroll.spiritTeleport) && (!((UnityEngine.Object)healer != (UnityEngine.Object)null) || healer.CanAttackTargetFilter(unit)))
+				if ((num3 <= range || healer.attackScroll == eScroll.spiritTeleport) && (healer == null || healer.CanAttackTargetFilter(unit)))
 				{
 					array[num] = unit;
 					num++;
@@ -577,16 +576,16 @@ public class UnitManager : MonoBehaviour
 
 	public static Vector3[] GetUnitsPos(eParty party, bool enemy, Vector3 pos, int range, bool hero, bool woundedOnly, bool armed, eScroll scrollID)
 	{
-		Vector3[] array = new Vector3[((Array)units).Length];
+		Vector3[] array = new Vector3[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
 			// Units with the scroll already applied are skipped, so nothing is stacked twice.
 			// Simple units are always skipped.
-			if (!((UnityEngine.Object)unit) || !unit.IsObstacle() || unit.simple || (!(enemy && Party.AreEnemies((int)party, (int)unit.party)) && (enemy || (int)unit.party != (int)party)) || (unit.hero && !hero) || (unit.immuneToMagic && enemy) || (woundedOnly && unit.GetMaxHeal() <= 0) || (armed && unit.attack <= 0) || unit.HasScroll(scrollID))
+			if (!unit || !unit.IsObstacle() || unit.simple || (!(enemy && Party.AreEnemies((int)party, (int)unit.party)) && (enemy || unit.party != party)) || (unit.hero && !hero) || (unit.immuneToMagic && enemy) || (woundedOnly && unit.GetMaxHeal() <= 0) || (armed && unit.attack <= 0) || unit.HasScroll(scrollID))
 			{
 				continue;
 			}
@@ -597,7 +596,7 @@ public class UnitManager : MonoBehaviour
 			// Multiplayer-only exclusions: own stone and lava golems, frozen or rooted enemies,
 			// units with a scroll from the same group, and heroes hit by the listed area scrolls
 			// outside Royale.
-			if ((bool)MultiplayerGame.instance)
+			if (MultiplayerGame.instance)
 			{
 				if (unit.GetCreatedBy() == eUnitCreateType.scroll && !enemy && (ScrollsParam.Get(eScroll.golem_stone).Prefab().GetComponent<Unit>().prefabPath == unit.prefabPath || ScrollsParam.Get(eScroll.golem_lava).Prefab().GetComponent<Unit>().prefabPath == unit.prefabPath))
 				{
@@ -641,7 +640,7 @@ public class UnitManager : MonoBehaviour
 		int num = -1;
 		foreach (Unit unit in units)
 		{
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && Party.AreEnemies((int)party, (int)unit.party))
+			if (unit && unit.IsObstacle() && Party.AreEnemies((int)party, (int)unit.party))
 			{
 				int distance = Map.Distance(pos, unit.GetPos());
 				if (num == -1 || num > distance)
@@ -663,7 +662,7 @@ public class UnitManager : MonoBehaviour
 		int num = 32000;
 		foreach (Unit unit in units)
 		{
-			if (((UnityEngine.Object)unit) && unit.IsObstacle() && Map.GetLabel(unit.pos) < num && Map.GetLabel(unit.pos) > 0 && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && (int)unit.party == (int)party)))
+			if (unit && unit.IsObstacle() && Map.GetLabel(unit.pos) < num && Map.GetLabel(unit.pos) > 0 && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
 				result = unit;
 				num = Map.GetLabel(unit.pos);
@@ -678,14 +677,14 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				array[num] = unit;
 				num++;
@@ -709,14 +708,14 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && unit.uName == unitName)
+			if (unit && unit.IsAlive() && unit.uName == unitName)
 			{
 				array[num] = unit;
 				num++;
@@ -745,14 +744,14 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (!((UnityEngine.Object)unit) || unit.party != party || (!inclSimple && unit.simple) || (!inclInanimate && unit.inanimate) || !unit.IsAlive())
+			if (!unit || unit.party != party || (!inclSimple && unit.simple) || (!inclInanimate && unit.inanimate) || !unit.IsAlive())
 			{
 				continue;
 			}
@@ -782,14 +781,14 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && Party.IsInParty(unit, parties) && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
+			if (unit && Party.IsInParty(unit, parties) && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
 				array[num] = unit;
 				num++;
@@ -815,10 +814,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsAlive())
+			if (unit && unit.party == party && unit.IsAlive())
 			{
 				return unit;
 			}
@@ -834,10 +833,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && Party.IsInParty(unit, parties))
+			if (unit && unit.IsAlive() && Party.IsInParty(unit, parties))
 			{
 				return unit;
 			}
@@ -859,10 +858,10 @@ public class UnitManager : MonoBehaviour
 		int num = 0;
 		int num2 = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num2 < length; num2++)
+		for (int length = array.Length; num2 < length; num2++)
 		{
 			Unit unit = array[num2];
-			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
+			if (unit && unit.party == party && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
 				num++;
 			}
@@ -884,10 +883,10 @@ public class UnitManager : MonoBehaviour
 		int num = 0;
 		int num2 = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num2 < length; num2++)
+		for (int length = array.Length; num2 < length; num2++)
 		{
 			Unit unit = array[num2];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && Party.IsInParty(unit, parties))
+			if (unit && unit.IsAlive() && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && Party.IsInParty(unit, parties))
 			{
 				num++;
 			}
@@ -904,10 +903,10 @@ public class UnitManager : MonoBehaviour
 		int num = 0;
 		int num2 = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num2 < length; num2++)
+		for (int length = array.Length; num2 < length; num2++)
 		{
 			Unit unit = array[num2];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && !unit.simple)
+			if (unit && unit.IsAlive() && !unit.simple)
 			{
 				num++;
 			}
@@ -924,10 +923,10 @@ public class UnitManager : MonoBehaviour
 		int num = 0;
 		int num2 = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num2 < length; num2++)
+		for (int length = array.Length; num2 < length; num2++)
 		{
 			Unit unit = array[num2];
-			if (((UnityEngine.Object)unit) && unit.IsAlive() && (int)unit.party == (int)party && unit.uName == unitName)
+			if (unit && unit.IsAlive() && unit.party == party && unit.uName == unitName)
 			{
 				num++;
 			}
@@ -944,13 +943,13 @@ public class UnitManager : MonoBehaviour
 		int num = 0;
 		Unit unit = prefab1.GetComponent<Unit>();
 		// prefab2 is optional; a null prefab2 only matches prefab1. prefab1 must not be null.
-		Unit unit2 = ((!((UnityEngine.Object)prefab2 != (UnityEngine.Object)null)) ? ((Unit)null) : ((Unit)prefab2.GetComponent(typeof(Unit))));
+		Unit unit2 = ((prefab2 == null) ? null : ((Unit)prefab2.GetComponent(typeof(Unit))));
 		int num2 = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num2 < length; num2++)
+		for (int length = array.Length; num2 < length; num2++)
 		{
 			Unit unit3 = array[num2];
-			if (((UnityEngine.Object)unit3) && unit3.IsAlive() && (int)unit3.party == (int)party && (unit3.prefabPath == unit.prefabPath || ((bool)(UnityEngine.Object)prefab2 && unit3.prefabPath == unit2.prefabPath)))
+			if (unit3 && unit3.IsAlive() && unit3.party == party && (unit3.prefabPath == unit.prefabPath || (prefab2 && unit3.prefabPath == unit2.prefabPath)))
 			{
 				num++;
 			}
@@ -960,14 +959,14 @@ public class UnitManager : MonoBehaviour
 
 	public static Unit[] GetActiveUnits(eParty party)
 	{
-		Unit[] array = new Unit[((Array)units).Length];
+		Unit[] array = new Unit[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Unit[] array2 = units;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Unit unit = array2[num2];
-			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsObstacle() && unit.CanDoSomething())
+			if (unit && unit.party == party && unit.IsObstacle() && unit.CanDoSomething())
 			{
 				array[num] = unit;
 				num++;
@@ -998,10 +997,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			if (unit && unit.IsAlive())
 			{
 				unit.NewTurn(newTurn);
 			}
@@ -1016,10 +1015,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && unit.IsAlive())
+			if (unit && unit.IsAlive())
 			{
 				unit.StepScrollsTurn();
 			}
@@ -1037,10 +1036,10 @@ public class UnitManager : MonoBehaviour
 			{
 				int num = 0;
 				Unit[] array = units;
-				for (int length = ((Array)array).Length; num < length; num++)
+				for (int length = array.Length; num < length; num++)
 				{
 					Unit unit = array[num];
-					if ((bool)(UnityEngine.Object)unit)
+					if (unit)
 					{
 						unit.ShowBodies(lastBodies);
 					}
@@ -1058,7 +1057,7 @@ public class UnitManager : MonoBehaviour
 		{
 			int num = 0;
 			Unit[] array = units;
-			for (int length = ((Array)array).Length; num < length; num++)
+			for (int length = array.Length; num < length; num++)
 			{
 				Unit unit = array[num];
 				if (!unit.simple)
@@ -1077,10 +1076,10 @@ public class UnitManager : MonoBehaviour
 		}
 		int num = 0;
 		Unit[] array = units;
-		for (int length = ((Array)array).Length; num < length; num++)
+		for (int length = array.Length; num < length; num++)
 		{
 			Unit unit = array[num];
-			if (((UnityEngine.Object)unit) && (int)unit.party == (int)party && unit.IsAlive() && unit.upgrade == upgrade)
+			if (unit && unit.party == party && unit.IsAlive() && unit.upgrade == upgrade)
 			{
 				return unit;
 			}
@@ -1090,7 +1089,7 @@ public class UnitManager : MonoBehaviour
 
 	public static Vector3[] LatePosFilter(Func<Vector3, bool> condition, Vector3[] unitArray)
 	{
-		if (unitArray == null || ((Array)unitArray).Length == 0)
+		if (unitArray == null || unitArray.Length == 0)
 		{
 			return null;
 		}
@@ -1100,11 +1099,11 @@ public class UnitManager : MonoBehaviour
 		}
 		// The buffer is sized from the registry, not from unitArray, so it assumes unitArray is no
 		// longer than the registry.
-		Vector3[] array = new Vector3[((Array)units).Length];
+		Vector3[] array = new Vector3[units.Length];
 		int num = 0;
 		int num2 = 0;
 		Vector3[] array2 = unitArray;
-		for (int length = ((Array)array2).Length; num2 < length; num2++)
+		for (int length = array2.Length; num2 < length; num2++)
 		{
 			Vector3 val = array2[num2];
 			// Keeps only the positions for which the condition returns true.
