@@ -32,11 +32,8 @@ public class UnitManager : MonoBehaviour
 	public static bool SetImmuneToMagicOfGroupId(int missionId, bool immuneToMagic)
 	{
 		bool result = false;
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.immuneToMagic != immuneToMagic)
 			{
 				result = true;
@@ -53,11 +50,8 @@ public class UnitManager : MonoBehaviour
 	public static bool SetAIsettingToGroupId(int missionId, eAIType type)
 	{
 		bool result = false;
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.AIsetting != type)
 			{
 				result = true;
@@ -79,15 +73,13 @@ public class UnitManager : MonoBehaviour
 			// on.
 			units = new Unit[8];
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		for (int slot = 0; slot < units.Length; slot++)
 		{
 			// Registering the same unit twice gives it two slots, and it will be visited twice by
 			// every scan.
-			if (array[num] == null)
+			if (units[slot] == null)
 			{
-				array[num] = u;
+				units[slot] = u;
 				return;
 			}
 		}
@@ -117,11 +109,8 @@ public class UnitManager : MonoBehaviour
 		// The z component is rebuilt as -x-y so the position has the same cube-coordinate form as
 		// unit.pos before the two are compared.
 		pos.z = -pos.x - pos.y;
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			// A squared distance below 1 counts as the same cell. Only units that block the cell
 			// are returned.
 			if (unit && !(Vector3.SqrMagnitude(unit.pos - pos) >= 1f) && unit.IsObstacle())
@@ -138,11 +127,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.GetMultiUID() == uid)
 			{
 				return unit;
@@ -157,11 +143,8 @@ public class UnitManager : MonoBehaviour
 	/// </summary>
 	public static void UpdateVisibility()
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive())
 			{
 				if (Party.IsPlayerParty(unit) || unit.party == eParty.friend || unit.party == eParty.rage)
@@ -171,11 +154,8 @@ public class UnitManager : MonoBehaviour
 				if (unit.party == eParty.enemy)
 				{
 					unit.SetVisible(false);
-					int num2 = 0;
-					Unit[] array2 = units;
-					for (int length2 = array2.Length; num2 < length2; num2++)
+					foreach (Unit unit2 in units)
 					{
-						Unit unit2 = array2[num2];
 						if (unit2 && unit2.IsAlive() && (Party.IsPlayerParty(unit2) || unit2.party == eParty.friend) && Map.Distance(unit.pos, unit2.pos) < 8)
 						{
 							unit.SetVisible(true);
@@ -191,11 +171,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void AddScrollToGroupId(eScroll scrollId, int duration, int missionId)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.AddScroll((int)scrollId, duration);
@@ -205,11 +182,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void AddScrollToParty(eScroll scrollId, int duration, eParty party, int param1)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == party)
 			{
 				unit.AddScroll((int)scrollId, duration, param1);
@@ -219,11 +193,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void GroupSetViewRange(int missionId, int viewRange)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.SetViewRange(viewRange);
@@ -233,11 +204,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void GroupExtendViewRange(eParty p, int missionId)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == p && unit.missionID == missionId)
 			{
 				// 99 serves as the extended view range and is far larger than the usual ranges.
@@ -249,11 +217,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void ExtendViewRange(eParty p)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == p)
 			{
 				unit.SetViewRange(99);
@@ -263,11 +228,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void ExtendViewRangeExceptID(eParty p, int ignoreID)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == p && unit.missionID != ignoreID)
 			{
 				unit.SetViewRange(99);
@@ -281,11 +243,8 @@ public class UnitManager : MonoBehaviour
 	/// </summary>
 	public static bool IsGroupIdEliminated(int missionId)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId && unit.party == eParty.enemy)
 			{
 				return false;
@@ -300,11 +259,8 @@ public class UnitManager : MonoBehaviour
 	/// </summary>
 	public static Unit GetUnitByID(int id)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == id)
 			{
 				return unit;
@@ -315,11 +271,8 @@ public class UnitManager : MonoBehaviour
 
 	public static Unit GetUnitByUpgrade(eUpgrade u)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.upgrade == u)
 			{
 				return unit;
@@ -336,11 +289,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == eParty.creatureUnprovoked && unit.missionID == missionId)
 			{
 				unit.SetParty(eParty.creatureAggressive);
@@ -353,11 +303,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void HealParty(eParty party)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.party == party)
 			{
 				unit.Heal(unit.GetMaxHeal(), false);
@@ -367,11 +314,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void ChangePartyOfGroup(int missionId, eParty pTo)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				unit.SetParty(pTo);
@@ -382,11 +326,8 @@ public class UnitManager : MonoBehaviour
 
 	public static void ChangeParty(eParty pFrom, eParty pTo)
 	{
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			// Simple units keep their party here, unlike ChangePartyOfGroup, which changes every
 			// living member.
 			if (unit && unit.IsAlive() && !unit.simple && unit.party == pFrom)
@@ -416,11 +357,8 @@ public class UnitManager : MonoBehaviour
 			return false;
 		}
 		pos.z = -pos.x - pos.y;
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			// Unprovoked creatures never exert zone of control, and units of the aggressive
 			// creature party ignore it.
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && unit.ControlFieldsAround() && Party.AreEnemies((int)party, (int)unit.party) && unit.party != eParty.creatureUnprovoked && party != eParty.creatureAggressive)
@@ -447,11 +385,8 @@ public class UnitManager : MonoBehaviour
 		pos.z = -pos.x - pos.y;
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
 				int num3 = Map.Distance(pos, unit.pos);
@@ -545,11 +480,8 @@ public class UnitManager : MonoBehaviour
 			return array;
 		}
 		num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && (healer.party == unit.party || (MissionRules.CanHealAllies() && !Party.AreEnemies((int)healer.party, (int)unit.party) && !unit.preventHealingWhenNeutral)) && (unit.GetMaxHeal() > 0 || (healer.GetAttackScrollParam() != null && healer.GetAttackScrollParam().IsPositiveOrNeutral() || healer.attackScroll == eScroll.arandur_dispel)))
 			{
 				int num3 = Map.Distance(pos, unit.pos);
@@ -578,11 +510,8 @@ public class UnitManager : MonoBehaviour
 	{
 		Vector3[] array = new Vector3[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			// Units with the scroll already applied are skipped, so nothing is stacked twice.
 			// Simple units are always skipped.
 			if (!unit || !unit.IsObstacle() || unit.simple || (!(enemy && Party.AreEnemies((int)party, (int)unit.party)) && (enemy || unit.party != party)) || (unit.hero && !hero) || (unit.immuneToMagic && enemy) || (woundedOnly && unit.GetMaxHeal() <= 0) || (armed && unit.attack <= 0) || unit.HasScroll(scrollID))
@@ -679,11 +608,8 @@ public class UnitManager : MonoBehaviour
 		}
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
 				array[num] = unit;
@@ -710,11 +636,8 @@ public class UnitManager : MonoBehaviour
 		}
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && unit.IsAlive() && unit.uName == unitName)
 			{
 				array[num] = unit;
@@ -746,11 +669,8 @@ public class UnitManager : MonoBehaviour
 		}
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (!unit || unit.party != party || (!inclSimple && unit.simple) || (!inclInanimate && unit.inanimate) || !unit.IsAlive())
 			{
 				continue;
@@ -783,11 +703,8 @@ public class UnitManager : MonoBehaviour
 		}
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && Party.IsInParty(unit, parties) && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
 				array[num] = unit;
@@ -812,11 +729,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.party == party && unit.IsAlive())
 			{
 				return unit;
@@ -831,11 +745,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive() && Party.IsInParty(unit, parties))
 			{
 				return unit;
@@ -856,11 +767,8 @@ public class UnitManager : MonoBehaviour
 			return 0;
 		}
 		int num = 0;
-		int num2 = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num2];
 			if (unit && unit.party == party && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
 				num++;
@@ -881,11 +789,8 @@ public class UnitManager : MonoBehaviour
 			return 0;
 		}
 		int num = 0;
-		int num2 = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num2];
 			if (unit && unit.IsAlive() && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && Party.IsInParty(unit, parties))
 			{
 				num++;
@@ -901,11 +806,8 @@ public class UnitManager : MonoBehaviour
 			return 0;
 		}
 		int num = 0;
-		int num2 = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num2];
 			if (unit && unit.IsAlive() && !unit.simple)
 			{
 				num++;
@@ -921,11 +823,8 @@ public class UnitManager : MonoBehaviour
 			return 0;
 		}
 		int num = 0;
-		int num2 = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num2];
 			if (unit && unit.IsAlive() && unit.party == party && unit.uName == unitName)
 			{
 				num++;
@@ -944,11 +843,8 @@ public class UnitManager : MonoBehaviour
 		Unit unit = prefab1.GetComponent<Unit>();
 		// prefab2 is optional; a null prefab2 only matches prefab1. prefab1 must not be null.
 		Unit unit2 = ((prefab2 == null) ? null : ((Unit)prefab2.GetComponent(typeof(Unit))));
-		int num2 = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num2 < length; num2++)
+		foreach (Unit unit3 in units)
 		{
-			Unit unit3 = array[num2];
 			if (unit3 && unit3.IsAlive() && unit3.party == party && (unit3.prefabPath == unit.prefabPath || (prefab2 && unit3.prefabPath == unit2.prefabPath)))
 			{
 				num++;
@@ -961,11 +857,8 @@ public class UnitManager : MonoBehaviour
 	{
 		Unit[] array = new Unit[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Unit[] array2 = units;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array2[num2];
 			if (unit && unit.party == party && unit.IsObstacle() && unit.CanDoSomething())
 			{
 				array[num] = unit;
@@ -995,11 +888,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive())
 			{
 				unit.NewTurn(newTurn);
@@ -1013,11 +903,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.IsAlive())
 			{
 				unit.StepScrollsTurn();
@@ -1034,11 +921,8 @@ public class UnitManager : MonoBehaviour
 			lastBodies = MUI_data.Get(eCheck.unitBody);
 			if (units != null)
 			{
-				int num = 0;
-				Unit[] array = units;
-				for (int length = array.Length; num < length; num++)
+				foreach (Unit unit in units)
 				{
-					Unit unit = array[num];
 					if (unit)
 					{
 						unit.ShowBodies(lastBodies);
@@ -1055,11 +939,8 @@ public class UnitManager : MonoBehaviour
 		Unit[] units = GetUnits(party);
 		if (units != null)
 		{
-			int num = 0;
-			Unit[] array = units;
-			for (int length = array.Length; num < length; num++)
+			foreach (Unit unit in units)
 			{
-				Unit unit = array[num];
 				if (!unit.simple)
 				{
 					unit.Remove();
@@ -1074,11 +955,8 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		int num = 0;
-		Unit[] array = units;
-		for (int length = array.Length; num < length; num++)
+		foreach (Unit unit in units)
 		{
-			Unit unit = array[num];
 			if (unit && unit.party == party && unit.IsAlive() && unit.upgrade == upgrade)
 			{
 				return unit;
@@ -1101,11 +979,8 @@ public class UnitManager : MonoBehaviour
 		// longer than the registry.
 		Vector3[] array = new Vector3[units.Length];
 		int num = 0;
-		int num2 = 0;
-		Vector3[] array2 = unitArray;
-		for (int length = array2.Length; num2 < length; num2++)
+		foreach (Vector3 val in unitArray)
 		{
-			Vector3 val = array2[num2];
 			// Keeps only the positions for which the condition returns true.
 			if (condition(val))
 			{
