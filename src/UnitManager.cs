@@ -65,7 +65,7 @@ public class UnitManager : MonoBehaviour
 	/// Puts the unit into the first empty slot. A slot counts as empty when it is null or its
 	/// object was destroyed, because the Unity equality operator treats destroyed objects as null.
 	/// </summary>
-	public static void Register(Unit u)
+	public static void Register(Unit unit)
 	{
 		if (units == null)
 		{
@@ -79,20 +79,20 @@ public class UnitManager : MonoBehaviour
 			// every scan.
 			if (units[slot] == null)
 			{
-				units[slot] = u;
+				units[slot] = unit;
 				return;
 			}
 		}
-		Unit[] array2 = units;
+		Unit[] oldUnits = units;
 		// Every old slot was full, so index i ends at the old length, which is the first new slot.
 		// For example, with 8 full slots the unit goes to index 8 of a 16-slot array.
-		units = new Unit[array2.Length + 8];
+		units = new Unit[oldUnits.Length + 8];
 		int i;
-		for (i = 0; i < array2.Length; i++)
+		for (i = 0; i < oldUnits.Length; i++)
 		{
-			units[i] = array2[i];
+			units[i] = oldUnits[i];
 		}
-		units[i] = u;
+		units[i] = unit;
 	}
 
 	public static Unit[] GetAllUnits()
@@ -154,9 +154,9 @@ public class UnitManager : MonoBehaviour
 				if (unit.party == eParty.enemy)
 				{
 					unit.SetVisible(false);
-					foreach (Unit unit2 in units)
+					foreach (Unit observer in units)
 					{
-						if (unit2 && unit2.IsAlive() && (Party.IsPlayerParty(unit2) || unit2.party == eParty.friend) && Map.Distance(unit.pos, unit2.pos) < 8)
+						if (observer && observer.IsAlive() && (Party.IsPlayerParty(observer) || observer.party == eParty.friend) && Map.Distance(unit.pos, observer.pos) < 8)
 						{
 							unit.SetVisible(true);
 							// A single nearby observer is enough, so the inner scan stops at the
@@ -202,11 +202,11 @@ public class UnitManager : MonoBehaviour
 		}
 	}
 
-	public static void GroupExtendViewRange(eParty p, int missionId)
+	public static void GroupExtendViewRange(eParty party, int missionId)
 	{
 		foreach (Unit unit in units)
 		{
-			if (unit && unit.IsAlive() && unit.party == p && unit.missionID == missionId)
+			if (unit && unit.IsAlive() && unit.party == party && unit.missionID == missionId)
 			{
 				// 99 serves as the extended view range and is far larger than the usual ranges.
 				// The value is the same in the other Extend methods.
@@ -215,22 +215,22 @@ public class UnitManager : MonoBehaviour
 		}
 	}
 
-	public static void ExtendViewRange(eParty p)
+	public static void ExtendViewRange(eParty party)
 	{
 		foreach (Unit unit in units)
 		{
-			if (unit && unit.IsAlive() && unit.party == p)
+			if (unit && unit.IsAlive() && unit.party == party)
 			{
 				unit.SetViewRange(99);
 			}
 		}
 	}
 
-	public static void ExtendViewRangeExceptID(eParty p, int ignoreID)
+	public static void ExtendViewRangeExceptID(eParty party, int ignoreID)
 	{
 		foreach (Unit unit in units)
 		{
-			if (unit && unit.IsAlive() && unit.party == p && unit.missionID != ignoreID)
+			if (unit && unit.IsAlive() && unit.party == party && unit.missionID != ignoreID)
 			{
 				unit.SetViewRange(99);
 			}
@@ -269,11 +269,11 @@ public class UnitManager : MonoBehaviour
 		return null;
 	}
 
-	public static Unit GetUnitByUpgrade(eUpgrade u)
+	public static Unit GetUnitByUpgrade(eUpgrade upgrade)
 	{
 		foreach (Unit unit in units)
 		{
-			if (unit && unit.IsAlive() && unit.upgrade == u)
+			if (unit && unit.IsAlive() && unit.upgrade == upgrade)
 			{
 				return unit;
 			}
@@ -383,14 +383,14 @@ public class UnitManager : MonoBehaviour
 	public static Unit[] GetUnitsInRange(Vector3 pos, int rangeMin, int range, eParty party, bool visibleOnly, bool enemy, Unit attacker)
 	{
 		pos.z = -pos.x - pos.y;
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
-				int num3 = Map.Distance(pos, unit.pos);
-				if (num3 >= rangeMin && num3 <= range)
+				int distance = Map.Distance(pos, unit.pos);
+				if (distance >= rangeMin && distance <= range)
 				{
 					if (visibleOnly && !Map.IsVisible(pos, unit.pos, true))
 					{
@@ -405,21 +405,21 @@ public class UnitManager : MonoBehaviour
 					{
 						continue;
 					}
-					array[num] = unit;
-					num++;
+					found[count] = unit;
+					count++;
 				}
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static bool IsAnyUnitInRange(Vector3 pos, int rangeMin, int range, eParty party, bool visibleOnly, bool enemy)
@@ -429,8 +429,8 @@ public class UnitManager : MonoBehaviour
 		{
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
-				int num = Map.Distance(pos, unit.pos);
-				if (num >= rangeMin && num <= range && (!visibleOnly || Map.IsVisible(pos, unit.pos)))
+				int distance = Map.Distance(pos, unit.pos);
+				if (distance >= rangeMin && distance <= range && (!visibleOnly || Map.IsVisible(pos, unit.pos)))
 				{
 					return true;
 				}
@@ -470,46 +470,46 @@ public class UnitManager : MonoBehaviour
 	public static Unit[] GetUnitsForHealing(Vector3 pos, int range, Unit healer)
 	{
 		pos.z = -pos.x - pos.y;
-		Unit[] array = new Unit[units.Length];
-		int num;
+		Unit[] found = new Unit[units.Length];
+		int count;
 		// A healer that has a stance can only target itself.
 		if (healer.HasStance())
 		{
-			array = new Unit[1];
-			array[0] = healer;
-			return array;
+			found = new Unit[1];
+			found[0] = healer;
+			return found;
 		}
-		num = 0;
+		count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsObstacle() && unit.gameObject.activeSelf && (healer.party == unit.party || (MissionRules.CanHealAllies() && !Party.AreEnemies((int)healer.party, (int)unit.party) && !unit.preventHealingWhenNeutral)) && (unit.GetMaxHeal() > 0 || (healer.GetAttackScrollParam() != null && healer.GetAttackScrollParam().IsPositiveOrNeutral() || healer.attackScroll == eScroll.arandur_dispel)))
 			{
-				int num3 = Map.Distance(pos, unit.pos);
+				int distance = Map.Distance(pos, unit.pos);
 				// spiritTeleport ignores range. The null test on healer comes too late to help,
 				// since healer is already used above.
-				if ((num3 <= range || healer.attackScroll == eScroll.spiritTeleport) && (healer == null || healer.CanAttackTargetFilter(unit)))
+				if ((distance <= range || healer.attackScroll == eScroll.spiritTeleport) && (healer == null || healer.CanAttackTargetFilter(unit)))
 				{
-					array[num] = unit;
-					num++;
+					found[count] = unit;
+					count++;
 				}
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Vector3[] GetUnitsPos(eParty party, bool enemy, Vector3 pos, int range, bool hero, bool woundedOnly, bool armed, eScroll scrollID)
 	{
-		Vector3[] array = new Vector3[units.Length];
-		int num = 0;
+		Vector3[] positions = new Vector3[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			// Units with the scroll already applied are skipped, so nothing is stacked twice.
@@ -546,36 +546,36 @@ public class UnitManager : MonoBehaviour
 			}
 			if (Map.Distance(unit.pos, pos) <= range)
 			{
-				array[num] = unit.pos;
-				num++;
+				positions[count] = unit.pos;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Vector3[] array3 = new Vector3[num];
-		for (int i = 0; i < num; i++)
+		Vector3[] result = new Vector3[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = positions[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Unit FindNearestUnitForCivil(Vector3 pos, eParty party)
 	{
 		Unit result = null;
 		// -1 means no candidate yet, so the first enemy found always wins.
-		int num = -1;
+		int bestDistance = -1;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsObstacle() && Party.AreEnemies((int)party, (int)unit.party))
 			{
 				int distance = Map.Distance(pos, unit.GetPos());
-				if (num == -1 || num > distance)
+				if (bestDistance == -1 || bestDistance > distance)
 				{
 					result = unit;
-					num = distance;
+					bestDistance = distance;
 				}
 			}
 		}
@@ -588,13 +588,13 @@ public class UnitManager : MonoBehaviour
 		// unreachable, and 32000 is the starting best distance.
 		Map.FillLabelsNoUnits(pos, type, flying);
 		Unit result = null;
-		int num = 32000;
+		int bestDistance = 32000;
 		foreach (Unit unit in units)
 		{
-			if (unit && unit.IsObstacle() && Map.GetLabel(unit.pos) < num && Map.GetLabel(unit.pos) > 0 && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
+			if (unit && unit.IsObstacle() && Map.GetLabel(unit.pos) < bestDistance && Map.GetLabel(unit.pos) > 0 && ((enemy && Party.AreEnemies((int)party, (int)unit.party)) || (!enemy && unit.party == party)))
 			{
 				result = unit;
-				num = Map.GetLabel(unit.pos);
+				bestDistance = Map.GetLabel(unit.pos);
 			}
 		}
 		return result;
@@ -606,26 +606,26 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsAlive() && unit.missionID == missionId)
 			{
-				array[num] = unit;
-				num++;
+				found[count] = unit;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Unit[] GetUnitsByUnitName(string unitName)
@@ -634,26 +634,26 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsAlive() && unit.uName == unitName)
 			{
-				array[num] = unit;
-				num++;
+				found[count] = unit;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Unit[] GetUnits(eParty party)
@@ -667,27 +667,27 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (!unit || unit.party != party || (!inclSimple && unit.simple) || (!inclInanimate && unit.inanimate) || !unit.IsAlive())
 			{
 				continue;
 			}
-			array[num] = unit;
-			num++;
+			found[count] = unit;
+			count++;
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Unit[] GetUnits(eParty[] parties)
@@ -701,26 +701,26 @@ public class UnitManager : MonoBehaviour
 		{
 			return null;
 		}
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && Party.IsInParty(unit, parties) && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
-				array[num] = unit;
-				num++;
+				found[count] = unit;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	public static Unit GetFirstAliveUnit(eParty party)
@@ -766,15 +766,15 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.party == party && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && unit.IsAlive())
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static int CountUnits(eParty[] parties)
@@ -788,15 +788,15 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsAlive() && (inclSimple || !unit.simple) && (inclInanimate || !unit.inanimate) && Party.IsInParty(unit, parties))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static int CountAllUnits()
@@ -805,15 +805,15 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsAlive() && !unit.simple)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static int CountUnits(string unitName, eParty party)
@@ -822,15 +822,15 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.IsAlive() && unit.party == party && unit.uName == unitName)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static int CountUnits(GameObject prefab1, GameObject prefab2, eParty party)
@@ -839,42 +839,42 @@ public class UnitManager : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = 0;
-		Unit unit = prefab1.GetComponent<Unit>();
+		int count = 0;
+		Unit prefabUnit1 = prefab1.GetComponent<Unit>();
 		// prefab2 is optional; a null prefab2 only matches prefab1. prefab1 must not be null.
-		Unit unit2 = ((prefab2 == null) ? null : ((Unit)prefab2.GetComponent(typeof(Unit))));
-		foreach (Unit unit3 in units)
+		Unit prefabUnit2 = ((prefab2 == null) ? null : ((Unit)prefab2.GetComponent(typeof(Unit))));
+		foreach (Unit unit in units)
 		{
-			if (unit3 && unit3.IsAlive() && unit3.party == party && (unit3.prefabPath == unit.prefabPath || (prefab2 && unit3.prefabPath == unit2.prefabPath)))
+			if (unit && unit.IsAlive() && unit.party == party && (unit.prefabPath == prefabUnit1.prefabPath || (prefab2 && unit.prefabPath == prefabUnit2.prefabPath)))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static Unit[] GetActiveUnits(eParty party)
 	{
-		Unit[] array = new Unit[units.Length];
-		int num = 0;
+		Unit[] found = new Unit[units.Length];
+		int count = 0;
 		foreach (Unit unit in units)
 		{
 			if (unit && unit.party == party && unit.IsObstacle() && unit.CanDoSomething())
 			{
-				array[num] = unit;
-				num++;
+				found[count] = unit;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Unit[] array3 = new Unit[num];
-		for (int i = 0; i < num; i++)
+		Unit[] result = new Unit[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = found[i];
 		}
-		return array3;
+		return result;
 	}
 
 	/// <summary>
@@ -977,26 +977,26 @@ public class UnitManager : MonoBehaviour
 		}
 		// The buffer is sized from the registry, not from unitArray, so it assumes unitArray is no
 		// longer than the registry.
-		Vector3[] array = new Vector3[units.Length];
-		int num = 0;
-		foreach (Vector3 val in unitArray)
+		Vector3[] kept = new Vector3[units.Length];
+		int count = 0;
+		foreach (Vector3 position in unitArray)
 		{
 			// Keeps only the positions for which the condition returns true.
-			if (condition(val))
+			if (condition(position))
 			{
-				array[num] = val;
-				num++;
+				kept[count] = position;
+				count++;
 			}
 		}
-		if (num < 1)
+		if (count < 1)
 		{
 			return null;
 		}
-		Vector3[] array3 = new Vector3[num];
-		for (int i = 0; i < num; i++)
+		Vector3[] result = new Vector3[count];
+		for (int i = 0; i < count; i++)
 		{
-			array3[i] = array[i];
+			result[i] = kept[i];
 		}
-		return array3;
+		return result;
 	}
 }
