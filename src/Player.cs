@@ -6,8 +6,6 @@ using UnityEngine;
 
 using Random=UnityEngine.Random;
 
-using Boo.Lang.Runtime;
-
 using JSON;
 
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -224,7 +222,7 @@ public class Player
 
       {
         JSONObject g1 = g.GetField("usedFreeBonusItems");
-        if( (bool)g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
+        if( g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
         {
           for( i=0; i<g1.Count; i++)
             usedFreeBonusItems.Add( (int)g1[i].i );
@@ -233,7 +231,7 @@ public class Player
 
       {
         JSONObject g1 = g.GetField("inAppPurchasesLog");
-        if( (bool)g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
+        if( g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
         {
           for( i=0; i<g1.Count; i++)
             inAppPurchasesLog.Add( g1[i].str );
@@ -242,7 +240,7 @@ public class Player
 
       {
         JSONObject g1 = g.GetField("netBannedPlayersIDs");
-        if( (bool)g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
+        if( g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
         {
           netBannedPlayersIDs = new uint[ g1.Count ];
           for( i=0; i<g1.Count; i++)
@@ -252,7 +250,7 @@ public class Player
 
       {
         JSONObject g1 = g.GetField("netBannedPlayersNames");
-        if( (bool)g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
+        if( g1 && g1.type == JSONObject.Type.ARRAY && g1.Count > 0 )
         {
           netBannedPlayersNames = new string[ g1.Count ];
           for( i=0; i<g1.Count; i++)
@@ -407,7 +405,7 @@ public class Player
   static public uint GetSaveCloudUserId()
   {
     // Returns 0 when there is no local save.
-    return ( HaveGameSave() ? (uint)GetSaveCloudUserId( LoadGameSave() ) : 0 );
+    return ( HaveGameSave() ? GetSaveCloudUserId( LoadGameSave() ) : 0 );
   }
 
   //reads given string and returns startGameCloudSaveUserID
@@ -798,11 +796,11 @@ public class Player
 
     // During a multiplayer game the upgrade values come from the match for each party, not from
     // the local save.
-    if ((bool)MultiplayerGame.instance)
+    if (MultiplayerGame.instance)
       return MultiplayerGame.instance.GetPlayerUpgrade(p, a);
 
     UParam u = Upgrades.GetParam((int)a);
-    return (bool)u ? u.GetVal() : 0;
+    return u ? u.GetVal() : 0;
   }
 
   static public bool HasUpgrade(eUpgrade a)
@@ -815,7 +813,7 @@ public class Player
     UParam u = Upgrades.GetParam((int)a);
     // "Has" means raised above the upgrade's start value, not just non-zero. An unknown upgrade
     // gives false.
-    return (bool)u ? (GetUpgrade(p, a) > u.startVal) : false;
+    return u ? (GetUpgrade(p, a) > u.startVal) : false;
   }
 
   //increase value of upgrade a by 1
