@@ -84,7 +84,7 @@ public class UI_ColorConfig : MonoBehaviour{
 	public Color GetColorFromTexture ( float val  ){
 		// val is expected in 0..1 along the texture width; a val of 0.5 on a 256-pixel texture
 		// samples pixel 128 of the middle row.
-		return colorTexture.GetPixel(Mathf.Min((int)(((float)val * colorTexture.width)), colorTexture.width - 1), ((int)colorTexture.height / 2));
+		return colorTexture.GetPixel(Mathf.Min((int)(val * colorTexture.width), colorTexture.width - 1), colorTexture.height / 2);
 	}
 
 	/// <summary>
@@ -95,7 +95,7 @@ public class UI_ColorConfig : MonoBehaviour{
 		int bestIndex = 0;
 		float minDist = 10000000f;
 		for(int i = 0; i < colorTexture.width; i++){
-			Color c2 = colorTexture.GetPixel(i, ((int)colorTexture.height / 2));
+			Color c2 = colorTexture.GetPixel(i, colorTexture.height / 2);
 			Vector4 v = c2 - c;
 			float dist = v.sqrMagnitude;
 			if(dist < minDist){
