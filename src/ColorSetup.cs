@@ -158,7 +158,7 @@ public class ColorSetup : MonoBehaviour {
 			width=(int)(width*m);
 			height=(int)(height*m);
 		}
-		return string.Concat(string.Empty,width,"x",height," x",resolution.ToString("0.00") ,!quad.activeSelf ? " OFF" :  " ON") ;
+		return width + "x" + height + " x" + resolution.ToString("0.00") + (!quad.activeSelf ? " OFF" : " ON");
 	}
 
 }
