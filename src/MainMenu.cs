@@ -457,22 +457,22 @@ using System.Collections;
 		int i;
 		for(i=0; i<totalLang; i++)
 		{
-			var tmp = (GameObject)GameObject.Instantiate(langButtonPrefab, langButtonPrefab.transform.position, langButtonPrefab.transform.rotation);
-			tmp.GetComponent("MUI_click_CallFunction_String").SendMessage("SetParam", allLanguagesInfo[i].languageCode);
-			tmp.name = allLanguagesInfo[i].languageCode;
-			tmp.transform.parent = langButtonPrefab.transform.parent;
+			var langButton = (GameObject)GameObject.Instantiate(langButtonPrefab, langButtonPrefab.transform.position, langButtonPrefab.transform.rotation);
+			langButton.GetComponent("MUI_click_CallFunction_String").SendMessage("SetParam", allLanguagesInfo[i].languageCode);
+			langButton.name = allLanguagesInfo[i].languageCode;
+			langButton.transform.parent = langButtonPrefab.transform.parent;
 			
 			var x = bounds.center.x + langPos[i].x * bounds.extents.x / 3f;
-			var xX = tmp.transform.position;
+			var xX = langButton.transform.position;
 			xX.x = x;
-			tmp.transform.position = xX;
+			langButton.transform.position = xX;
 
 			var y = bounds.center.y + langPos[i].y * bounds.extents.y / 3f;
-			var yY = tmp.transform.position;
+			var yY = langButton.transform.position;
 			yY.y = y;
-			tmp.transform.position = yY;
+			langButton.transform.position = yY;
 			
-			((TextMesh)tmp.transform.GetChild(0).GetComponent(typeof(TextMesh))).text = allLanguagesInfo[i].name;
+			((TextMesh)langButton.transform.GetChild(0).GetComponent(typeof(TextMesh))).text = allLanguagesInfo[i].name;
 		}
 
 		{ // back btn
