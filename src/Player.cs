@@ -652,9 +652,9 @@ public class Player
   static public void AddUnitsCount(eUpgrade u, int amount)
   {
     Init();
-    var i = Upgrades.GetParam((int)u);
+    var param = Upgrades.GetParam((int)u);
     // The amount is added to the count without multiplayer limits, not to the limited count.
-    i.SetUnitsCount(i.GetUnitsCountWithoutMultiplayerLimits() + amount);
+    param.SetUnitsCount(param.GetUnitsCountWithoutMultiplayerLimits() + amount);
   }
 
   //gets prefix of race e.g. 'human_'
@@ -1282,10 +1282,10 @@ public class Player
   static public bool IsUsingMultiplayerFairnessRating()
   {
     // check for zero number is to make sure that terrorists will not be able to turn off maching maiking by hacking settings.txt of game
-    var i = GameConfig.GetVersionNumber( GameConfig.GetApplicationVersion() );
+    var versionNumber = GameConfig.GetVersionNumber( GameConfig.GetApplicationVersion() );
     // The rating is used only when the version number is a multiple of 1000. For example, 12000
     // reads the config flag and 12003 always returns false.
-    if( (i % 1000) == 0 )
+    if( (versionNumber % 1000) == 0 )
       return ( GameConfig.GetConfigValueAsBool("MultiplayerUseFairnessRating") );
     return false;
   }
@@ -1384,13 +1384,13 @@ public class Player
       // with zero.
       if( minutes == 0 ) return;
       var diffT = DateTime.Now - netFairnessRatingUpdateTime;
-      var i = (int)( diffT.TotalMinutes / minutes );
-      if( i <= 0 ) return;
+      var steps = (int)( diffT.TotalMinutes / minutes );
+      if( steps <= 0 ) return;
 
       // The rating is capped at LowLimit+1, just above the low limit. After that
       // IsLowLevelMultiplayerFairnessRating is false and stepping stops. For example, a 30 minute
-      // interval with 95 minutes elapsed gives i=3 steps.
-      netFairnessRatingVal = Mathf.Min( netFairnessRatingVal + i, GameConfig.GetConfigValueAsInt("MultiplayerFairnessRatingLowLimit") + 1 );
+      // interval with 95 minutes elapsed gives 3 steps.
+      netFairnessRatingVal = Mathf.Min( netFairnessRatingVal + steps, GameConfig.GetConfigValueAsInt("MultiplayerFairnessRatingLowLimit") + 1 );
       netFairnessRatingUpdateTime = DateTime.Now;
       netFairnessRatingChanged = true;
 
