@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using System.Collections.Generic;
-using UnityScript.Lang;
 
 [Serializable]
 public class UI_Multiplayer_Players : MonoBehaviour
@@ -155,7 +153,7 @@ public class UI_Multiplayer_Players : MonoBehaviour
 						if (Player.IsNetBannedPlayerID(allPlayersOnStart[i].accountUID))
 						{
 							// A player who is already banned gets the label and no ban button.
-							this.playersNames[num].text = RuntimeServices.op_Addition(this.playersNames[num].text, RuntimeServices.op_Addition(" ", Trl.Get("tNetBannedPlayerLabel")));
+							this.playersNames[num].text = this.playersNames[num].text + " " + Trl.Get("tNetBannedPlayerLabel");
 							this.playersBanButtons[num].SetActive(false);
 						}
 						else
@@ -228,7 +226,7 @@ public class UI_Multiplayer_Players : MonoBehaviour
 		if (idxName >= 0 && idxName < this.playersUIDs.Count)
 		{
 			Player.AddNetBannedPlayerID(this.playersUIDs[idxName], this.playersNames[idxName].text);
-			this.playersNames[idxName].text = RuntimeServices.op_Addition(this.playersNames[idxName].text, RuntimeServices.op_Addition(" ", Trl.Get("tNetBannedPlayerLabel")));
+			this.playersNames[idxName].text = this.playersNames[idxName].text + " " + Trl.Get("tNetBannedPlayerLabel");
 			this.playersBanButtons[idxName].SetActive(false);
 		}
 	}
