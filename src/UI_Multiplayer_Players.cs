@@ -111,11 +111,11 @@ public class UI_Multiplayer_Players : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int line = 0;
 		for (int i = 0; i < this.playersNetworkNums.Count; ++i)
 		{
-			this.UpdatePlayerPing(this.playersNetworkNums[i], num++);
-			if (num >= this.playersNames.Length)
+			this.UpdatePlayerPing(this.playersNetworkNums[i], line++);
+			if (line >= this.playersNames.Length)
 			{
 				break;
 			}
@@ -125,7 +125,7 @@ public class UI_Multiplayer_Players : MonoBehaviour
 	public virtual void FillItems(int firstVisible)
 	{
 		this.firstVisibleIndex = firstVisible;
-		int num = 0;
+		int line = 0;
 		this.playersUIDs.Clear();
 		this.playersNetworkNums.Clear();
 		if (MultiplayerGame.instance)
@@ -144,28 +144,28 @@ public class UI_Multiplayer_Players : MonoBehaviour
 							skipped++;
 							continue;
 						}
-						this.playersNames[num].gameObject.SetActive(true);
-						if (this.playersPingTexts != null && num < this.playersPingTexts.Length)
+						this.playersNames[line].gameObject.SetActive(true);
+						if (this.playersPingTexts != null && line < this.playersPingTexts.Length)
 						{
-							this.playersPingTexts[num].gameObject.SetActive(true);
+							this.playersPingTexts[line].gameObject.SetActive(true);
 						}
-						this.playersNames[num].text = MultiplayerGame.GetNameWithClan(allPlayersOnStart[i]);
+						this.playersNames[line].text = MultiplayerGame.GetNameWithClan(allPlayersOnStart[i]);
 						if (Player.IsNetBannedPlayerID(allPlayersOnStart[i].accountUID))
 						{
 							// A player who is already banned gets the label and no ban button.
-							this.playersNames[num].text = this.playersNames[num].text + " " + Trl.Get("tNetBannedPlayerLabel");
-							this.playersBanButtons[num].SetActive(false);
+							this.playersNames[line].text = this.playersNames[line].text + " " + Trl.Get("tNetBannedPlayerLabel");
+							this.playersBanButtons[line].SetActive(false);
 						}
 						else
 						{
-							this.playersBanButtons[num].SetActive(true);
+							this.playersBanButtons[line].SetActive(true);
 						}
-						this.playersNames[num].gameObject.SendMessage("TextChanged");
-						this.UpdatePlayerPing(allPlayersOnStart[i].networkNum, num);
+						this.playersNames[line].gameObject.SendMessage("TextChanged");
+						this.UpdatePlayerPing(allPlayersOnStart[i].networkNum, line);
 						this.playersUIDs.Add(allPlayersOnStart[i].accountUID);
 						this.playersNetworkNums.Add(allPlayersOnStart[i].networkNum);
-						num++;
-						if (num >= this.playersNames.Length)
+						line++;
+						if (line >= this.playersNames.Length)
 						{
 							break;
 						}
@@ -175,15 +175,15 @@ public class UI_Multiplayer_Players : MonoBehaviour
 		}
 		// Rows past the last filled one are hidden. The ping array may be null or shorter than the
 		// name array.
-		while (num < this.playersNames.Length)
+		while (line < this.playersNames.Length)
 		{
-			this.playersNames[num].gameObject.SetActive(false);
-			if (this.playersPingTexts != null && num < this.playersPingTexts.Length)
+			this.playersNames[line].gameObject.SetActive(false);
+			if (this.playersPingTexts != null && line < this.playersPingTexts.Length)
 			{
-				this.playersPingTexts[num].gameObject.SetActive(false);
+				this.playersPingTexts[line].gameObject.SetActive(false);
 			}
-			this.playersBanButtons[num].SetActive(false);
-			num++;
+			this.playersBanButtons[line].SetActive(false);
+			line++;
 		}
 		this.buttonScrollPrev.SetActive(this.firstVisibleIndex > 0);
 		this.buttonScrollNext.SetActive(this.firstVisibleIndex + this.playersNames.Length < this.allPlayersCnt);
@@ -192,19 +192,19 @@ public class UI_Multiplayer_Players : MonoBehaviour
 	public virtual void UpdatePlayerPing(int networkNum, int idxLine)
 	{
 		// Needs MultiplayerGame.instance to be set, which callers check first.
-		int num = MultiplayerGame.instance.GetPlayerRTT(networkNum);
+		int rtt = MultiplayerGame.instance.GetPlayerRTT(networkNum);
 		if (this.playersPingTexts != null && idxLine < this.playersPingTexts.Length)
 		{
 			// An RTT of zero or less clears the text and leaves the colour as it was. With, say,
 			// low 80 and medium 150, an RTT of 80 is low, 150 is medium and 151 is high.
-			if (num > 0)
+			if (rtt > 0)
 			{
-				this.playersPingTexts[idxLine].text = Trl.GetFormat("tNetPingInfo", num.ToString());
-				if (num <= this.pingDisplayLow)
+				this.playersPingTexts[idxLine].text = Trl.GetFormat("tNetPingInfo", rtt.ToString());
+				if (rtt <= this.pingDisplayLow)
 				{
 					this.playersPingTexts[idxLine].color = this.pingColorLow;
 				}
-				else if (num <= this.pingDisplayMedium)
+				else if (rtt <= this.pingDisplayMedium)
 				{
 					this.playersPingTexts[idxLine].color = this.pingColorMedium;
 				}
