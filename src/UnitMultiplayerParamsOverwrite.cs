@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class UnitMultiplayerParamOverwrite
@@ -19,14 +18,14 @@ public class UnitMultiplayerParamsOverwrite : MonoBehaviour
 	/// </summary>
 	public virtual void Awake()
 	{
-		if (RuntimeServices.op_Equality((Array)@params, (Array)null))
+		if (@params == null)
 		{
 			return;
 		}
-		if ((UnityEngine.Object)MultiplayerGame.instance != (UnityEngine.Object)null)
+		if (MultiplayerGame.instance != null)
 		{
 			Unit unit = (Unit)gameObject.GetComponent(typeof(Unit));
-			if ((bool)unit)
+			if (unit)
 			{
 				OverwriteParamsOnUnit(unit);
 			}
@@ -43,7 +42,7 @@ public class UnitMultiplayerParamsOverwrite : MonoBehaviour
 		{
 			return;
 		}
-		for (int i = 0; i < ((Array)@params).Length; i++)
+		for (int i = 0; i < @params.Length; i++)
 		{
 			switch (@params[i].type)
 			{
