@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
-using UnityScript.Lang;
-using Boo.Lang.Runtime;
 using System.Collections;
-using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 [Serializable]
 public class OffsetTexture : MonoBehaviour
