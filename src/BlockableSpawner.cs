@@ -15,7 +15,7 @@ public class BlockableSpawner : MonoBehaviour
 	{
 		if (Map.NoUnitHere(Map.World2Cube(this.transform.position)))
 		{
-			GameObject unit = UnityEngine.Object.Instantiate(unitToSpawn, this.transform.position, Quaternion.identity) as GameObject;
+			GameObject unit = UnityEngine.Object.Instantiate(unitToSpawn, this.transform.position, Quaternion.identity);
 			// SendMessage reaches any component on the new unit that has these methods.
 			unit.SendMessage("SetParty", eParty.enemy);
 			unit.SendMessage("SetMissionId", setMissionId);

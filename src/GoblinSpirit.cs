@@ -25,7 +25,7 @@ public class GoblinSpirit : MonoBehaviour
 		Unit unit = (Unit)GetComponent(typeof(Unit));
 		if (!unit)
 			return;
-		GameObject clone = (GameObject)Instantiate(spiritPrefab, Map.Cube2World(unit.GetPos()), transform.rotation);
+		GameObject clone = Instantiate(spiritPrefab, Map.Cube2World(unit.GetPos()), transform.rotation);
 		spirit = (Unit)clone.GetComponent(typeof(Unit));
 		if (!spirit)
 			return;

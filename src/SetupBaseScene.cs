@@ -13,8 +13,8 @@ public class SetupBaseScene : MonoBehaviour
 		{
 				// The scene name and race are sent to other components on this object through
 				// SendMessage.
-				gameObject.SendMessage ("SetSceneToLoad", Player.GetLoadBaseOrMapSceneName ((eRace)(race == eRace.num ? (eRace)Player.currentRace : race), fromMap));
-				int newRaceIndex = (int)Player.GetLoadBaseOrMapSceneRace ((eRace)(race == eRace.num ? (eRace)Player.currentRace : race), fromMap);
+				gameObject.SendMessage ("SetSceneToLoad", Player.GetLoadBaseOrMapSceneName (race == eRace.num ? (eRace)Player.currentRace : race, fromMap));
+				int newRaceIndex = (int)Player.GetLoadBaseOrMapSceneRace (race == eRace.num ? (eRace)Player.currentRace : race, fromMap);
 				gameObject.SendMessage ("SetRaceToSwitch", newRaceIndex);
 		}
 }

@@ -10,6 +10,6 @@ public class SetupMapScene : MonoBehaviour
 
 		public virtual void Start ()
 		{
-				gameObject.SendMessage ("SetSceneToLoad", Player.GetMapSceneName ((eRace)(race == eRace.num ? (eRace)Player.currentRace : race)));
+				gameObject.SendMessage ("SetSceneToLoad", Player.GetMapSceneName (race == eRace.num ? (eRace)Player.currentRace : race));
 		}
 }
