@@ -9,10 +9,8 @@ public class Forest : MonoBehaviour
     {
         // Waits one frame, then snaps each child to the map height under it.
         yield return null;
-        var e = transform.GetEnumerator();
-        while (e.MoveNext())
+        foreach (Transform t in transform)
         {
-            Transform t = (Transform)e.Current;
             Vector3 pos = t.position;
             pos.y = Map.GetH(t.position);
             t.position = pos;

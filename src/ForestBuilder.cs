@@ -34,17 +34,13 @@ public class ForestBuilder : MonoBehaviour
     /// </summary>
     public virtual IEnumerator Init()
     {
-        int i = 0;
-
         if (removeOnObjects != null && removeOnObjects.Length > 0)
         {
             removeOnObjectsPos = new Vector3[removeOnObjects.Length];
-            i = 0;
-            while (i < removeOnObjects.Length)
+            for (int i = 0; i < removeOnObjects.Length; i++)
             {
                 // Stored as map cells so SpawnForest can compare them with x and y directly.
                 removeOnObjectsPos[i] = Map.World2Cube(removeOnObjects[i].transform.position);
-                i++;
             }
         }
         else
@@ -54,8 +50,7 @@ public class ForestBuilder : MonoBehaviour
         // 8.
         parents = new Transform[Map.sizeX * Map.sizeY / (parentSize * parentSize)];
         parentX = Map.sizeX / parentSize;
-        i = 0;
-        while (i < parents.Length)
+        for (int i = 0; i < parents.Length; i++)
         {
             GameObject newParent = new GameObject();
             newParent.AddComponent(typeof(MeshFilter));
@@ -64,7 +59,6 @@ public class ForestBuilder : MonoBehaviour
             newParent.name = "Chunk";
             parents[i] = newParent.transform;
             parents[i].parent = transform;
-            i++;
         }
 
         for (int x = 0; x < Map.sizeX; x++)
@@ -77,20 +71,16 @@ public class ForestBuilder : MonoBehaviour
         yield return null;
         yield return null;
 
-        i = 0;
-        while (i < parents.Length)
+        for (int i = 0; i < parents.Length; i++)
         {
             // SendMessage runs MergeMeshNow immediately, so the children still exist when merged.
             // They are destroyed only afterwards.
             parents[i].gameObject.SendMessage("MergeMeshNow");
-            var e = parents[i].GetEnumerator();
-            while (e.MoveNext())
+            foreach (Transform t in parents[i])
             {
-                Transform t = (Transform)e.Current;
                 Destroy(t.gameObject);
             }
             yield return null;
-            i++;
         }
     }
 
@@ -196,9 +186,8 @@ public class ForestBuilder : MonoBehaviour
         h = Map.GetH(t.position - new Vector3(0, 0, offset));
         if (h < min)
             min = h;
-        float height = min;
         Vector3 pos = t.position;
-        pos.y = height;
+        pos.y = min;
         t.position = pos;
     }
 
