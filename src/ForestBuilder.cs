@@ -131,11 +131,11 @@ public class ForestBuilder : MonoBehaviour
         }
 
         // The third cube coordinate -x-y keeps x+y+z at zero.
-        GameObject f = Instantiate(trees, Map.Cube2World(new Vector3(x, y, -x - y)), Quaternion.identity);
+        GameObject newTrees = Instantiate(trees, Map.Cube2World(new Vector3(x, y, -x - y)), Quaternion.identity);
 
-        f.transform.Rotate(0, (x * 10 + y * 20), 0);
+        newTrees.transform.Rotate(0, (x * 10 + y * 20), 0);
         // For the chunk index, x=10 and y=20 with parentX=8 give 1 + 8*2 = 17.
-        f.transform.parent = parents[x / parentSize + parentX * (y / parentSize)];
+        newTrees.transform.parent = parents[x / parentSize + parentX * (y / parentSize)];
     }
 
     public virtual void SpawnRock(int x, int y)
@@ -143,13 +143,13 @@ public class ForestBuilder : MonoBehaviour
         // Rocks and materials are static, so they load once and every builder shares them.
         if (rock == null)
             LoadRocks();
-        GameObject f = Instantiate(rock[(y + 2 * x + rockOffset) % rock.Length], Map.Cube2World(new Vector3(x, y, -x - y)), Quaternion.identity);
-        FixH(f.transform);
+        GameObject newRock = Instantiate(rock[(y + 2 * x + rockOffset) % rock.Length], Map.Cube2World(new Vector3(x, y, -x - y)), Quaternion.identity);
+        FixH(newRock.transform);
         // The weather value indexes the six materials in their load order.
-        f.GetComponent<Renderer>().material = mat[(int)weather];
-        f.transform.Rotate(0, (x * 15 + y * 20), 0);
-        f.transform.parent = transform;
-        f.transform.parent = parents[x / parentSize + parentX * (y / parentSize)];
+        newRock.GetComponent<Renderer>().material = mat[(int)weather];
+        newRock.transform.Rotate(0, (x * 15 + y * 20), 0);
+        newRock.transform.parent = transform;
+        newRock.transform.parent = parents[x / parentSize + parentX * (y / parentSize)];
     }
 
     public virtual void LoadRocks()
