@@ -24,7 +24,7 @@ public class Tangent : MonoBehaviour
         Vector3[] tan1 = new Vector3[vertexCount];
         Vector3[] tan2 = new Vector3[vertexCount];
         int index = 0;
-        for (int i = 0; i <= triangleCount - 1; i++)
+        for (int i = 0; i < triangleCount; i++)
         {
             int i1 = triangles[index];
             int i2 = triangles[index + 1];
@@ -59,7 +59,7 @@ public class Tangent : MonoBehaviour
             tan2[i3] = tan2[i3] + tdir;
             index += 3;
         }
-        for (int i = 0; i <= vertexCount - 1; i++)
+        for (int i = 0; i < vertexCount; i++)
         {
             Vector3 n = normals[i];
             Vector3 tangent = tan1[i];
