@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -255,14 +254,14 @@ public class ScrollManager : MonoBehaviour
             else
                 castRange += Player.GetUpgrade(eUpgrade.human_ScrollRange);
 
-            String descr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(sParam.Name(), "\n"), sParam.Descr());
+            String descr = sParam.Name() + "\n" + sParam.Descr();
             // The failure checks run in this order, and the first match decides which message is
             // shown. scrollID is reset to -1, but sParam and castRange keep the refused scroll's
             // values while its description is displayed.
             if (casterUnit.castCount < 1)
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tCantCastInThisTurn")));
+                descr += "\n\n" + Trl.Get("tCantCastInThisTurn");
             }
             else if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale && (Mission.turn <= 1))
             {
@@ -273,7 +272,7 @@ public class ScrollManager : MonoBehaviour
             else if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale && (instance.castedScrollsCount >= instance.limitRoyaleScrollsCount))
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetReachedRoyaleScrollsLimit")));
+                descr += "\n\n" + Trl.Get("tNetReachedRoyaleScrollsLimit");
             }
             else if (MultiplayerGame.instance && (MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale && (id == (int)eScroll.healing_royale ||
                                                                                                                                 id == (int)eScroll.firstaid_royale ||
@@ -281,46 +280,46 @@ public class ScrollManager : MonoBehaviour
                                                                                                                   instance.castedHealingCount >= instance.limitRoyaleHealingCount))
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetReachedRoyaleHealingLimit")));
+                descr += "\n\n" + Trl.Get("tNetReachedRoyaleHealingLimit");
             }
             else if (MultiplayerGame.instance && (id == (int)eScroll.clay_golem_shield || id == (int)eScroll.clay_golem_spear) && instance.castedGolemsCount >= instance.limitMultiGolemsCount)
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetReachedGolemsLimit")));
+                descr += "\n\n" + Trl.Get("tNetReachedGolemsLimit");
             }
             else if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale &&
                      (Mission.turn - (IsOffensiveScroll(id) ? instance.lastOffensiveScrollTurn : instance.lastDefensiveScrollTurn)) == 0)
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetOneDefensiveOffensiveScrollInRoyale")));
+                descr += "\n\n" + Trl.Get("tNetOneDefensiveOffensiveScrollInRoyale");
             }
             else if (MultiplayerGame.instance && IsOffensiveScroll(id) && MultiplayerGame.instance.GetGameConfig().useScrollsAndPotions != eMultiUseScrolls.unlimited &&
                      (Mission.turn - instance.lastOffensiveScrollTurn) == 1)
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetCantCastOffensiveScrollCooldown")));
+                descr += "\n\n" + Trl.Get("tNetCantCastOffensiveScrollCooldown");
             }
             else if (MultiplayerGame.instance && IsOffensiveScroll(id) && instance.thisTurnOffensiveScrolls.ContainsKey(id))
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetCantCastTheSameOffensiveScrollCooldown")));
+                descr += "\n\n" + Trl.Get("tNetCantCastTheSameOffensiveScrollCooldown");
             }
             else if (MultiplayerGame.instance && IsOffensiveScroll(id) && !FightManager.selected.CanCastOffensiveScrollMP())
             {
                 scrollID = -1;
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tNetCastOffensiveAfterMoveAndAttack")));
+                descr += "\n\n" + Trl.Get("tNetCastOffensiveAfterMoveAndAttack");
             }
             else
             {
-                descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", Trl.Get("tCastRemaining")), " "), casterUnit.castCount));
+                descr += "\n" + Trl.Get("tCastRemaining") + " " + casterUnit.castCount;
 
                 if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale)
-                    descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", Trl.Get("tNetRoyaleScrollsRemaining")), " "), (object)(instance.limitRoyaleScrollsCount - instance.castedScrollsCount)));
+                    descr += "\n" + Trl.Get("tNetRoyaleScrollsRemaining") + " " + (instance.limitRoyaleScrollsCount - instance.castedScrollsCount);
 
                 // Shows whichever limit runs out first. With healing 5 of which 2 are cast, and
                 // scrolls 15 of which 14 are cast, it shows 1.
                 if (MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale && (id == (int)eScroll.healing_royale || id == (int)eScroll.firstaid_royale || id == (int)eScroll.moraleBoost_royale))
-                    descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", Trl.Get("tNetRoyaleHealingRemaining")), " "), (object)Mathf.Min(instance.limitRoyaleHealingCount - instance.castedHealingCount, instance.limitRoyaleScrollsCount - instance.castedScrollsCount)));
+                    descr += "\n" + Trl.Get("tNetRoyaleHealingRemaining") + " " + Mathf.Min(instance.limitRoyaleHealingCount - instance.castedHealingCount, instance.limitRoyaleScrollsCount - instance.castedScrollsCount);
 
                 if (MultiplayerGame.instance && (id == (int)eScroll.clay_golem_shield || id == (int)eScroll.clay_golem_spear))
                 {
@@ -329,7 +328,7 @@ public class ScrollManager : MonoBehaviour
                     int remain = instance.limitMultiGolemsCount - instance.castedGolemsCount;
                     if (MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.Royale)
                         remain = Mathf.Min(remain, instance.limitRoyaleScrollsCount - instance.castedScrollsCount);
-                    descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n", Trl.Get("tNetGolemsRemaining")), " "), remain));
+                    descr += "\n" + Trl.Get("tNetGolemsRemaining") + " " + remain;
                 }
 
                 if (instance.BuildHexes(hPos))
@@ -338,16 +337,16 @@ public class ScrollManager : MonoBehaviour
 
                     // Scroll ids above 100 get the drink prompt instead of a cast prompt.
                     if (sParam.id > (eScroll)100)
-                        descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tTapUnitToDrink")));
+                        descr += "\n\n" + Trl.Get("tTapUnitToDrink");
                     else if (sParam.castOn == eCastPlace.anywhere || sParam.castOn == eCastPlace.emptyGround)
-                        descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tTapGroundToCast")));
+                        descr += "\n\n" + Trl.Get("tTapGroundToCast");
                     else
-                        descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.Get("tTapUnitToCast")));
+                        descr += "\n\n" + Trl.Get("tTapUnitToCast");
                 }
                 else
                 {
                     scrollID = -1;
-                    descr = RuntimeServices.op_Addition(descr, RuntimeServices.op_Addition("\n\n", Trl.GetFormat("tNoTargetInRange", RuntimeServices.op_Addition(String.Empty, (object)castRange))));
+                    descr += "\n\n" + Trl.GetFormat("tNoTargetInRange", String.Empty + castRange);
                 }
             }
 
