@@ -145,7 +145,7 @@ public class ScrollManager : MonoBehaviour
     public static void EndTurn()
     {
         // Does nothing when no instance exists.
-        if ((bool)instance)
+        if (instance)
             instance.thisTurnOffensiveScrolls.Clear();
     }
 
@@ -430,10 +430,8 @@ public class ScrollManager : MonoBehaviour
 
             float h = Map.GetH(hexes[i].transform.position) + 1.2f;     // !!! Magick & needed
             Vector3 hP = hexes[i].transform.position;
-            float num;
-            hP.y = num = h;
-            Vector3 vector;
-            hexes[i].transform.position = vector = hP;
+            hP.y = h;
+            hexes[i].transform.position = hP;
 
             hexes[i].SetActive(true);
 
@@ -471,12 +469,8 @@ public class ScrollManager : MonoBehaviour
     {
         if (hexes != null)
         {
-            int index = 0, length = hexes.Length;
-            while (index < length)
-            {
-                UnityEngine.Object.Destroy((UnityEngine.Object)hexes[index]);
-                ++index;
-            }
+            foreach (GameObject hex in hexes)
+                UnityEngine.Object.Destroy(hex);
             hexes = null;
         }
     }
@@ -488,7 +482,7 @@ public class ScrollManager : MonoBehaviour
         // Every placement other than the three friendly ones counts as offensive, including
         // anywhere and emptyGround. Summoning scrolls therefore fall under the offensive
         // cooldowns. A missing param counts as not offensive.
-        return (bool)param && param.castOn != eCastPlace.armedFriend && param.castOn != eCastPlace.friend && param.castOn != eCastPlace.woundedFriend;
+        return param && param.castOn != eCastPlace.armedFriend && param.castOn != eCastPlace.friend && param.castOn != eCastPlace.woundedFriend;
     }
 
     public virtual bool BuildHexes(Vector3 cPos)
@@ -510,7 +504,7 @@ public class ScrollManager : MonoBehaviour
                             for (int j = 0; j < UnitManager.GetAllUnits().Length; ++j)
                             {
                                 Unit unit = UnitManager.GetAllUnits()[j];
-                                if ((bool)unit && unit.IsAlive() && unit.hero && Map.World2Cube(unit.transform.position) == hPos[i])
+                                if (unit && unit.IsAlive() && unit.hero && Map.World2Cube(unit.transform.position) == hPos[i])
                                 {
                                     // Excluded hexes are overwritten with (-100,-100,-100) rather
                                     // than removed, so the array keeps its length. A hex object is
@@ -589,10 +583,8 @@ public class ScrollManager : MonoBehaviour
 
                 float h = Map.GetH(hexes[i].transform.position) + 1.2f;     // !!! Magick & needed
                 Vector3 hP = hexes[i].transform.position;
-                float num;
-                hP.y = num = h;
-                Vector3 vector;
-                hexes[i].transform.position = vector = hP;
+                hP.y = h;
+                hexes[i].transform.position = hP;
 
                 hexes[i].SetActive(true);
             }
@@ -960,7 +952,7 @@ public class ScrollManager : MonoBehaviour
     public static ScrollManager GetInstance()
     {
         // Logs an error but still returns null when no instance exists.
-        if (!(bool)instance)
+        if (!instance)
             Debug.LogError("No ScrollManager instance.");
         return instance;
     }
