@@ -406,7 +406,7 @@ public class ScrollManager : MonoBehaviour
         // A phase above 0 makes Busy return true and stops Cancel from calling OnCompletedScroll.
         phase = 2;
 
-        GameObject gameObject = hex2red;
+        GameObject centreHexPrefab = hex2red;
 
         Vector3[] hPos = null;
         Vector3 cPos = Map.World2Cube(selectedHex.transform.position);
@@ -415,13 +415,12 @@ public class ScrollManager : MonoBehaviour
         ClearHexes();
         hexes = new GameObject[hPos.Length];
 
-        int i = 0;
-        while (i < hPos.Length)
+        for (int i = 0; i < hPos.Length; i++)
         {
             // The tapped centre hex uses the hex2red prefab. All surrounding hexes use the
             // scroll's castHex moved to layer 0.
             if (cPos == hPos[i])
-                hexes[i] = (GameObject)UnityEngine.Object.Instantiate(gameObject, Map.Cube2World(hPos[i]), gameObject.transform.rotation);
+                hexes[i] = (GameObject)UnityEngine.Object.Instantiate(centreHexPrefab, Map.Cube2World(hPos[i]), centreHexPrefab.transform.rotation);
             else
             {
                 hexes[i] = (GameObject)UnityEngine.Object.Instantiate(sParam.castHex, Map.Cube2World(hPos[i]), sParam.castHex.transform.rotation);
@@ -434,8 +433,6 @@ public class ScrollManager : MonoBehaviour
             hexes[i].transform.position = hP;
 
             hexes[i].SetActive(true);
-
-            i++;
         }
     }
 
@@ -849,8 +846,8 @@ public class ScrollManager : MonoBehaviour
             Vector3 p = Map.Cube2World(hPos[i]);
             p.y = Map.GetH(p) + 1.2f;     // !!! Magick & needed
 
-            GameObject gameObject = (GameObject)Instantiate(param.Prefab(), p + new Vector3(8, 20, 0), Quaternion.identity);
-            MissileVertical mVert = (MissileVertical)gameObject.GetComponent(typeof(MissileVertical));
+            GameObject missile = (GameObject)Instantiate(param.Prefab(), p + new Vector3(8, 20, 0), Quaternion.identity);
+            MissileVertical mVert = (MissileVertical)missile.GetComponent(typeof(MissileVertical));
             if (mVert)
                 mVert.SetData(caster, p, param.damage, remote);
 
@@ -891,8 +888,8 @@ public class ScrollManager : MonoBehaviour
             Vector3 p = Map.Cube2World(hPos[i]);
             p.y = Map.GetH(p) + 1.2f;     // !!! Magick & needed
 
-            GameObject gameObject = (GameObject)Instantiate(param.Prefab(), p, Quaternion.identity);
-            MissileDirect mDir = (MissileDirect)gameObject.GetComponent(typeof(MissileDirect));
+            GameObject missile = (GameObject)Instantiate(param.Prefab(), p, Quaternion.identity);
+            MissileDirect mDir = (MissileDirect)missile.GetComponent(typeof(MissileDirect));
             if (mDir)
                 mDir.SetData(caster, param.damage, remote);
 
@@ -925,8 +922,8 @@ public class ScrollManager : MonoBehaviour
             Vector3 p = targets[i].transform.position;
             p.y = Map.GetH(p) + 1.2f;     // !!! Magick & needed
 
-            GameObject gameObject = (GameObject)Instantiate(param.Prefab(), p, Quaternion.identity);
-            MissileDirect mDir = (MissileDirect)gameObject.GetComponent(typeof(MissileDirect));
+            GameObject missile = (GameObject)Instantiate(param.Prefab(), p, Quaternion.identity);
+            MissileDirect mDir = (MissileDirect)missile.GetComponent(typeof(MissileDirect));
             if (mDir)
                 mDir.SetData(caster, param.damage, remote);
 
