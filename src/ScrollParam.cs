@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityScript.Lang;
 
 /// <summary>
 /// Holds one value for single player and one for multiplayer; the default constructor sets both to
@@ -142,7 +141,7 @@ public class ScrollParam : MonoBehaviour
 		/// </summary>
 		public virtual string Descr ()
 		{
-				string trl = "tScrollD_" + UnityBuiltins.parseInt ((int)id);
+				string trl = "tScrollD_" + (int)id;
 				if (id == eScroll.shield_100 && GetArmour (id) < 100)
 						trl += "m";
 				return GetScrollDescription (trl);
