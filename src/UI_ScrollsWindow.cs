@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class UI_ScrollsWindow : MonoBehaviour
@@ -37,12 +35,12 @@ public class UI_ScrollsWindow : MonoBehaviour
     {
         // The Unity bool conversion is false for a missing or destroyed instance, so this reports
         // hidden then.
-        return (bool) instance ? instance.window.activeSelf : false;
+        return instance ? instance.window.activeSelf : false;
     }
 
     public static void CloseNow()
     {
-        if ((bool) instance)
+        if (instance)
             instance.CloseWindow();
     }
 
@@ -50,12 +48,12 @@ public class UI_ScrollsWindow : MonoBehaviour
     {
         // The scroll-count limit is checked before the hidden start turn, so only the limit
         // message shows when both apply.
-        if ((bool) MultiplayerGame.instance && MultiplayerMission.IsUsingScrollsCountLimit() &&
+        if (MultiplayerGame.instance && MultiplayerMission.IsUsingScrollsCountLimit() &&
             MultiplayerMission.IsReachedScrollsCountLimit())
             UI_Multiplayer.MessageInfo(
                 Trl.GetFormat("tNetScrollsPotionsReachedLimitFormat",
                     MultiplayerMission.GetScrollsCountLimit().ToString()), 5f, true);
-        else if ((bool) MultiplayerGame.instance && MultiplayerMission.IsHiddenStartTurn())
+        else if (MultiplayerGame.instance && MultiplayerMission.IsHiddenStartTurn())
             UI_Multiplayer.MessageInfo(Trl.Get("tNetScrollPotionNotAvailableInHiddenStart"), 5f, true);
         else
         {
@@ -79,7 +77,7 @@ public class UI_ScrollsWindow : MonoBehaviour
         if (instance.buttons == null)
             return;
         for (int i = 0; i < instance.buttons.Length; i++)
-            if ((bool) instance.buttons[i] && instance.ids[i] != eid)
+            if (instance.buttons[i] && instance.ids[i] != eid)
                 instance.buttons[i].SetActive(false);
     }
 
@@ -88,7 +86,7 @@ public class UI_ScrollsWindow : MonoBehaviour
         if (instance.buttons == null)
             return;
         foreach (GameObject go in instance.buttons)
-            if ((bool) go)
+            if (go)
                 go.SetActive(true);
     }
 
@@ -100,12 +98,12 @@ public class UI_ScrollsWindow : MonoBehaviour
             buttonClose.SetActive(false);
         }
         else if (!inBase)
-            if (!FightManager.IsHeroSelected() || (bool) FightManager.selected && FightManager.selected.IsFrozen())
+            if (!FightManager.IsHeroSelected() || FightManager.selected && FightManager.selected.IsFrozen())
                 CloseWindow();
         // In the base, a click closes the window unless it lands on one of the window's direct
         // children.
         if (inBase && window.activeSelf && MUI_Input.WasNowClickDown())
-            if (!(bool) MUI_Input.MUIObject || MUI_Input.MUIObject.transform.parent != window.gameObject.transform)
+            if (!MUI_Input.MUIObject || MUI_Input.MUIObject.transform.parent != window.gameObject.transform)
                 CloseWindow();
     }
 
@@ -115,7 +113,7 @@ public class UI_ScrollsWindow : MonoBehaviour
         // Rebuilding always destroys the old icons first, so repeated calls never stack copies.
         if (buttons != null)
             foreach (GameObject go in buttons)
-                if ((bool) go)
+                if (go)
                     Destroy(go);
         buttons = null;
         ScrollData[] scrollHeros = Player.GetScrolls().GetScrollsArray(false);
@@ -216,7 +214,7 @@ public class UI_ScrollsWindow : MonoBehaviour
 
     public static void UpdateButtons()
     {
-        if ((bool) instance)
+        if (instance)
             instance.CreateButtons();
     }
 }
