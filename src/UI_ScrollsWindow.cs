@@ -21,7 +21,7 @@ public class UI_ScrollsWindow : MonoBehaviour
     /// In a fight the scene is not the base, so the open button starts hidden and Update shows it
     /// only for a selected, unfrozen hero.
     /// </summary>
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         inBase = LoadingLevel.IsCurrentLoadedLevelBase();
         instance = this;
@@ -90,7 +90,7 @@ public class UI_ScrollsWindow : MonoBehaviour
                 go.SetActive(true);
     }
 
-    public new virtual void Update()
+    public virtual void Update()
     {
         if (!window.activeSelf)
         {
