@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 using System.Collections.Generic;
 
 [Serializable]
@@ -128,7 +126,7 @@ public class Party : MonoBehaviour
         {
             // Empty player slots are skipped.
             if (MultiplayerGame.instance.GetPlayers()[i] == null) continue;
-            if (!RuntimeServices.EqualityOperator(MultiplayerGame.instance.GetPlayers()[i], MultiplayerGame.instance.GetLocalPlayer()) && !MultiplayerGame.instance.ArePartiesEnemies(party, MultiplayerGame.instance.GetPlayers()[i].party))
+            if (MultiplayerGame.instance.GetPlayers()[i] != MultiplayerGame.instance.GetLocalPlayer() && !MultiplayerGame.instance.ArePartiesEnemies(party, MultiplayerGame.instance.GetPlayers()[i].party))
             {
                 friends.Add(MultiplayerGame.instance.GetPlayers()[i].party);
             }
@@ -194,7 +192,7 @@ public class Party : MonoBehaviour
     public static bool IsInParty(eParty p, eParty[] parties)
     {
         // A null list matches nothing.
-        if (RuntimeServices.op_Equality(parties, null))
+        if (parties == null)
         {
             return false;
         }
