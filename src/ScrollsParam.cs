@@ -7,7 +7,7 @@ using UnityEngine;
 public class ScrollsParam : MonoBehaviour
 {
 		#region local members
-		ScrollParam[] s;
+		ScrollParam[] scrollParams;
 		#endregion
 
 		#region static
@@ -21,7 +21,7 @@ public class ScrollsParam : MonoBehaviour
 				if (!instance)
 						Init ();
 
-				foreach (ScrollParam p in instance.s) {
+				foreach (ScrollParam p in instance.scrollParams) {
 						if (p.id == id) {
 								return p;
 						}
@@ -51,12 +51,12 @@ public class ScrollsParam : MonoBehaviour
 						Debug.LogError ("ScrollsParam.Init called after destroyed");
 						return;
 				}
-				GameObject obj = GameObject.Instantiate (Resources.Load ("_PARAMETERS/ScrollsParam")as GameObject)as GameObject;
+				GameObject paramsObject = GameObject.Instantiate (Resources.Load ("_PARAMETERS/ScrollsParam")as GameObject)as GameObject;
 
 				// DontDestroyOnLoad is only applied while playing.
 				if (Application.isPlaying)
-						GameObject.DontDestroyOnLoad (obj);
-				instance = (ScrollsParam)obj.GetComponent (typeof(ScrollsParam));
+						GameObject.DontDestroyOnLoad (paramsObject);
+				instance = (ScrollsParam)paramsObject.GetComponent (typeof(ScrollsParam));
 
 				instance.InitLocal ();
 		}
@@ -74,12 +74,12 @@ public class ScrollsParam : MonoBehaviour
 				if (count == 0)
 						Debug.LogError ("Missing ScrollParam children in ScrollsParam object");
 
-				s = new ScrollParam[count];
+				scrollParams = new ScrollParam[count];
 				count = 0;
 				foreach (Transform t in transform) {
-						ScrollParam ss = (ScrollParam)t.GetComponent (typeof(ScrollParam));
-						if (ss) {
-								s [count] = ss;
+						ScrollParam param = (ScrollParam)t.GetComponent (typeof(ScrollParam));
+						if (param) {
+								scrollParams [count] = param;
 								count++;
 						}
 
