@@ -38,11 +38,11 @@ public class Chest : MonoBehaviour
 
 	/// <summary>
 	/// Opens the chest on the hex of world, if there is one the unit may open. hero tells whether
-	/// the unit is a hero; u is the unit when known (a summon or a death passes none) and gives the
+	/// the unit is a hero; unit is the unit when known (a summon or a death passes none) and gives the
 	/// party that gets the gold. In multiplayer a chest reached by another player's unit opens as
 	/// "opened by other", without rewards for the local player.
 	/// </summary>
-	public static void Check(Vector3 world, bool hero, Unit u = null)
+	public static void Check(Vector3 world, bool hero, Unit unit = null)
 	{
 		Vector3 cube = Map.World2Cube(world);
 		foreach (Chest c in chests.ToArray())
@@ -53,21 +53,21 @@ public class Chest : MonoBehaviour
 				continue;
 			if (c.onlyHero && !hero)
 				continue;
-			c.Open(u);
+			c.Open(unit);
 			return;
 		}
 	}
 
-	void Open(Unit u)
+	void Open(Unit unit)
 	{
 		opened = true;
 
-		bool multiRemote = MultiplayerGame.instance && u && !Party.IsLocalPlayerParty(u);
-		eParty party = u ? u.party : Party.GetLocalPlayerParty();
+		bool multiRemote = MultiplayerGame.instance && unit && !Party.IsLocalPlayerParty(unit);
+		eParty party = unit ? unit.party : Party.GetLocalPlayerParty();
 
-		int g = 0;
+		int goldReward = 0;
 		if (gold > 0)
-			g = (int)Mathf.Round(gold * Player.GetExtraMissionGoldMul(party));
+			goldReward = (int)Mathf.Round(gold * Player.GetExtraMissionGoldMul(party));
 
 		if (!multiRemote)
 		{
@@ -75,11 +75,11 @@ public class Chest : MonoBehaviour
 				AddScroll(scroll, scrollCount);
 			if (scroll2 != eScroll.none && scroll2Count > 0)
 				AddScroll(scroll2, scroll2Count);
-			if (g > 0)
-				Player.AddExtraGoldReward(g);
+			if (goldReward > 0)
+				Player.AddExtraGoldReward(goldReward);
 		}
 
-		UI_Chest.Open(this, g, multiRemote);
+		UI_Chest.Open(this, goldReward, multiRemote);
 		gameObject.SetActive(false);
 	}
 
