@@ -64,20 +64,20 @@ public class UI_Chest : MonoBehaviour
 		icon[0].gameObject.SetActive(false);
 		icon[1].gameObject.SetActive(false);
 		icon[2].gameObject.SetActive(false);
-		int num = 0;
+		int rewardCount = 0;
 		// Counts the rewards shown: a scroll entry counts only when both its type is set and its
 		// count is positive, and gold only when above zero.
 		if(chest.scroll != eScroll.none && chest.scrollCount > 0)
-			num++;
+			rewardCount++;
 		if(chest.scroll2 != eScroll.none && chest.scroll2Count > 0)
-			num++;
+			rewardCount++;
 		if(gold > 0)
-			num++;
+			rewardCount++;
 
 		// With exactly two rewards they start at slot 1, so the pair sits in the last two of the
 		// three icon slots; one or three rewards start at slot 0.
 		int index = 0;
-		if(num == 2)
+		if(rewardCount == 2)
 			index = 1;
 		
 		if(chest.scroll != eScroll.none && chest.scrollCount > 0){
