@@ -336,7 +336,7 @@ public class ScrollManager : MonoBehaviour
                     instance.phase = 1;
 
                     // Scroll ids above 100 get the drink prompt instead of a cast prompt.
-                    if (sParam.id > (eScroll)100)
+                    if (sParam.id > eScroll.___POTIONS___)
                         descr += "\n\n" + Trl.Get("tTapUnitToDrink");
                     else if (sParam.castOn == eCastPlace.anywhere || sParam.castOn == eCastPlace.emptyGround)
                         descr += "\n\n" + Trl.Get("tTapGroundToCast");
