@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Boo.Lang.Runtime;
-using Boo.Lang;
 
 [System.Serializable]
 public class FightManager : MonoBehaviour
@@ -553,7 +551,7 @@ public class FightManager : MonoBehaviour
   {
     if (!selected)
       return;
-    if (((Object) go).name != "A")
+    if (go.name != "A")
       ProcessHexAttackMove(go);
     else
       ProcessHexAttackSimple(go);
@@ -563,7 +561,7 @@ public class FightManager : MonoBehaviour
   {
     if (!selected)
       return;
-    if (((Object) go).name != "A")
+    if (go.name != "A")
       ProcessHexHealMove(go);
     else
       ProcessHexHealSimple(go);
@@ -832,7 +830,7 @@ public class FightManager : MonoBehaviour
       for (int l5 = arr4.Length; m < l5; m++)
       {
         // Join markers are destroyed rather than pooled, and the array is reset to null.
-        Destroy((Object) arr4[m]);
+        Destroy(arr4[m]);
       }
 
       hexesJ = null;
@@ -992,9 +990,9 @@ public class FightManager : MonoBehaviour
       hexesH[w].transform.position = tmp5;
       hexesH[w].SetActive(true);
       if (w < directCount)
-        ((Object) hexesH[w]).name = "A";
+        hexesH[w].name = "A";
       else
-        ((Object) hexesH[w]).name = string.Empty + posOfAttackUnitArr[w].x + ";" + posOfAttackUnitArr[w].y;
+        hexesH[w].name = string.Empty + posOfAttackUnitArr[w].x + ";" + posOfAttackUnitArr[w].y;
       if (!Party.IsLocalPlayerParty(selected) ||
           (MultiplayerGame.instance && !MultiplayerMission.IsCurrentTurnOfLocalPlayer()))
         hexesH[w].layer = 1;
@@ -1097,9 +1095,9 @@ public class FightManager : MonoBehaviour
       // the cube x and y of the hex to move to first. ProcessHexAttack and ProcessHexHeal read
       // this back.
       if (w < directCount)
-        ((Object) hexesAM[w]).name = "A";
+        hexesAM[w].name = "A";
       else
-        ((Object) hexesAM[w]).name = string.Empty + posOfAttackUnitArr[w].x + ";" + posOfAttackUnitArr[w].y;
+        hexesAM[w].name = string.Empty + posOfAttackUnitArr[w].x + ";" + posOfAttackUnitArr[w].y;
       // Markers are still placed for units the local player cannot command, or outside the local
       // turn, but they go on layer 1 instead of layer 9.
       if (!Party.IsLocalPlayerParty(selected) ||
@@ -1826,7 +1824,7 @@ public class FightManager : MonoBehaviour
       Unselect();
     // The selection ring is detached before the unit is destroyed, because Unity destroys children
     // with their parent.
-    if (instance && instance.hexSelect && instance.hexSelect.transform.parent == ((Component) u).gameObject.transform)
+    if (instance && instance.hexSelect && instance.hexSelect.transform.parent == u.gameObject.transform)
       instance.hexSelect.transform.parent = null;
   }
 
