@@ -80,11 +80,9 @@ public class FightManager : MonoBehaviour
     {
       hexes = new GameObject[256];
       hex.SetActive(false);
-      int i = 0;
-      GameObject[] arr = hexes;
-      for (int l1 = arr.Length; i < l1; i++)
+      for (int i = 0; i < hexes.Length; i++)
       {
-        arr[i] = (GameObject) Instantiate(hex, Vector3.zero, hex.transform.rotation);
+        hexes[i] = (GameObject) Instantiate(hex, Vector3.zero, hex.transform.rotation);
       }
     }
 
@@ -92,11 +90,9 @@ public class FightManager : MonoBehaviour
     {
       hexesAM = new GameObject[32];
       hexAttack.SetActive(false);
-      int j = 0;
-      GameObject[] arr1 = hexesAM;
-      for (int l2 = arr1.Length; j < l2; j++)
+      for (int i = 0; i < hexesAM.Length; i++)
       {
-        arr1[j] = (GameObject) Instantiate(hexAttack, Vector3.zero, hex.transform.rotation);
+        hexesAM[i] = (GameObject) Instantiate(hexAttack, Vector3.zero, hex.transform.rotation);
       }
     }
 
@@ -104,11 +100,9 @@ public class FightManager : MonoBehaviour
     {
       hexesH = new GameObject[32];
       hexHeal.SetActive(false);
-      int k = 0;
-      GameObject[] arr2 = hexesH;
-      for (int l3 = arr2.Length; k < l3; k++)
+      for (int i = 0; i < hexesH.Length; i++)
       {
-        arr2[k] = (GameObject) Instantiate(hexHeal, Vector3.zero, hexHeal.transform.rotation);
+        hexesH[i] = (GameObject) Instantiate(hexHeal, Vector3.zero, hexHeal.transform.rotation);
       }
     }
 
@@ -116,11 +110,9 @@ public class FightManager : MonoBehaviour
     {
       hexesR = new GameObject[256];
       hexRange.SetActive(false);
-      int l = 0;
-      GameObject[] arr3 = hexesR;
-      for (int l4 = arr3.Length; l < l4; l++)
+      for (int i = 0; i < hexesR.Length; i++)
       {
-        arr3[l] = (GameObject) Instantiate(hexRange, Vector3.zero, hex.transform.rotation);
+        hexesR[i] = (GameObject) Instantiate(hexRange, Vector3.zero, hex.transform.rotation);
       }
     }
 
@@ -781,56 +773,46 @@ public class FightManager : MonoBehaviour
   {
     if (hexes != null)
     {
-      int i = 0;
-      GameObject[] arr = hexes;
-      for (int l1 = arr.Length; i < l1; i++)
+      foreach (GameObject marker in hexes)
       {
-        if (arr[i].activeSelf)
-          arr[i].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
 
     if (hexesH != null)
     {
-      int j = 0;
-      GameObject[] arr1 = hexesH;
-      for (int l2 = arr1.Length; j < l2; j++)
+      foreach (GameObject marker in hexesH)
       {
-        if (arr1[j].activeSelf)
-          arr1[j].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
 
     if (hexesAM != null)
     {
-      int k = 0;
-      GameObject[] arr2 = hexesAM;
-      for (int l3 = arr2.Length; k < l3; k++)
+      foreach (GameObject marker in hexesAM)
       {
-        if (arr2[k].activeSelf)
-          arr2[k].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
 
     if (hexesR != null)
     {
-      int l = 0;
-      GameObject[] arr3 = hexesR;
-      for (int l4 = arr3.Length; l < l4; l++)
+      foreach (GameObject marker in hexesR)
       {
-        if (arr3[l].activeSelf)
-          arr3[l].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
 
     if (hexesJ != null)
     {
-      int m = 0;
-      GameObject[] arr4 = hexesJ;
-      for (int l5 = arr4.Length; m < l5; m++)
+      foreach (GameObject marker in hexesJ)
       {
         // Join markers are destroyed rather than pooled, and the array is reset to null.
-        Destroy(arr4[m]);
+        Destroy(marker);
       }
 
       hexesJ = null;
@@ -934,42 +916,38 @@ public class FightManager : MonoBehaviour
     if (posArr == null || posArr.Length < 1)
       posArr = new Vector3[1];
     posArr[0] = selected.GetPos();
-    Unit[] tmpUnitArr1 = UnitManager.GetUnitsForHealing(selected.pos, selected.attackRange, selected);
+    Unit[] directTargets = UnitManager.GetUnitsForHealing(selected.pos, selected.attackRange, selected);
     Unit[] unitArr = new Unit[UnitManager.CountAllUnits()];
     int count = 0;
-    if (tmpUnitArr1 != null)
-      count = tmpUnitArr1.Length;
+    if (directTargets != null)
+      count = directTargets.Length;
     int w = 0;
     for (; w < count; w++)
     {
-      unitArr[w] = tmpUnitArr1[w];
+      unitArr[w] = directTargets[w];
     }
 
     int directCount = count;
     Vector3[] posOfAttackUnitArr = new Vector3[unitArr.Length];
     Vector3 prevPos = selected.GetPos();
-    int j = 0;
-    Vector3[] arr = posArr;
-    for (int l1 = arr.Length; j < l1; j++)
+    foreach (Vector3 hexPos in posArr)
     {
       // The unit's own hex is occupied by the unit itself, so IsFree fails at index 0. Targets
       // from the current position come only from the direct query above.
-      if (IsFree(arr[j]))
+      if (IsFree(hexPos))
       {
         // The unit is moved temporarily so the healing query measures from the candidate hex. Its
         // position is restored after the loop, and that restore must stay before any early return.
-        selected.SetPos(arr[j]);
-        Unit[] tmpUnitArr2 = UnitManager.GetUnitsForHealing(arr[j], selected.attackRange, selected);
-        if (tmpUnitArr2 != null && tmpUnitArr2.Length > 0)
+        selected.SetPos(hexPos);
+        Unit[] targetsFromHex = UnitManager.GetUnitsForHealing(hexPos, selected.attackRange, selected);
+        if (targetsFromHex != null && targetsFromHex.Length > 0)
         {
-          int k = 0;
-          Unit[] arr1 = tmpUnitArr2;
-          for (int l2 = arr1.Length; k < l2; k++)
+          foreach (Unit reachable in targetsFromHex)
           {
-            if (!IsInTable(arr1[k], unitArr))
+            if (!IsInTable(reachable, unitArr))
             {
-              unitArr[count] = arr1[k];
-              posOfAttackUnitArr[count] = arr[j];
+              unitArr[count] = reachable;
+              posOfAttackUnitArr[count] = hexPos;
               count++;
             }
           }
@@ -1033,17 +1011,17 @@ public class FightManager : MonoBehaviour
     if (posArr == null || posArr.Length < 1)
       posArr = new Vector3[1];
     posArr[0] = selected.GetPos();
-    Unit[] tmpUnitArr1 = UnitManager.GetUnitsInRange(selected.pos, selected.attackRangeMin,
+    Unit[] directTargets = UnitManager.GetUnitsInRange(selected.pos, selected.attackRangeMin,
       selected.attackRange, selected.party, !selected.mortar, true, selected);
     // Gates are sized in on top of units, so gates can appear among the targets.
     Unit[] unitArr = new Unit[UnitManager.CountAllUnits() + Gate.GetMaxGateCount()];
     int count = 0;
-    if (tmpUnitArr1 != null)
-      count = tmpUnitArr1.Length;
+    if (directTargets != null)
+      count = directTargets.Length;
     int w = 0;
     for (; w < count; w++)
     {
-      unitArr[w] = tmpUnitArr1[w];
+      unitArr[w] = directTargets[w];
     }
 
     // Entries below directCount can be hit without moving. Later entries record in
@@ -1051,27 +1029,23 @@ public class FightManager : MonoBehaviour
     int directCount = count;
     Vector3[] posOfAttackUnitArr = new Vector3[unitArr.Length];
     Vector3 prevPos = selected.GetPos();
-    int j = 0;
-    Vector3[] arr = posArr;
-    for (int l1 = arr.Length; j < l1; j++)
+    foreach (Vector3 hexPos in posArr)
     {
       // The current hex (index 0) is never free because the selected unit stands on it. Direct
-      // targets come from tmpUnitArr1 instead.
-      if (IsFree(arr[j]))
+      // targets come from directTargets instead.
+      if (IsFree(hexPos))
       {
-        selected.SetPos(arr[j]);
-        Unit[] tmpUnitArr2 = UnitManager.GetUnitsInRange(arr[j], selected.attackRangeMin,
+        selected.SetPos(hexPos);
+        Unit[] targetsFromHex = UnitManager.GetUnitsInRange(hexPos, selected.attackRangeMin,
           selected.attackRange, selected.party, !selected.mortar, true, selected);
-        if (tmpUnitArr2 != null && tmpUnitArr2.Length > 0)
+        if (targetsFromHex != null && targetsFromHex.Length > 0)
         {
-          int k = 0;
-          Unit[] arr1 = tmpUnitArr2;
-          for (int l2 = arr1.Length; k < l2; k++)
+          foreach (Unit reachable in targetsFromHex)
           {
-            if (!IsInTable(arr1[k], unitArr))
+            if (!IsInTable(reachable, unitArr))
             {
-              unitArr[count] = arr1[k];
-              posOfAttackUnitArr[count] = arr[j];
+              unitArr[count] = reachable;
+              posOfAttackUnitArr[count] = hexPos;
               count++;
             }
           }
@@ -1125,23 +1099,19 @@ public class FightManager : MonoBehaviour
   {
     if (hexesH != null)
     {
-      int i = 0;
-      GameObject[] arr = hexesH;
-      for (int l1 = arr.Length; i < l1; i++)
+      foreach (GameObject marker in hexesH)
       {
-        if (arr[i].activeSelf)
-          arr[i].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
 
     if (hexesAM != null)
     {
-      int j = 0;
-      GameObject[] arr1 = hexesAM;
-      for (int l2 = arr1.Length; j < l2; j++)
+      foreach (GameObject marker in hexesAM)
       {
-        if (arr1[j].activeSelf)
-          arr1[j].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
   }
@@ -1150,12 +1120,10 @@ public class FightManager : MonoBehaviour
   {
     if (hexesR != null)
     {
-      int i = 0;
-      GameObject[] arr = hexesR;
-      for (int l1 = arr.Length; i < l1; i++)
+      foreach (GameObject marker in hexesR)
       {
-        if (arr[i].activeSelf)
-          arr[i].SetActive(false);
+        if (marker.activeSelf)
+          marker.SetActive(false);
       }
     }
   }
@@ -1401,10 +1369,9 @@ public class FightManager : MonoBehaviour
     arrowAttack.SetActive(false);
     arrowHeal.SetActive(false);
     arrowMoveEnd.SetActive(false);
-    GameObject[] arr = arrowMove;
-    for (int i = 0, l = arr.Length; i < l; i++)
+    foreach (GameObject arrow in arrowMove)
     {
-      arr[i].SetActive(false);
+      arrow.SetActive(false);
     }
   }
 
