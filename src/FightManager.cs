@@ -1802,7 +1802,7 @@ public class FightManager : MonoBehaviour
     if (dir < 0)
       dir += 6;
     dir %= 6;
-    Vector3[] t = new Vector3[] {
+    Vector3[] facings = new Vector3[] {
       new Vector3(1, 0, 0),
       new Vector3(1, 0, -2),
       new Vector3(-1, 0, -2),
@@ -1812,7 +1812,7 @@ public class FightManager : MonoBehaviour
     };
     if (!selected)
       return;
-    selected.TurnTo(selected.transform.position + t[dir] * 5);
+    selected.TurnTo(selected.transform.position + facings[dir] * 5);
   }
 
   public IEnumerator WaitFinishTurn()
@@ -1964,21 +1964,21 @@ public class FightManager : MonoBehaviour
       return -1;
     else
     {
-      int i = -1;
-      int j = 10000;
+      int nearestIndex = -1;
+      int nearestSqrDistance = 10000;
       for (int k = index + 1; k < u.Length; k++)
       {
         if (!u[k].IsVisible())
           continue;
-        float tmp2 = (u[index].transform.position - u[k].transform.position).sqrMagnitude;
-        if (tmp2 < j)
+        float sqrDistance = (u[index].transform.position - u[k].transform.position).sqrMagnitude;
+        if (sqrDistance < nearestSqrDistance)
         {
-          j = (int) tmp2;
-          i = k;
+          nearestSqrDistance = (int) sqrDistance;
+          nearestIndex = k;
         }
       }
 
-      return i;
+      return nearestIndex;
     }
   }
 
@@ -1992,14 +1992,14 @@ public class FightManager : MonoBehaviour
     if (Map.Distance(closestEnemy.GetPos(), u.GetPos()) > u.viewRange)
       yield break;
     bool lookAt = u.IsVisible();
-    Vector3[] tmp = Map.HexesToMove(u.GetPos(), u.type, u.MoveRange(), u.party, u);
+    Vector3[] moveHexes = Map.HexesToMove(u.GetPos(), u.type, u.MoveRange(), u.party, u);
     Vector3[] aPos;
     int i;
-    if (tmp != null)
+    if (moveHexes != null)
     {
-      aPos = new Vector3[tmp.Length + 1];
-      for (i = 0; i < tmp.Length; i++)
-        aPos[i + 1] = tmp[i];
+      aPos = new Vector3[moveHexes.Length + 1];
+      for (i = 0; i < moveHexes.Length; i++)
+        aPos[i + 1] = moveHexes[i];
     }
     else
     {
@@ -2037,14 +2037,14 @@ public class FightManager : MonoBehaviour
   public IEnumerator HealerTurn(Unit u)
   {
     bool lookAt = u.IsVisible();
-    Vector3[] tmp = Map.HexesToMove(u.GetPos(), u.type, u.MoveRange(), u.party, u);
+    Vector3[] moveHexes = Map.HexesToMove(u.GetPos(), u.type, u.MoveRange(), u.party, u);
     Vector3[] aPos;
     int i;
-    if (tmp != null)
+    if (moveHexes != null)
     {
-      aPos = new Vector3[tmp.Length + 1];
-      for (i = 0; i < tmp.Length; i++)
-        aPos[i + 1] = tmp[i];
+      aPos = new Vector3[moveHexes.Length + 1];
+      for (i = 0; i < moveHexes.Length; i++)
+        aPos[i + 1] = moveHexes[i];
     }
     else
     {
@@ -2135,11 +2135,11 @@ public class FightManager : MonoBehaviour
     int furthestDistance = -1;
     for (int i = 0; i < defenders.Length; i++)
     {
-      float tmp2 = (defenders[i].transform.position - attacker.transform.position).sqrMagnitude;
-      if (tmp2 > furthestDistance)
+      float sqrDistance = (defenders[i].transform.position - attacker.transform.position).sqrMagnitude;
+      if (sqrDistance > furthestDistance)
       {
         index = i;
-        furthestDistance = (int) tmp2;
+        furthestDistance = (int) sqrDistance;
       }
     }
 
