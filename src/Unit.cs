@@ -1883,7 +1883,7 @@ public class Unit : MonoBehaviour
                     // Ice armor freezes enemies. Other scrolls apply either before or after the
                     // damage, depending on their parameter, so each one applies only once per hit.
                     if (attacker.attackScroll == eScroll.iceArmor && Party.AreEnemies((int)party, (int)attacker.party))
-                        AddScroll(9, 1, 0, attacker.party, false, remote); 
+                        AddScroll((int)eScroll.freeze, 1, 0, attacker.party, false, remote); 
                     else
                     {
                         if (attacker.attackScrollParam.IsApplicableEarly() && !earlyPhase)
@@ -1952,7 +1952,7 @@ public class Unit : MonoBehaviour
             var a = GetScroll(eScroll.iceArmor);
 
             if (a)
-                attacker.AddScroll(9, 2, 0, party, false, remote);
+                attacker.AddScroll((int)eScroll.freeze, 2, 0, party, false, remote);
         }
 
         // update on hit
