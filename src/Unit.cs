@@ -1064,7 +1064,6 @@ public class Unit : MonoBehaviour
 
     public void TeleportTo(Vector3 newPos, float dir)
     {
-        Unit _this = this;
         bool forceNoWait = MUI_data.Get(eCheck.forceNoWait);
         MUI_data.Set((int)eCheck.forceNoWait, false);
         pos = newPos;
@@ -1084,7 +1083,7 @@ public class Unit : MonoBehaviour
         MUI_data.Set((int)eCheck.forceNoWait, forceNoWait);
 
         if (moving) breakMoving = true;
-        _this.CheckChestOnNewPosition();
+        CheckChestOnNewPosition();
     }
 
     public bool IsNotBreakMoving()
@@ -1908,11 +1907,10 @@ public class Unit : MonoBehaviour
 
     public void Hit(float damage, Unit attacker, Unit shooter, bool remote)
     {
-        var _this = this;
         if (HP<1 || remote || party == eParty.neutral) return;
 
 
-        _this.HitScroll(attacker, shooter, true, remote);
+        HitScroll(attacker, shooter, true, remote);
 
         if (attacker && attacker.attackScroll == eScroll.spiritTeleport && !Party.AreEnemies((int)party, (int)attacker.party))
         {
@@ -1942,7 +1940,7 @@ public class Unit : MonoBehaviour
         float dam = GetTakenDamage(damage, attacker);
         if (type != eUnitType.spirit) FlyingNumber.Show(dam, transform.position + Vector3.up * 2);
         HP -= dam;
-        _this.HitScroll(attacker, shooter, false, remote);
+        HitScroll(attacker, shooter, false, remote);
 
         // hit back
         if (attacker && defendScroll != eScroll.none)
