@@ -666,54 +666,54 @@ public class Unit : MonoBehaviour
     {
         // Simple units keep their prefab state and ignore saved data.
         if (simple) return;
-        string[] array = str.Split("@"[0]);
+        string[] fields = str.Split("@"[0]);
         int i;
         // The values are only cached here. Start, which runs later, clamps HPfromLoad to maxHP and
         // derives the count from it.
-        if (int.TryParse(array[0], out i))
+        if (int.TryParse(fields[0], out i))
             HPfromLoad   = i;
-        if (int.TryParse(array[1], out i))
+        if (int.TryParse(fields[1], out i))
             missionID = i;
-        if (int.TryParse(array[2], out i))
+        if (int.TryParse(fields[2], out i))
             SetParty((eParty)i);
 
-        // array[3]+array[4]+array[5] - pos + array[6] rotation is set in "CreateUnitFromString()" because its required for all types of units
+        // fields[3]+fields[4]+fields[5] - pos + fields[6] rotation is set in "CreateUnitFromString()" because its required for all types of units
         // 7 - path
-        if (array.Length > 8)
-            LoadScrollsFromSave(array[8]);
-        if (array.Length > 9)
+        if (fields.Length > 8)
+            LoadScrollsFromSave(fields[8]);
+        if (fields.Length > 9)
         {
             Team team = (GetComponent(typeof(Team)) as Team);
             if (team)
-                team.team = (eTeam)int.Parse(array[9]);
+                team.team = (eTeam)int.Parse(fields[9]);
         }
-        if (array.Length > 10) viewRange = int.Parse(array[10]);
-        if (array.Length > 11) countFromLoad    = int.Parse(array[11]);
-        if (array.Length > 12) partyBeforeScroll = int.Parse(array[12]);
-        if (array.Length > 13) AIsetting        = (eAIType)int.Parse(array[13]);
+        if (fields.Length > 10) viewRange = int.Parse(fields[10]);
+        if (fields.Length > 11) countFromLoad    = int.Parse(fields[11]);
+        if (fields.Length > 12) partyBeforeScroll = int.Parse(fields[12]);
+        if (fields.Length > 13) AIsetting        = (eAIType)int.Parse(fields[13]);
     }
 
     static public void CreateUnitFromString(string str)
     {
-        string[] array = str.Split("@"[0]);
+        string[] fields = str.Split("@"[0]);
         
         int i;
-        Vector3 v3;
-        v3.x = int.Parse(array[3]) * 0.1f;
-        v3.y = int.Parse(array[4]) * 0.1f;
-        v3.z = int.Parse(array[5]) * 0.1f;
+        Vector3 position;
+        position.x = int.Parse(fields[3]) * 0.1f;
+        position.y = int.Parse(fields[4]) * 0.1f;
+        position.z = int.Parse(fields[5]) * 0.1f;
 
         // The unit is built from the saved prefab path and then given its saved position and yaw.
         // Any AddScrollOnStart component is removed because saved scrolls replace it.
-        GameObject Unit = (GameObject)Instantiate(Resources.Load(array[7]) as GameObject, v3, Quaternion.identity);
-        i = int.Parse(array[6]);
-        Vector3 _angle = Unit.transform.eulerAngles;
+        GameObject unitObject = (GameObject)Instantiate(Resources.Load(fields[7]) as GameObject, position, Quaternion.identity);
+        i = int.Parse(fields[6]);
+        Vector3 _angle = unitObject.transform.eulerAngles;
         _angle.y = i;
-        Unit.transform.eulerAngles = _angle;
+        unitObject.transform.eulerAngles = _angle;
 
-        (Unit.GetComponent(typeof(Unit)) as Unit).LoadFromString(str);
+        (unitObject.GetComponent(typeof(Unit)) as Unit).LoadFromString(str);
 
-        AddScrollOnStart p = (AddScrollOnStart)Unit.GetComponent(typeof(AddScrollOnStart));
+        AddScrollOnStart p = (AddScrollOnStart)unitObject.GetComponent(typeof(AddScrollOnStart));
         if (p != null)
             Destroy(p);
     }
@@ -1947,9 +1947,9 @@ public class Unit : MonoBehaviour
             attacker.AddScroll((int)defendScroll, defendScrollDuration);
         if (attacker && Party.AreEnemies((int)party, (int)attacker.party))
         {
-            var a = GetScroll(eScroll.iceArmor);
+            var iceArmor = GetScroll(eScroll.iceArmor);
 
-            if (a)
+            if (iceArmor)
                 attacker.AddScroll((int)eScroll.freeze, 2, 0, party, false, remote);
         }
 
