@@ -126,14 +126,12 @@ public class AnimatedCharacter : MonoBehaviour
 		{
 			shadow = Instantiate(shadowPrefab,
 				transform.position + Vector3.up * 0.2f, transform.rotation);
-			int angle = 90;
-			shadow.transform.localEulerAngles = new Vector3(angle, shadow.transform.localEulerAngles.y, shadow.transform.localEulerAngles.z);
+			shadow.transform.localEulerAngles = new Vector3(90, shadow.transform.localEulerAngles.y, shadow.transform.localEulerAngles.z);
 			shadow.transform.localScale = shadowScale;
 			shadow.transform.parent = transform;
 		}
 			
-			int angle2 = 0;
-			transform.localEulerAngles = new Vector3(angle2, transform.localEulerAngles.y, transform.localEulerAngles.z);
+			transform.localEulerAngles = new Vector3(0, transform.localEulerAngles.y, transform.localEulerAngles.z);
 		
 		bones.GetComponent<Animation>()[animDeath].speed = 1;
 
@@ -484,9 +482,7 @@ public class AnimatedCharacter : MonoBehaviour
 		if(state == BodyState.attack || state == BodyState.dead)
 			yield break;
 			
-			Unit t = defenderArray[0];
-			
-			targetPos = t.transform.position;
+			targetPos = defenderArray[0].transform.position;
 			
 			GameObject misPrefab = missilePrefab;
 			
@@ -588,8 +584,7 @@ public class AnimatedCharacter : MonoBehaviour
 
 		// Waits out the rest of the attack clip after the hit. Example: a 1.2 s clip with
 		// attackHitDelay 0.2 waits 1.0 s more, for whichever attack clip was played.
-		float tmpDelay = bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay;
-		yield return new WaitForSeconds(tmpDelay);
+		yield return new WaitForSeconds(bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay);
 		
 		// Only return to idle if nothing else took over meanwhile, so a later move or death is not
 		// overwritten.
@@ -680,8 +675,7 @@ public class AnimatedCharacter : MonoBehaviour
 				t.Hit(d, a, a, remote);
 		}
 
-		float tmpDelay = bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay;
-		yield return new WaitForSeconds(tmpDelay);
+		yield return new WaitForSeconds(bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay);
 		
 		if(state != BodyState.attack)
 			yield break;
@@ -693,9 +687,9 @@ public class AnimatedCharacter : MonoBehaviour
 	{
 		// A hidden figure uses the separate invisible fire sound when one is set.
 		if(!gameObject.activeSelf && fireSoundInvisible != eSoundFX.none)
-			SoundManager.Play((eSoundFX)fireSoundInvisible, gameObject);
+			SoundManager.Play(fireSoundInvisible, gameObject);
 		else
-			SoundManager.Play((eSoundFX)fireSound, gameObject);
+			SoundManager.Play(fireSound, gameObject);
 	}
 	
 	public virtual void Show(bool b)
