@@ -408,8 +408,8 @@ public class AnimatedCharacter : MonoBehaviour
 			return;
 
 		int offset = Map.GetSoundType(Map.World2Cube(transform.position));
-		AudioSource s = SoundManager.PlayLooped((eSoundFX)((int)moveSound + offset), gameObject);
-		SoundManager.FadeOutDelayed(s, 0.7f, delay);
+		AudioSource stepSound = SoundManager.PlayLooped((eSoundFX)((int)moveSound + offset), gameObject);
+		SoundManager.FadeOutDelayed(stepSound, 0.7f, delay);
 	}
 	
 	public virtual void ChangeState(int newState)
@@ -418,9 +418,9 @@ public class AnimatedCharacter : MonoBehaviour
 		// looping step sound when the ground sound type under the figure changes.
 		if(newState == (int)BodyState.move && (int)state == newState && sound && (int)moveSound >= 0)
 		{
-			int temp = soundOffset;
+			int previousOffset = soundOffset;
 			soundOffset = Map.GetSoundType(Map.World2Cube(transform.position));
-			if(soundOffset != temp)
+			if(soundOffset != previousOffset)
 			{
 				sound.Stop();
 				sound = SoundManager.PlayLooped((eSoundFX)((int)moveSound + soundOffset), gameObject);
@@ -475,7 +475,7 @@ public class AnimatedCharacter : MonoBehaviour
 		}
 	}
 
-	public virtual IEnumerator Attack(Unit a, Unit[] defenderArray, float[] damageArray, bool healing, bool remote)
+	public virtual IEnumerator Attack(Unit attacker, Unit[] defenderArray, float[] damageArray, bool healing, bool remote)
 	{
 		// A second attack while one is running, or any attack after death, is dropped rather than
 		// queued.
@@ -510,7 +510,7 @@ public class AnimatedCharacter : MonoBehaviour
 				{
 					for( int j=0; j < defenderArray.Length; ++j )
 					{
-						if(!defenderArray[j] || !a)
+						if(!defenderArray[j] || !attacker)
 						{
 							 continue;
 						}
@@ -520,13 +520,13 @@ public class AnimatedCharacter : MonoBehaviour
 							if(mis)
 							{
 								Missile miss = (Missile)mis.GetComponent(typeof(Missile));
-								miss.SetData(a, a, defenderArray[j], damageArray[j], remote);
+								miss.SetData(attacker, attacker, defenderArray[j], damageArray[j], remote);
 							}
 					}
 				}
 				else
 					for( int j=0; j < defenderArray.Length; ++j )
-						defenderArray[j].Hit(damageArray[j], a, a, remote);
+						defenderArray[j].Hit(damageArray[j], attacker, attacker, remote);
 				
 				yield break;
 			}
@@ -559,7 +559,7 @@ public class AnimatedCharacter : MonoBehaviour
 			{
 				for( int j=0; j < defenderArray.Length; ++j )
 				{
-					if(!defenderArray[j] || !a)
+					if(!defenderArray[j] || !attacker)
 					{
 						continue;
 					}
@@ -568,7 +568,7 @@ public class AnimatedCharacter : MonoBehaviour
 						if(mis)
 						{
 							Missile miss = (Missile)mis.GetComponent(typeof(Missile));
-							miss.SetData(a, a, defenderArray[j], damageArray[j], remote);
+							miss.SetData(attacker, attacker, defenderArray[j], damageArray[j], remote);
 							
 							// Missiles for several defenders are spaced by a short delay instead
 							// of all spawning in one frame.
@@ -579,7 +579,7 @@ public class AnimatedCharacter : MonoBehaviour
 			else
 			{
 				for( int j=0; j < defenderArray.Length; ++j )
-					defenderArray[j].Hit(damageArray[j], a, a, remote);
+					defenderArray[j].Hit(damageArray[j], attacker, attacker, remote);
 			}
 
 		// Waits out the rest of the attack clip after the hit. Example: a 1.2 s clip with
@@ -594,12 +594,12 @@ public class AnimatedCharacter : MonoBehaviour
 		ChangeState((int)BodyState.idle);
 	}
 
-	public virtual IEnumerator Attack(Unit a, Unit t, float d, bool healing, bool remote)
+	public virtual IEnumerator Attack(Unit attacker, Unit target, float damage, bool healing, bool remote)
 	{
 		if(state == BodyState.attack || state == BodyState.dead)
 			yield break;
 
-		targetPos = t.transform.position;
+		targetPos = target.transform.position;
 
 		GameObject misPrefab = missilePrefab;
 
@@ -629,11 +629,11 @@ public class AnimatedCharacter : MonoBehaviour
 				if(mis)
 				{
 					Missile miss = (Missile)mis.GetComponent(typeof(Missile));
-					miss.SetData(a, a, t, d, remote);
+					miss.SetData(attacker, attacker, target, damage, remote);
 				}
 			}
 			else
-				t.Hit(d, a, a, remote);
+				target.Hit(damage, attacker, attacker, remote);
 
 			yield break;
 		}
@@ -650,7 +650,7 @@ public class AnimatedCharacter : MonoBehaviour
 		if(state != BodyState.attack)
 			yield break;
 
-		if(t && a)
+		if(target && attacker)
 		{
 			if(!soundAtStartAtack)
 				PlayAttackSound();
@@ -668,11 +668,11 @@ public class AnimatedCharacter : MonoBehaviour
 				if(mis)
 				{
 					Missile miss = (Missile)mis.GetComponent(typeof(Missile));
-					miss.SetData(a, a, t, d, remote);
+					miss.SetData(attacker, attacker, target, damage, remote);
 				}
 			}
 			else
-				t.Hit(d, a, a, remote);
+				target.Hit(damage, attacker, attacker, remote);
 		}
 
 		yield return new WaitForSeconds(bones.GetComponent<Animation>()[animAttackPlayed].length - attackHitDelay);
