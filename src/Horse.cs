@@ -43,14 +43,14 @@ public class Horse : MonoBehaviour {
         bones.GetComponent<Animation>()[animIdle].wrapMode = WrapMode.Loop;
         bones.GetComponent<Animation>()[animDeath].wrapMode = WrapMode.ClampForever;
         
-        // Compensates run speed for scale: at x scale 2, k is 0.5 and the run clip plays at half
-        // speed.
-        var k = 1/transform.localScale.x;
+        // Compensates run speed for scale: at x scale 2, scaleFactor is 0.5 and the run clip plays
+        // at half speed.
+        var scaleFactor = 1/transform.localScale.x;
             
-        bones.GetComponent<Animation>()[animRun].speed = runAnimSpeed*k;
+        bones.GetComponent<Animation>()[animRun].speed = runAnimSpeed*scaleFactor;
         stateChangerCD = 1;
         // State starts as idle, so this call returns at once without playing a clip.
-        ChangeState(0);
+        ChangeState((int)BodyState.idle);
     }
     public virtual void Update () {
         if(state != rider.state) {
