@@ -6,11 +6,11 @@ public class HorseMaterial : MonoBehaviour {
     public static int last = -1;
     public Material[] mat;
 	public virtual void Awake () {
-        var r = Random.Range(0, mat.Length);
+        var skin = Random.Range(0, mat.Length);
         // One re-roll makes repeating the previous skin less likely but still possible.
-        if (r == last)
-            r = Random.Range(0, mat.Length);
-        last = r;
+        if (skin == last)
+            skin = Random.Range(0, mat.Length);
+        last = skin;
         GetComponent<Renderer>().material = mat[last];
 	}
 
