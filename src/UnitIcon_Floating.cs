@@ -44,37 +44,33 @@ using UnityEngine;
 			{
 				transform.localScale = new Vector3(1, 2, 1);
 				transform.localScale *= 2.2f;
-				var y = 0.5f;
-				var z = transform.localPosition;
-				z.y = y;
-				transform.localPosition = z;
+				var localPos = transform.localPosition;
+				localPos.y = 0.5f;
+				transform.localPosition = localPos;
 			}
 			else if(_zoom < 0.7f)
 			{
 				transform.localScale = new Vector3(1, 2, 1);
 				transform.localScale *= 1.4f;
-				var y = 2;
-				var z = transform.localPosition;
-				z.y = y;
-				transform.localPosition = z;
+				var localPos = transform.localPosition;
+				localPos.y = 2;
+				transform.localPosition = localPos;
 			}
 			else
 			{
 				transform.localScale = new Vector3(1, 2, 1);
 				transform.localScale *= 2.5f;
-				var y = 0.5f;
-				var z = transform.localPosition;
-				z.y = y;
-				transform.localPosition = z;
+				var localPos = transform.localPosition;
+				localPos.y = 0.5f;
+				transform.localPosition = localPos;
 			}
 			
 			// Units flagged simple sit at height 0 whatever the zoom branch chose.
 			if(_unit && _unit.simple)
 			{
-				var y = 0;
-				var z = transform.localPosition;
-				z.y = y;
-				transform.localPosition = z;
+				var localPos = transform.localPosition;
+				localPos.y = 0;
+				transform.localPosition = localPos;
 			}
 		}
 	}
