@@ -31,29 +31,29 @@ public class FlyingNumber : MonoBehaviour
         }
     }
 
-    public static void Show(float numf, Vector3 pos)
+    public static void Show(float amount, Vector3 pos)
     {
         if (!instance) return;
 
-        int num = (int)Mathf.Round(numf);
+        int rounded = (int)Mathf.Round(amount);
         // Amounts under 1 are dropped before rounding, so 0.6 shows nothing even though it would
         // round to 1.
-        if (numf < 1) return;
+        if (amount < 1) return;
         // When zoom is above 0.7 and the previous pop-up still exists at the same position, the
         // amount is added to it instead of spawning another.
         if (CameraMove.zoom > 0.7f && last && lastPos == pos)
-            ((FlyingNumber)last.GetComponent(typeof(FlyingNumber))).Add(num);
+            ((FlyingNumber)last.GetComponent(typeof(FlyingNumber))).Add(rounded);
         else
         {
             lastPos = pos;
             last = Instantiate(instance, pos + new Vector3(UnityEngine.Random.Range(-2f, 2f), 0, 0), CameraMove.t.rotation);
-            ((FlyingNumber)last.GetComponent(typeof(FlyingNumber))).ShowI(num);
+            ((FlyingNumber)last.GetComponent(typeof(FlyingNumber))).ShowI(rounded);
         }
     }
 
-    public virtual void Add(int num)
+    public virtual void Add(int amount)
     {
-        ShowI(num + myNum);
+        ShowI(amount + myNum);
     }
 
     public virtual void ShowI(int num)
