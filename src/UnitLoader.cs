@@ -42,10 +42,10 @@ public class UnitLoader : MonoBehaviour
                 continue;
             var uname = i.ToString();
             // Names must be exactly Race_Unit; anything else is skipped.
-            var unitra = uname.Split("_"[0]);
-            if (unitra.Length != 2)
+            var nameParts = uname.Split("_"[0]);
+            if (nameParts.Length != 2)
                 continue;
-            if (unitra[0] != racePrefix && !upgParams.premium)
+            if (nameParts[0] != racePrefix && !upgParams.premium)
                 continue;
             if (category >= 0)
             {
@@ -58,16 +58,16 @@ public class UnitLoader : MonoBehaviour
                     continue;
             }
             // Path takes the form Units/<race>/Unit_<name>_<val>, where val is the upgrade level.
-            uListObj[n] = (GameObject)Resources.Load("Units/" + unitra[0] + "/Unit_" + unitra[1] + "_" + val);
+            uListObj[n] = (GameObject)Resources.Load("Units/" + nameParts[0] + "/Unit_" + nameParts[1] + "_" + val);
             if (uListObj[n])
             {
                 Unit u = uListObj[n].GetComponent(typeof(Unit)) as Unit;
                 // Heroes are logged and not counted, so the next unit overwrites their slot.
                 if (u && u.hero)
-                    Debug.Log("Hero " + "Units/" + unitra[0] + "/Unit_" + unitra[1] + "_" + val);
+                    Debug.Log("Hero " + "Units/" + nameParts[0] + "/Unit_" + nameParts[1] + "_" + val);
                 else n++;
             }
-            else Debug.LogError("Units/" + unitra[0] + "/Unit_" + unitra[1] + "_" + val + "   NOT FOUND!!!");
+            else Debug.LogError("Units/" + nameParts[0] + "/Unit_" + nameParts[1] + "_" + val + "   NOT FOUND!!!");
         }
         if (n < 1)
             return new Unit[0];
@@ -147,10 +147,10 @@ public class UnitLoader : MonoBehaviour
         if (level < 1)
             return null;
         var uname = uID.ToString();
-        var unitra = uname.Split("_"[0]);
-        if (unitra.Length != 2)
+        var nameParts = uname.Split("_"[0]);
+        if (nameParts.Length != 2)
             return null;
-        return "Units/" + unitra[0] + "/Unit_" + unitra[1] + "_" + level;
+        return "Units/" + nameParts[0] + "/Unit_" + nameParts[1] + "_" + level;
     }
     public static Unit FindUnitByUpgrade(eUpgrade uID, int level)
     {
