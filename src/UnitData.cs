@@ -27,8 +27,8 @@ using UnityEngine;
 	{
 		if(prefab == null)Init();
 		if(id < 0 || id >= prefab.Length)return null;
-		var us = GameObject.Instantiate(prefab[id], Vector3.zero, Quaternion.identity) as GameObject;
-		return us.GetComponent(typeof(Unit)) as Unit;		
+		var spawned = GameObject.Instantiate(prefab[id], Vector3.zero, Quaternion.identity) as GameObject;
+		return spawned.GetComponent(typeof(Unit)) as Unit;		
 	}
 
 	public static void Init()
