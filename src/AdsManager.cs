@@ -218,7 +218,7 @@ public class AdsManager : MonoBehaviour
 
     public virtual void Start()
     {
-        float num = 60f;
+        float testingDelay = 60f;
         Log("Ads: Start");
         if (!testing)
         {
@@ -231,9 +231,9 @@ public class AdsManager : MonoBehaviour
         else
         {
             // Testing mode uses a fixed 60-second interval for all three timers.
-            firstInterstitialDelay = (int)num;
-            nextInterstitialDelay = (int)num;
-            nextVideoRewardDelay = (int)num;
+            firstInterstitialDelay = (int)testingDelay;
+            nextInterstitialDelay = (int)testingDelay;
+            nextVideoRewardDelay = (int)testingDelay;
         }
         nextShowInterstitialTime = DateTime.Now.AddSeconds(firstInterstitialDelay);
         Log("Ads: firstInterstitialDelay=" + firstInterstitialDelay + " nextInterstitialDelay=" + nextInterstitialDelay + " nextVideoRewardDelay=" + nextVideoRewardDelay + " nextShowInterstitialTime=" + nextShowInterstitialTime.ToString("s"));
@@ -772,9 +772,9 @@ public class AdsManager : MonoBehaviour
             // The window is moved to the camera position and pushed 1 unit along z so it sits in
             // front of the camera.
             rewardWindow.gameObject.transform.position = MUI_Input.GetCamera().gameObject.transform.position;
-            float num = rewardWindow.gameObject.transform.position.z + 1f;
+            float frontZ = rewardWindow.gameObject.transform.position.z + 1f;
             Vector3 position = rewardWindow.gameObject.transform.position;
-            position.z = num;
+            position.z = frontZ;
             rewardWindow.gameObject.transform.position = position;
             // The Yes and No buttons appear only for the question; the Close button appears only
             // for the info message.
