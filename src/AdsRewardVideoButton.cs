@@ -196,15 +196,13 @@ public class AdsRewardVideoButton : MonoBehaviour
         if (currType == eVideoRewardType.num) return;
         if (!AdsManager.CanShowNextVideoReward()) return;
 
-        string txt = null;
-        txt = Trl.GetFormat("tMessageRewardTypeForViewVideoAds", GetCurrTypeName());
+        string txt = Trl.GetFormat("tMessageRewardTypeForViewVideoAds", GetCurrTypeName());
         AdsManager.ShowVideoRewardViewQuestion(txt, CallbackOnFinishedVideoAdReward);
     }
 
     public virtual void CallbackOnFinishedVideoAdReward()
     {
-        string txt = null;
-        txt = Trl.GetFormat("tMessageRewardTypeForViewVideoAdsReceived", GetCurrTypeName());
+        string txt = Trl.GetFormat("tMessageRewardTypeForViewVideoAdsReceived", GetCurrTypeName());
         AdsManager.ShowVideoRewardedMessage(txt);
 
         switch (currType)
