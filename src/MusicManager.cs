@@ -7,7 +7,7 @@ public class MusicManager : MonoBehaviour {
 	public AudioClip[] songs;
 	int songNum;
 	
-	AudioSource a;
+	AudioSource audioSource;
 
 	static MusicManager instance;
 	public static float mutingClipVolume = 0.25f;
@@ -24,7 +24,7 @@ public class MusicManager : MonoBehaviour {
 			instance = this;
 			GameObject.DontDestroyOnLoad(gameObject);
 			songNum = 0;
-			a = GetComponent<AudioSource>();
+			audioSource = GetComponent<AudioSource>();
 		}
 	}
 	
@@ -43,9 +43,9 @@ public class MusicManager : MonoBehaviour {
 	}
 	
 	public virtual void  Play (){
-		a.Stop();
-		a.clip = songs[songNum];
-		a.Play();
+		audioSource.Stop();
+		audioSource.clip = songs[songNum];
+		audioSource.Play();
 	}
 	
 	int index;
@@ -59,7 +59,7 @@ public class MusicManager : MonoBehaviour {
 	public virtual IEnumerator  Idle (){
 		float vol = MUI_data.GetFloat(eSlider.MusicSlider);
 		float time = Time.time + playTime;
-		a.volume = vol*volMul;
+		audioSource.volume = vol*volMul;
 		while(true){
 			float volNew = MUI_data.GetFloat(eSlider.MusicSlider);
 			// While a muting voice clip plays, the volume is capped at mutingClipVolume but never
@@ -75,7 +75,7 @@ public class MusicManager : MonoBehaviour {
 				else mutingClip = false;
 			}
 			if (volNew > 0.1f){
-				if (!a.isPlaying) {
+				if (!audioSource.isPlaying) {
 					PlayNext();
 					fadeIn = true;
 					volMul = 0;
@@ -85,7 +85,7 @@ public class MusicManager : MonoBehaviour {
 					if (volMul > 0){
 						// Steps of 0.01 every 0.05 s make a full fade take about 5 s.
 						volMul -= 0.01f;
-						a.volume = vol*volMul;
+						audioSource.volume = vol*volMul;
 					}
 					else{
 						fadeIn = true;
@@ -95,7 +95,7 @@ public class MusicManager : MonoBehaviour {
 				}else if (fadeIn){
 					if (volMul < 1){
 						volMul += 0.01f;
-						a.volume = vol*volMul;
+						audioSource.volume = vol*volMul;
 					}else fadeIn = false;
 				}
 				else{
@@ -110,13 +110,13 @@ public class MusicManager : MonoBehaviour {
 				
 				if (vol != volNew){
 					vol = volNew;
-					a.volume = vol*volMul;
+					audioSource.volume = vol*volMul;
 				}
 			}else{
 				// Below 0.1 the track stops; when the slider rises again, a new track starts with
 				// a fade-in.
-				if (volNew < 0.1f &&a.isPlaying){
-					a.Stop();
+				if (volNew < 0.1f &&audioSource.isPlaying){
+					audioSource.Stop();
 				}
 			}
 			yield return new WaitForSeconds( 0.05f);
