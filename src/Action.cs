@@ -485,7 +485,7 @@ public class Action {
 					}
 					else
 					{
-						unit.AddScroll(15,1);
+						unit.AddScroll((int)eScroll.shield_100,1);
 					}
 					// The step becomes the live count plus what was just spawned, so the next run
 					// compares against the true number of these units. Example: step 3, 1 alive, 2
@@ -710,7 +710,7 @@ public class Action {
 									continue;
 								}
 								u.SetParty(eParty.enemy);
-								u.AddScroll(15,1000);
+								u.AddScroll((int)eScroll.shield_100,1000);
 								u.SetViewRange(u.attackRange);
 							}
 						}
