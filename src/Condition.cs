@@ -227,8 +227,8 @@ public class Condition
 			if( !unit || !unit.IsAlive() ){ return false; }
 			// The unit's own party and its mortar flag are passed along; any non-null result means
 			// a target is in range.
-			object unit2 = UnitManager.GetUnitsInRange( unit.GetPos(),unit.attackRangeMin,unit.attackRange, unit.GetParty(), !unit.mortar, true, unit );
-			result = ( unit2 != null );
+			Unit[] unitsInRange = UnitManager.GetUnitsInRange( unit.GetPos(),unit.attackRangeMin,unit.attackRange, unit.GetParty(), !unit.mortar, true, unit );
+			result = ( unitsInRange != null );
 		}
 		else
 		if( e == eCondition.unitIdHasScrollBonus ) // integers, scrolls.
@@ -289,14 +289,14 @@ public class Condition
 		else
 		if( e == eCondition.IsNodeActive )
 		{
-			MissionLogic l = (MissionLogic) go.GetComponent( typeof(MissionLogic) );
-			result = l.IsNodeActive();
+			MissionLogic node = (MissionLogic) go.GetComponent( typeof(MissionLogic) );
+			result = node.IsNodeActive();
 		}
 		else
 		if( e == eCondition.IsNodeNotActive )
 		{
-			MissionLogic l = (MissionLogic) go.GetComponent( typeof(MissionLogic) );
-			result = !l.IsNodeActive();
+			MissionLogic node = (MissionLogic) go.GetComponent( typeof(MissionLogic) );
+			result = !node.IsNodeActive();
 		}
 		else
 		if( e == eCondition.turnEqualOrGreaterThan )
