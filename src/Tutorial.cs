@@ -34,31 +34,31 @@ public class Tutorial : MonoBehaviour
 		step = 0;
 	}
 	
-	public virtual void  ShowDialogue( string s  ) 
+	public virtual void  ShowDialogue( string key  ) 
 	{
 		if (dwarfTutorial)
 		{
 			// A key with the "Dwarf" suffix wins. Without it, the shared text is reused with the
 			// hero tag swapped.
-			if (Trl.Has(s + "Dwarf"))
-				Dialogue.Show( s + "Dwarf" );
+			if (Trl.Has(key + "Dwarf"))
+				Dialogue.Show( key + "Dwarf" );
 			else
 			{
-				var text = Trl.Get(s);
+				var text = Trl.Get(key);
 				text = text.Replace("#h_Hero_1", "#d_TankHero");
 				Dialogue.ShowTranslated(text);
 			}
 		}
 		else
-			Dialogue.Show( s );
+			Dialogue.Show( key );
 	}
 	
-	public virtual void  ShowMessage( string s  ) 
+	public virtual void  ShowMessage( string key  ) 
 	{
-		if (dwarfTutorial && Trl.Has(s + "Dwarf"))
-			Message.Show( s + "Dwarf" );
+		if (dwarfTutorial && Trl.Has(key + "Dwarf"))
+			Message.Show( key + "Dwarf" );
 		else
-			Message.Show( s );
+			Message.Show( key );
 	}
 	
 	public virtual IEnumerator  Idle()
@@ -104,8 +104,8 @@ public class Tutorial : MonoBehaviour
 		point[3].gameObject.SetActive( false );
 		// Waits until unit[0] actually changes tile. The hint alternates depending on whether it
 		// is still selected.
-		var vct = unit[0].pos;
-		while (vct == unit[0].pos)
+		var startPos = unit[0].pos;
+		while (startPos == unit[0].pos)
 		{
 			if (!FightManager.selected)
 				ShowMessage("tMT_3A");
