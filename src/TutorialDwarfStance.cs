@@ -43,20 +43,20 @@ public class TutorialDwarfStance : MonoBehaviour
 		if (instance == null)
 			return;
 		
-		Unit u;
+		Unit hero;
 
 		// Before the requirement only the hero info changes; afterwards the flag is also set,
 		// which ends Work's loop and hides the arrow.
 		if (!instance.requirePlayerToChangeStance)
 		{
-			u = UnitManager.GetUnitByID(1);
-			u.info = "tUnitInfoDwarfMainHeroEarly";
+			hero = UnitManager.GetUnitByID(1);
+			hero.info = "tUnitInfoDwarfMainHeroEarly";
 		}
 		else
 		if (instance.requirePlayerToChangeStance)
 		{			
-			u = UnitManager.GetUnitByID(1);
-			u.info = "tUnitInfoDwarfMainHeroRanged";
+			hero = UnitManager.GetUnitByID(1);
+			hero.info = "tUnitInfoDwarfMainHeroRanged";
 			instance.playerChangedStance = true;
 		}
 	}
@@ -76,8 +76,8 @@ public class TutorialDwarfStance : MonoBehaviour
 		
 		enableChangeStance = true;
 		
-		Unit u = UnitManager.GetUnitByID(1);
-		if (u == null) 
+		Unit hero = UnitManager.GetUnitByID(1);
+		if (hero == null) 
 		{
 			Debug.LogError("No hero!");
 			yield break;
@@ -87,18 +87,18 @@ public class TutorialDwarfStance : MonoBehaviour
 		
     	SinMove sinArrow = (SinMove)arrow2.gameObject.GetComponent(typeof(SinMove));
 		
-		u = UnitManager.GetUnitByID(1);
-		u.info = "tUnitInfoDwarfMainHeroMelee";
+		hero = UnitManager.GetUnitByID(1);
+		hero.info = "tUnitInfoDwarfMainHeroMelee";
 		
 		if (sinArrow != null)
-			sinArrow.UpdateOriginalPosition(u.gameObject.transform.position);
+			sinArrow.UpdateOriginalPosition(hero.gameObject.transform.position);
 		
 		// Re-anchors the bobbing arrow on the hero every frame until the stance changes or the
 		// hero is gone.
-		while (u != null && !playerChangedStance)
+		while (hero != null && !playerChangedStance)
 		{
 			if (sinArrow != null)
-				sinArrow.UpdateOriginalPosition(u.gameObject.transform.position);
+				sinArrow.UpdateOriginalPosition(hero.gameObject.transform.position);
 			
 			yield return null;
 		}
