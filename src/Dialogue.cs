@@ -94,9 +94,9 @@ public class Dialogue : MonoBehaviour
 		Close();
 	}
 
-	static void Open(string s, bool victory)
+	static void Open(string text, bool victory)
 	{
-		shownText = s;
+		shownText = text;
 		chest = chestDialogue;
 		open = true;
 		victoryOnClose = victoryOnClose || victory;

@@ -35,10 +35,10 @@ public class Message : MonoBehaviour
 
 	public static void Show(string key)
 	{
-		string s = Trl.Get(key);
-		if (shown && s == shownText)
+		string translated = Trl.Get(key);
+		if (shown && translated == shownText)
 			return;
-		shownText = s;
+		shownText = translated;
 		shown = true;
 		Refresh();
 	}

@@ -34,21 +34,21 @@ public class MessageBox : MonoBehaviour
 		if (instance == this) instance = null;
 	}
 
-	public static void Show(string t)
+	public static void Show(string text)
 	{
-		Show(t, false, false, null);
+		Show(text, false, false, null);
 	}
 
-	/// <summary>The flag is set on the second of two confirmations; it changes nothing here.</summary>
-	public static void Show(string t, bool yesNo, bool flag, Boo.Lang.ICallable answer)
+	/// <summary>secondConfirmation is set on the second of two confirmations; it changes nothing here.</summary>
+	public static void Show(string text, bool yesNo, bool secondConfirmation, Boo.Lang.ICallable answer)
 	{
-		shownText = t;
+		shownText = text;
 		onAnswer = answer;
 		shown = true;
 		if (!instance) return;
 		if (instance.text)
 		{
-			instance.text.text = t;
+			instance.text.text = text;
 			instance.text.gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 		}
 		if (instance.buttonOk) instance.buttonOk.SetActive(!yesNo);
