@@ -36,9 +36,9 @@ public static class SoundManager
 	{
 		if (!source)
 			return;
-		Sound s = (Sound)source.GetComponent(typeof(Sound));
-		if (s)
-			s.FadeOut(time, delay);
+		Sound sound = (Sound)source.GetComponent(typeof(Sound));
+		if (sound)
+			sound.FadeOut(time, delay);
 		else
 			source.Stop();
 	}
@@ -60,8 +60,8 @@ public static class SoundManager
 		AudioSource source = (AudioSource)go.AddComponent(typeof(AudioSource));
 		source.clip = GetClip(fx);
 		source.loop = loop;
-		Sound s = (Sound)go.AddComponent(typeof(Sound));
-		s.Follow(follow);
+		Sound sound = (Sound)go.AddComponent(typeof(Sound));
+		sound.Follow(follow);
 		source.Play();
 		return source;
 	}
@@ -75,10 +75,10 @@ public static class SoundManager
 		float fadeTime;
 		float fadeVolume;
 
-		public void Follow(Transform t)
+		public void Follow(Transform target)
 		{
-			follow = t;
-			following = t;
+			follow = target;
+			following = target;
 		}
 
 		public void FadeOut(float time, float delay)
@@ -101,14 +101,14 @@ public static class SoundManager
 				transform.position = follow.position;
 			if (fadeStart >= 0 && Time.time >= fadeStart)
 			{
-				float k = fadeTime > 0 ? (Time.time - fadeStart) / fadeTime : 1;
-				if (k >= 1)
+				float progress = fadeTime > 0 ? (Time.time - fadeStart) / fadeTime : 1;
+				if (progress >= 1)
 				{
 					source.Stop();
 					Destroy(gameObject);
 				}
 				else
-					source.volume = fadeVolume * (1 - k);
+					source.volume = fadeVolume * (1 - progress);
 			}
 		}
 	}

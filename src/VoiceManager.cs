@@ -14,19 +14,19 @@ public static class VoiceManager
 	[System.NonSerialized]
 	static Speaker speaker;
 
-	public static void Play(Unit u, eVO vo)
+	public static void Play(Unit unit, eVO vo)
 	{
-		if (!u || u.voiceProfileNum <= 0)
+		if (!unit || unit.voiceProfileNum <= 0)
 			return;
-		GetSpeaker().PlayVoice(GetClip(u.race, u.voiceProfileNum, vo));
+		GetSpeaker().PlayVoice(GetClip(unit.race, unit.voiceProfileNum, vo));
 	}
 
-	public static void PlayDelayed(Unit u, eVO vo, float delay)
+	public static void PlayDelayed(Unit unit, eVO vo, float delay)
 	{
-		if (!u || u.voiceProfileNum <= 0)
+		if (!unit || unit.voiceProfileNum <= 0)
 			return;
 		Speaker s = GetSpeaker();
-		s.StartCoroutine(s.PlayVoiceDelayed(GetClip(u.race, u.voiceProfileNum, vo), delay));
+		s.StartCoroutine(s.PlayVoiceDelayed(GetClip(unit.race, unit.voiceProfileNum, vo), delay));
 	}
 
 	public static void PlayClip(AudioClip clip)
