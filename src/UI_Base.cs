@@ -54,8 +54,8 @@ public class UI_Base : MonoBehaviour
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.elfHero2Mission))
 				{
-					Unit u = UnitManager.GetUnitByUpgrade(eUpgrade.elf_Hero2);
-					if(u != null) u.Remove();
+					Unit hero = UnitManager.GetUnitByUpgrade(eUpgrade.elf_Hero2);
+					if(hero != null) hero.Remove();
 				}
 		
 		//Destroy orc hero unit if we have no mission to unlock it
@@ -63,8 +63,8 @@ public class UI_Base : MonoBehaviour
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.greenskinOrcHeroMission))
 				{
-					Unit u = UnitManager.GetUnitByUpgrade(eUpgrade.greenskin_OrcHero);
-					if(u != null) u.Remove();
+					Unit hero = UnitManager.GetUnitByUpgrade(eUpgrade.greenskin_OrcHero);
+					if(hero != null) hero.Remove();
 				}		
 		
 		//Destroy crossbow hero unit if we have no mission to unlock it
@@ -72,8 +72,8 @@ public class UI_Base : MonoBehaviour
 			if(MissionManager.instance != null)
 				if(!Player.HasMission(MissionManager.instance.dwarfCrossbowHeroMission))
 				{
-					Unit u = UnitManager.GetUnitByUpgrade(eUpgrade.dwarf_CrossbowHero);
-					if(u != null) u.Remove();
+					Unit hero = UnitManager.GetUnitByUpgrade(eUpgrade.dwarf_CrossbowHero);
+					if(hero != null) hero.Remove();
 				}		
 	}
 	
@@ -205,11 +205,11 @@ public class UI_Base : MonoBehaviour
 			
 		}
 		
-		GameObject w = instance.GetUIWindow(shownType);
+		GameObject window = instance.GetUIWindow(shownType);
 		// When no window matches, the in-game UI stays visible.
-		if(w == null) return;
+		if(window == null) return;
 		
 		UI_Ingame.Hide();
-		w.SetActive(true);
+		window.SetActive(true);
 	}
 }

@@ -13,12 +13,12 @@ public class UI_Gem : MonoBehaviour {
 	}
 
 	
-	public void AddGem ( int a  ){
-		Player.AddGems(a);
+	public void AddGem ( int amount  ){
+		Player.AddGems(amount);
 	}
 	
-	public void AddGold ( int a  ){
-		Player.AddGold(a);
+	public void AddGold ( int amount  ){
+		Player.AddGold(amount);
 	}
 	
 	public void Update (){

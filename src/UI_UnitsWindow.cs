@@ -29,8 +29,8 @@ public class UI_UnitsWindow : MonoBehaviour
 	public static void UpdateButtons()
 	{
 		if (!instance || instance.buttons == null) return;
-		int n = UnitManager.CountUnits(Party.GetLocalPlayerParty());
+		int unitCount = UnitManager.CountUnits(Party.GetLocalPlayerParty());
 		for (int i = 0; i < instance.buttons.Length; i++)
-			if (instance.buttons[i]) instance.buttons[i].SetActive(i < n);
+			if (instance.buttons[i]) instance.buttons[i].SetActive(i < unitCount);
 	}
 }

@@ -49,9 +49,9 @@ public class UI_Victory : MonoBehaviour
 		if (!instance) return;
 		if (instance.stars != null)
 		{
-			int n = MissionManager.GetStars(Player.currentMission);
+			int starCount = MissionManager.GetStars(Player.currentMission);
 			for (int i = 0; i < instance.stars.Length; i++)
-				if (instance.stars[i]) instance.stars[i].SetActive(i < n);
+				if (instance.stars[i]) instance.stars[i].SetActive(i < starCount);
 		}
 		if (instance.victoryWindow) instance.victoryWindow.SetActive(true);
 	}
