@@ -140,25 +140,25 @@ public class MusicManagerOld : MonoBehaviour {
 	
 	public virtual void  Play (){
 		// playSongNum is the song set to play; cleared first so Play(int) does not take it as already playing.
-		int i = playSongNum;
+		int songIndex = playSongNum;
 		playSongNum = -1;
-		if (i >= 0) Play(i);
+		if (songIndex >= 0) Play(songIndex);
 	}
 	
-	public static void  PlaySong (int i){
+	public static void  PlaySong (int songIndex){
 		// Does nothing until an instance has woken.
 		if (!instance) return;
-		instance.Play(i);
+		instance.Play(songIndex);
 	}
 	
-	public virtual void  Play (int i){
+	public virtual void  Play (int songIndex){
 		// Asking for the song already selected does nothing, even when playback is stopped.
-		if (playSongNum == i)return;
-		print("Play song: "+i);
-		playSongNum = i;
+		if (playSongNum == songIndex)return;
+		print("Play song: "+songIndex);
+		playSongNum = songIndex;
 		Stop();
-		currentSong = i;
-		song = songs[i];
+		currentSong = songIndex;
+		song = songs[songIndex];
 		PlayFirstPhrase();
 	}
 	
