@@ -136,12 +136,12 @@ public class Party : MonoBehaviour
 
     public static bool IsEnemyOfLocalPlayerParty(Unit u)
     {
-        return (!(u) ? false : IsEnemyOfLocalPlayerParty(u.party));
+        return u && IsEnemyOfLocalPlayerParty(u.party);
     }
 
     public static bool IsEnemyOfLocalPlayerParty(eParty p)
     {
-        return (!(MultiplayerGame.instance) ? p == eParty.enemy : ((!MultiplayerGame.instance.ArePartiesEnemies(MultiplayerGame.instance.GetLocalPlayer().party, p)) ? false : true));
+        return !MultiplayerGame.instance ? p == eParty.enemy : MultiplayerGame.instance.ArePartiesEnemies(MultiplayerGame.instance.GetLocalPlayer().party, p);
     }
 
     /// <summary>
@@ -216,7 +216,7 @@ public class Party : MonoBehaviour
     {
         if (IsNetPlayer((eParty)a) || IsNetPlayer((eParty)b))
         {
-            return ((a != b && MultiplayerGame.instance && MultiplayerGame.instance.ArePartiesEnemies((eParty)a, (eParty)b)) ? true : false);
+            return a != b && MultiplayerGame.instance && MultiplayerGame.instance.ArePartiesEnemies((eParty)a, (eParty)b);
         }
         if (a >= 6)
         {

@@ -420,7 +420,7 @@ public class Player
   //return true if there is save on disk
   static public bool HaveGameSave()
   {
-    return SaveWrapper.HasKey( savePlayerName ) ? true : false;
+    return SaveWrapper.HasKey( savePlayerName );
   }
   
   //read player save from disk
@@ -771,7 +771,7 @@ public class Player
   static private int savedChangesCounter = 0;
   static public bool IsChangesCounterRaisedSinceSave()
   {
-    return savedChangesCounter == changesCounter ? false : true;
+    return savedChangesCounter != changesCounter;
   }
 
   //size of team of player

@@ -363,6 +363,6 @@ public class ScrollParam : MonoBehaviour
 
 		public static bool GetDebuffImmunity (eScroll s)
 		{
-				return s == eScroll.arandur_dispel ? true : false;
+				return s == eScroll.arandur_dispel;
 		}
 }

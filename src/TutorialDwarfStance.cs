@@ -28,7 +28,7 @@ public class TutorialDwarfStance : MonoBehaviour
 	/// </summary>
 	public static bool IsDwarfFirstMission()
 	{
-		return (instance != null) ? true : false;
+		return instance != null;
 	}
 	
 	public static bool IsChangeStanceEnabled()

@@ -551,7 +551,7 @@ public class Unit : MonoBehaviour
             }
         }
 
-        FightManager.ConditionalRefreshClickedUnit((Unit selectedUnit, Unit summonedUnit) => (summonedUnit.uIdentifier == eUnitIdentifier.GoblinSpirit && selectedUnit.upgrade == eUpgrade.greenskin_GoblinHero) ? true : false, this);
+        FightManager.ConditionalRefreshClickedUnit((Unit selectedUnit, Unit summonedUnit) => summonedUnit.uIdentifier == eUnitIdentifier.GoblinSpirit && selectedUnit.upgrade == eUpgrade.greenskin_GoblinHero, this);
 
         // Delayed units set themselves up fully and then deactivate. SetParty reactivates them.
         if (party == eParty.delayed)
